@@ -1,0 +1,100 @@
+using System.Collections;
+using UnityEngine;
+
+public class FriendInviteSlot : MonoBehaviour
+{
+	public GameObject name_txt_go;
+
+	public GameObject check_mark_go;
+
+	public string user_id;
+
+	private bool _is_selected;
+
+	private string _imageURL;
+
+	private UITexture ui_texture;
+
+	public bool Is_selected
+	{
+		get
+		{
+			return _is_selected;
+		}
+	}
+
+	private void Awake()
+	{
+		ClickSender component = base.gameObject.GetComponent<ClickSender>();
+		component.MouseClick += SelectMe;
+	}
+
+	private void SelectMe(ClickSenderEvent cse)
+	{
+		_is_selected = !_is_selected;
+		NGUITools.SetActive(check_mark_go, _is_selected);
+	}
+
+	public void SelectMe(bool b)
+	{
+		_is_selected = b;
+		NGUITools.SetActive(check_mark_go, b);
+	}
+
+	public void ShowUser(string user_name, string photo_url, string friend_id)
+	{
+		UILabel component = name_txt_go.GetComponent<UILabel>();
+		component.text = user_name;
+		user_id = friend_id;
+		_imageURL = photo_url;
+		ui_texture = NGUITools.AddWidget<UITexture>(base.gameObject);
+		ui_texture.material = new Material(Shader.Find("Unlit/Transparent Colored"));
+		ui_texture.transform.localPosition = new Vector3(0f, 0f, -1f);
+		ui_texture.transform.localScale = new Vector3(46f, 46f, 0f);
+		StartCoroutine(LoadImage());
+	}
+
+	private IEnumerator LoadImage()
+	{
+		if (!string.IsNullOrEmpty(_imageURL))
+		{
+			WWW loadingImage = null;
+			try
+			{
+				loadingImage = new WWW(_imageURL);
+			}
+			catch
+			{
+				throw;
+			}
+			if (loadingImage != null)
+			{
+				yield return loadingImage;
+				if (loadingImage.error == null && loadingImage.texture.width > 10 && loadingImage.texture.height > 10)
+				{
+					ui_texture.material.mainTexture = loadingImage.texture;
+					int width = ui_texture.material.mainTexture.width;
+					int height = ui_texture.material.mainTexture.height;
+					float num = Mathf.Min(width, height);
+					if (height == num)
+					{
+						ui_texture.material.mainTextureScale = new Vector2(num / (float)width, 1f);
+					}
+					else
+					{
+						ui_texture.material.mainTextureScale = new Vector2(1f, num / (float)height);
+					}
+				}
+				loadingImage.Dispose();
+				loadingImage = null;
+			}
+		}
+		yield return 0;
+	}
+
+	private void OnDisable()
+	{
+		ClickSender component = base.gameObject.GetComponent<ClickSender>();
+		component.MouseClick -= SelectMe;
+	}
+}

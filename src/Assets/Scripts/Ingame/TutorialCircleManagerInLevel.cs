@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class TutorialCircleManagerInLevel : MonoBehaviour
+{
+
+	public TutorialPanelManager panelManager;
+	
+	[HideInInspector]
+	public int targetField;
+	[HideInInspector]
+	public string actionStep;
+	[HideInInspector]
+	public string targetType;
+	
+	public void OnClick()
+	{
+		panelManager.BoxClicked (targetField, actionStep, targetType);
+	}
+}

@@ -1,0 +1,15 @@
+public class MapBg : 
+UnityEngine.MonoBehaviour
+{
+
+	private void Start () 
+	{
+	
+	}
+	
+
+	private void Update () 
+	{
+	
+	}
+}
