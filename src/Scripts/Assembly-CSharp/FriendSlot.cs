@@ -31,7 +31,7 @@ public class FriendSlot : MonoBehaviour
 
 	private UIPanel panelController;
 
-	private EventHandlerFriend avatarCallback;
+	private UserVO.EventHandlerFriend avatarCallback;
 
 	private int avatarSize = 60;
 

@@ -25,7 +25,7 @@ public class LevelPlaceholderAvatar : MonoBehaviour
 	private int avatarSize = 40;
 	private int avatarDistance = 55;
 
-	private EventHandlerFriend avatarCallback;
+	private UserVO.EventHandlerFriend avatarCallback;
 	private GameObject arrow_go;
 	public void Init(string photo_path, UserVO user)
 	{
@@ -52,7 +52,7 @@ public class LevelPlaceholderAvatar : MonoBehaviour
 
 
 		if ( avatarCallback == null ) {
-			avatarCallback = new EventHandlerFriend(OnPlayerInitialized);
+			avatarCallback = new UserVO.EventHandlerFriend(OnPlayerInitialized);
 		}
 
 		_user.GetFriendsTexture(avatarCallback);

@@ -1,0 +1,2 @@
+// What AppModel.backgroundUpdate is raised as: no arguments.
+public delegate void EventHandler();

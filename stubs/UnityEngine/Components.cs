@@ -1,0 +1,62 @@
+// Stand-in for Unity's built-in components AudioSource, TextMesh, Collider, BoxCollider, Renderer, Camera (Unity engine):
+// they keep their state; nothing is played or drawn.
+namespace UnityEngine
+{
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public bool loop;
+		public bool mute;
+		public bool playOnAwake = true;
+		double playStart = -1;
+
+		public bool isPlaying
+		{
+			get { return playStart >= 0 && (loop || clip == null || Time.timeD - playStart < clip.length); }
+		}
+		public float time
+		{
+			get { return playStart < 0 ? 0f : (float)(Time.timeD - playStart); }
+			set { if (playStart >= 0) playStart = Time.timeD - value; }
+		}
+		public void Play() { playStart = Time.timeD; }
+		public void Stop() { playStart = -1; }
+		public void Pause() { playStart = -1; }
+		public void PlayOneShot(AudioClip clip) {}
+		public void PlayOneShot(AudioClip clip, float volumeScale) {}
+	}
+
+	public class TextMesh : Component
+	{
+		public string text = "";
+		public Color color = Color.white;
+	}
+
+	public class Collider : Component
+	{
+		public bool enabled = true;
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center = Vector3.zero;
+		public Vector3 size = Vector3.one;
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public Material material;
+		public Material sharedMaterial;
+	}
+
+	public class Camera : Behaviour
+	{
+		public static Camera main { get { return FindObjectOfType<Camera>(); } }
+		public float orthographicSize = 1f;
+		public bool orthographic = true;
+		public Color backgroundColor = Color.black;
+	}
+}

@@ -1,0 +1,172 @@
+// The engine stand-in's host part (not Unity API, exists only here): scene setups, the frame loop, what the screen shows, clicks as
+// NGUI's camera sends them, the typed command loop, and the settings (persistent data path, screen size, device id).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+
+namespace UnityEngine
+{
+	public static class EngineHost
+	{
+		// Settings.
+		public static string PersistentDataPath;
+		public static int ScreenWidth = 1280;
+		public static int ScreenHeight = 800;
+		public static string DeviceId;
+		public static string Version = "1.0";
+
+		// Where Debug.* lines go (standard error by default) and the errors/exceptions logged since Reset.
+		public static TextWriter DebugOutput = System.Console.Error;
+		public static List<string> Errors = new List<string>();
+
+		// The run's output (Log, screen); standard output unless Run was given another.
+		public static TextWriter Output = System.Console.Out;
+
+		public static string LoadedScene;
+
+		public static void RegisterScene(string name, Action setup) { Engine.scenes[name] = setup; }
+
+		// As Application.LoadLevel: applied at the end of the frame. A name with no setup is an error that names it.
+		public static void LoadScene(string name)
+		{
+			LoadedScene = name;
+			if (!Engine.scenes.ContainsKey(name))
+			{
+				Log("scene \"" + name + "\" is not set up");
+				Debug.LogError("scene \"" + name + "\" is not set up");
+				return;
+			}
+			Engine.sceneToLoad = name;
+		}
+
+		// A prefab: a template outside the scene (never awake, updated, found or shown, as a Unity prefab asset) whose
+		// Instantiate clones are active scene objects. Build it like any object: AddComponent, children parented to it.
+		public static GameObject NewPrefab(string name)
+		{
+			GameObject go = new GameObject(name);
+			go.isPrefab = true;
+			return go;
+		}
+
+		public static void Frame() { Engine.Frame(); }
+
+		public static void Wait(float seconds)
+		{
+			int frames = (int)Math.Ceiling(seconds / Time.Step - 1e-4);
+			for (int i = 0; i < frames; i++) Frame();
+		}
+
+		public static void Log(string line) { Output.WriteLine(line); }
+
+		// Destroys everything and resets time, settings' caches and state (tests).
+		public static void Reset()
+		{
+			Engine.Reset();
+			Time.Reset();
+			Random.Reset();
+			PlayerPrefs.Reset();
+			Application.openedURLs.Clear();
+			Application.loadedLevelName = "";
+			Application.isQuitting = false;
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
+			LoadedScene = null;
+			Errors.Clear();
+		}
+
+		public static string Path(GameObject go)
+		{
+			Transform p = go.transform.parent;
+			return p == null ? go.name : Path(p.gameObject) + "/" + go.name;
+		}
+
+		// Each active object's path, with the `text` or `spriteName` found on its enabled components.
+		public static string ScreenText()
+		{
+			StringBuilder b = new StringBuilder();
+			foreach (GameObject go in Engine.AllObjects())
+				if (go.transform.parent == null) Describe(go, b);
+			return b.ToString();
+		}
+
+		static void Describe(GameObject go, StringBuilder b)
+		{
+			if (!go.activeInHierarchy) return;
+			b.Append(Path(go));
+			foreach (Component c in go.components)
+			{
+				if (c is Behaviour && !((Behaviour)c).enabled) continue;
+				string text = Member(c, "text");
+				if (text != null) b.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+				string sprite = Member(c, "spriteName");
+				if (sprite != null) b.Append(" [").Append(sprite).Append(']');
+			}
+			b.Append('\n');
+			foreach (Transform t in go.transform.children.ToArray()) Describe(t.gameObject, b);
+		}
+
+		static string Member(Component c, string name)
+		{
+			FieldInfo f = c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public);
+			if (f != null) return f.GetValue(c) as string;
+			PropertyInfo p = c.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
+			if (p != null && p.CanRead && p.PropertyType == typeof(string) && p.GetIndexParameters().Length == 0) return p.GetValue(c) as string;
+			return null;
+		}
+
+		// The object a click means: a path match first, then a name match; active objects before inactive ones.
+		public static GameObject FindTarget(string nameOrPath)
+		{
+			GameObject[] all = Engine.AllObjects();
+			foreach (bool byPath in new bool[] { true, false })
+				foreach (bool active in new bool[] { true, false })
+					foreach (GameObject go in all)
+						if (!go.transform.root.gameObject.isPrefab && go.activeInHierarchy == active && (byPath ? Path(go) == nameOrPath : go.name == nameOrPath)) return go;
+			return null;
+		}
+
+		// Sends OnPress(true), OnPress(false) and OnClick to the object, as NGUI's camera does, then runs one frame.
+		public static bool Click(string nameOrPath)
+		{
+			GameObject go = FindTarget(nameOrPath);
+			if (go == null)
+			{
+				Log("no object \"" + nameOrPath + "\"");
+				return false;
+			}
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			Frame();
+			return true;
+		}
+
+		// The command loop: loads the first scene, then reads `screen`, `click <name or path>`, `wait <seconds>`, `quit`.
+		public static void Run(TextReader input, TextWriter output, string firstScene)
+		{
+			Output = output;
+			LoadScene(firstScene);
+			Frame();
+			Frame();
+			string line;
+			while (!Application.isQuitting && (line = input.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line == "") continue;
+				int space = line.IndexOf(' ');
+				string command = space < 0 ? line : line.Substring(0, space);
+				string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
+				float seconds;
+				if (command == "quit") break;
+				else if (command == "screen") output.Write(ScreenText());
+				else if (command == "click" && arg != "") Click(arg);
+				else if (command == "wait" && float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) Wait(seconds);
+				else output.WriteLine("commands: screen | click <name or path> | wait <seconds> | quit");
+				output.Flush();
+			}
+			output.Flush();
+		}
+	}
+}
