@@ -1,10 +1,16 @@
 using UnityEngine;
 
 // The start: registers the scene setups with the engine stand-in and runs the player loop on "Start".
+// An argument, if given, is the REST API's base address (the server stand-in's on another port).
 public static class Program
 {
 	public static void Main(string[] args)
 	{
+		if (args.Length > 0)
+		{
+			AppConfig.Instance.REST_API_BASE_URL = args[0];
+		}
+		EngineHost.RegisterScene("Start", StartScene.Setup);
 		EngineHost.Run(System.Console.In, System.Console.Out, "Start");
 	}
 }

@@ -54,9 +54,10 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public static Camera main { get { return FindObjectOfType<Camera>(); } }
-		public float orthographicSize = 1f;
-		public bool orthographic = true;
-		public Color backgroundColor = Color.black;
+		// The UI's world units are screen pixels around the screen's centre (nothing is drawn or scaled here).
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			return new Vector3(position.x + Screen.width * 0.5f, position.y + Screen.height * 0.5f, position.z);
+		}
 	}
 }

@@ -116,14 +116,14 @@ namespace UnityEngine
 			return null;
 		}
 
-		// The object a click means: a path match first, then a name match; active objects before inactive ones.
+		// The object a click means: a path match (the whole path or its end) first, then a name match; active objects before inactive ones.
 		public static GameObject FindTarget(string nameOrPath)
 		{
 			GameObject[] all = Engine.AllObjects();
 			foreach (bool byPath in new bool[] { true, false })
 				foreach (bool active in new bool[] { true, false })
 					foreach (GameObject go in all)
-						if (!go.transform.root.gameObject.isPrefab && go.activeInHierarchy == active && (byPath ? Path(go) == nameOrPath : go.name == nameOrPath)) return go;
+						if (!go.transform.root.gameObject.isPrefab && go.activeInHierarchy == active && (byPath ? ("/" + Path(go)).EndsWith("/" + nameOrPath) : go.name == nameOrPath)) return go;
 			return null;
 		}
 
@@ -143,13 +143,12 @@ namespace UnityEngine
 			return true;
 		}
 
-		// The command loop: loads the first scene, then reads `screen`, `click <name or path>`, `wait <seconds>`, `quit`.
+		// The command loop: loads the first scene and runs its first second, then reads `screen`, `click <name or path>`, `wait <seconds>`, `quit`.
 		public static void Run(TextReader input, TextWriter output, string firstScene)
 		{
 			Output = output;
 			LoadScene(firstScene);
-			Frame();
-			Frame();
+			Wait(1f);
 			string line;
 			while (!Application.isQuitting && (line = input.ReadLine()) != null)
 			{

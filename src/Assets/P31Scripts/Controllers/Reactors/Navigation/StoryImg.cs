@@ -87,8 +87,8 @@ public class StoryImg : MonoBehaviour {
 				
 				if(loadingImage.error == null) {
 					
-					TextureLoadManager textureLoadManager = TextureLoadManager.FindTextureLoadManager();
-					TextureLoadManager.TextureUnwrapper textureUnwrapper = textureLoadManager.CreateTextureUnwrapper(loadingImage);
+					TextureLoadManagerPromo textureLoadManager = TextureLoadManagerPromo.FindTextureLoadManager();
+					TextureLoadManagerPromo.TextureUnwrapper textureUnwrapper = textureLoadManager.CreateTextureUnwrapper(loadingImage);
 					yield return StartCoroutine(textureUnwrapper.WaitForUnwrapCompletion());
 					
 					if(textureUnwrapper.Texture.width > 10 && textureUnwrapper.Texture.height > 10) {

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// LevelScene HUD of the old blitz table (TableWithCardsBlitz only looks it up).
+public class HUDGameBlitz : MonoBehaviour
+{
+}

@@ -1,0 +1,180 @@
+// Jobs S1 to S5 of the Start scene, run as the start builds it, against the game server's stand-in started in-process.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class StartSceneTests : IDisposable
+{
+	const string Device = "start-device";
+	GameServer.Server _server;
+	string _data_path;
+
+	public StartSceneTests()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		_server = new GameServer.Server();
+		_server.Start(port);
+		_data_path = Path.Combine(Path.GetTempPath(), "atlantis-start-" + Guid.NewGuid().ToString("N"));
+		EngineHost.PersistentDataPath = _data_path;
+		EngineHost.DeviceId = Device;
+		Prime31.FacebookAndroid.userId = null;
+		AppConfig.Instance.REST_API_BASE_URL = "http://localhost:" + port + "/api";
+		EngineHost.RegisterScene("Start", StartScene.Setup);
+	}
+
+	public void Dispose()
+	{
+		_server.Stop();
+		Prime31.FacebookAndroid.userId = null;
+		EngineHost.Reset();
+	}
+
+	// The game started again on the same device: the scene "Start" and its first second.
+	static void StartGame()
+	{
+		EngineHost.Reset();
+		EngineHost.LoadScene("Start");
+		EngineHost.Frame();
+		EngineHost.LoadedScene = null;
+		EngineHost.Wait(1f);
+	}
+
+	// Frames run until the game asks for another scene.
+	static string NextScene()
+	{
+		for (int i = 0; i < 600 && EngineHost.LoadedScene == null; i++) EngineHost.Frame();
+		return EngineHost.LoadedScene;
+	}
+
+	[Fact]
+	public void LoginScreenOffersFacebookAndGuest()
+	{
+		StartGame();
+
+		string screen = EngineHost.ScreenText();
+		Assert.Contains("FbRegisterButton/Label \"Connect with Facebook\"", screen);
+		Assert.Contains("GuestButton/Label \"Play As Guest\"", screen);
+	}
+
+	[Fact]
+	public void NewGuestLosesALifeAndPlaysLevelOneThenReturnsToTheMap()
+	{
+		StartGame();
+		EngineHost.Click("GuestButton");
+
+		Assert.Equal("LevelScene", NextScene());
+		GameServer.Player player = _server.Players[Device];
+		Assert.Equal(player.LifeSlots - 1, player.Lives, 3);
+		Assert.Equal(player.UserId, PlayerModel.Instance.mobi_id);
+		Assert.Equal(1, LevelModel.Instance.level.number);
+		Assert.Equal("puzzle", LevelModel.Instance.level.mode);
+		Assert.NotEmpty(TextUtil.Instance.lang);
+		Assert.True(AppModel.Instance.items_library.ContainsKey(AppConfig.BOOST_EXTRA_CARDS));
+		Assert.Equal(AppModel.Instance.levels_library.Count, AppModel.Instance.areas_library[0].levels_library.Count + AppModel.Instance.areas_library[1].levels_library.Count + AppModel.Instance.areas_library[2].levels_library.Count);
+		Assert.True(File.Exists(Path.Combine(_data_path, "levels.bin")));
+
+		player.HiScores[1] = 500;
+		player.Stars[1] = 2;
+		StartGame();
+		EngineHost.Click("GuestButton");
+
+		Assert.Equal("MapScene", NextScene());
+		Assert.Equal(500, PlayerModel.Instance.player.hi_scores[0]);
+	}
+
+	// The rules the init rests on: payment packages, lives from a fractional value, the config's lists.
+	[Fact]
+	public void InitReadsPackagesLivesAndConfigLists()
+	{
+		StartGame();
+		EngineHost.Click("GuestButton");
+		NextScene();
+
+		List<int> ids = AppModel.Instance.packages.ConvertAll(p => p.id);
+		Assert.DoesNotContain(AppModel.Instance.packages, p => p.server_id == 1 || p.server_id == 6);
+		Assert.Equal(1, AppModel.Instance.packages.Find(p => p.server_id == 2).id);
+		Assert.Equal(5, AppModel.Instance.packages.Find(p => p.server_id == 15).id);
+		Assert.Equal(10, AppModel.Instance.packages.Find(p => p.server_id == 16).id);
+		Assert.Equal(11, AppModel.Instance.packages.Find(p => p.server_id == 11).id);
+
+		Assert.Equal(ChronoModel.Instance.current_time + AppConfig.Instance.LIFE_REFILL_TIME, ChronoModel.Instance.life_refill_time, 0);
+
+		Assert.Equal(10, AppConfig.Instance.TREASURES[0].stars);
+		Assert.Equal(100, AppConfig.Instance.TREASURES[0].coins);
+		Assert.Equal(2, AppConfig.Instance.TREASURES[1].cash);
+		Assert.True(AppConfig.Instance.INVITE_DISPLAY[6]);
+		Assert.Equal(1, AppConfig.Instance.TUTORIALS[9]);
+		FriendHelperVO helper = AppConfig.Instance.FRIEND_HELPER[5];
+		Assert.Equal(new int[] { 50, 5, 3 }, new int[] { helper.chance, helper.card_threshold, helper.cards_add });
+	}
+
+	[Fact]
+	public void FacebookUserInitsMergesTheGuestAndLogsInByHimselfNextTime()
+	{
+		StartGame();
+		EngineHost.Click("GuestButton");
+		NextScene();
+		_server.Players[Device].Coins = 1234;
+
+		Prime31.FacebookAndroid.userId = "fb-100";
+		Prime31.FacebookAndroid.userName = "Ann";
+		StartGame();
+		EngineHost.Click("FbRegisterButton");
+
+		Assert.Equal("LevelScene", NextScene());
+		Assert.False(_server.Players.ContainsKey(Device));
+		Assert.Equal(1234, _server.Players["fb-100"].Coins);
+		Assert.Equal("fb", AppModel.Instance.user_type);
+
+		StartGame();
+		Assert.Equal("LevelScene", NextScene());
+		Assert.Equal("fb-100", PlayerModel.Instance.player.user_id);
+	}
+
+	[Fact]
+	public void ConnectionProblemOffersReload()
+	{
+		_server.Stop();
+		StartGame();
+		EngineHost.Click("GuestButton");
+		EngineHost.Wait(1f);
+
+		Assert.Contains("Pop Ups Controller/connection_problem/Title \"Connection Problem\"", EngineHost.ScreenText());
+
+		EngineHost.Click("connection_problem/Reload");
+		EngineHost.Wait(1f);
+		Assert.Equal("Start", EngineHost.LoadedScene);
+		Assert.Contains("GuestButton/Label \"Play As Guest\"", EngineHost.ScreenText());
+	}
+
+	[Fact]
+	public void NewLevelsVersionFetchesTheLevelsAgain()
+	{
+		StartGame();
+		EngineHost.Click("GuestButton");
+		NextScene();
+		EngineHost.Wait(6f);
+		Assert.Equal("1", PlayerPrefs.GetString("levels_version"));
+
+		_server.LevelsVersion = "2";
+		_server.Players[Device].AreasOwned.Add(2);
+		string levels = Path.Combine(_data_path, "levels.bin");
+		long before = new FileInfo(levels).Length;
+		StartGame();
+		EngineHost.Click("GuestButton");
+		NextScene();
+		EngineHost.Wait(6f);
+
+		Assert.Equal("2", PlayerPrefs.GetString("levels_version"));
+		Assert.True(new FileInfo(levels).Length > before);
+		Assert.Equal(2, PlayerPrefs.GetInt("maxArea"));
+	}
+}
