@@ -65,7 +65,7 @@ public class StartSceneTests : IDisposable
 	}
 
 	[Fact]
-	public void NewGuestLosesALifeAndPlaysLevelOneThenReturnsToTheMap()
+	public void NewGuestLosesALifeAndPlaysLevelOneThenReturnsToTheMapPastItsBackgrounds()
 	{
 		StartGame();
 		EngineHost.Click("GuestButton");
@@ -83,11 +83,14 @@ public class StartSceneTests : IDisposable
 
 		player.HiScores[1] = 500;
 		player.Stars[1] = 2;
+		player.MaxLevel = 21;
 		StartGame();
 		EngineHost.Click("GuestButton");
 
 		Assert.Equal("MapScene", NextScene());
 		Assert.Equal(500, PlayerModel.Instance.player.hi_scores[0]);
+		Assert.Equal(25, Directory.GetFiles(Path.Combine(_data_path, "MapBackgrounds_03_2015", "android800")).Length);
+		Assert.Equal(1, PlayerPrefs.GetInt("map_backgrounds_ready_06_2018"));
 	}
 
 	// The rules the init rests on: payment packages, lives from a fractional value, the config's lists.
