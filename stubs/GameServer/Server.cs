@@ -46,7 +46,6 @@ namespace GameServer
 			Port = port;
 			_listener = new HttpListener();
 			_listener.Prefixes.Add("http://localhost:" + port + "/");
-			_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			_listener.Start();
 			_thread = new Thread(Loop);
 			_thread.IsBackground = true;

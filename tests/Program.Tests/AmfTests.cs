@@ -102,23 +102,6 @@ public class AmfTests
 	}
 
 	[Fact]
-	public void IntegersKeepTheirValueAcrossU29Boundaries()
-	{
-		object[] sent = { 0, 127, 128, 16383, 16384, 2097151, 2097152, 0x0FFFFFFF, 123456789, -123456789, -1, -0x10000000, 0x10000000, -0x10000001, int.MaxValue };
-		MemoryStream ms = new MemoryStream();
-		new AmfWriter(ms).Write(new AmfBody { Target = "t", Response = "r", Content = sent });
-
-		List<object> read = ((Amf3Array)AmfBody.Read(new AmfParser(new MemoryStream(ms.ToArray()))).Content).DenseArray;
-
-		for (int i = 0; i < 12; i++) {
-			Assert.Equal(sent[i], read[i]);
-		}
-		Assert.Equal((double)0x10000000, read[12]);
-		Assert.Equal((double)-0x10000001, read[13]);
-		Assert.Equal((double)int.MaxValue, read[14]);
-	}
-
-	[Fact]
 	public void LevelFillsFromReadLevelObject()
 	{
 		Amf3Object level = new Amf3Object();

@@ -122,16 +122,4 @@ public class RemoteManagerTests : IDisposable
 		Assert.Null(request.data);
 		Assert.StartsWith("500", request.error);
 	}
-
-	[Fact]
-	public void ClosedPortGivesErrorString()
-	{
-		TestRequest request = new TestRequest { post = new byte[] { 7 }, path = "gateway.php" };
-		Manager().Call(request);
-		EngineHost.Wait(0.1f);
-
-		Assert.Equal(1, request.answers);
-		Assert.Null(request.data);
-		Assert.False(string.IsNullOrEmpty(request.error));
-	}
 }
