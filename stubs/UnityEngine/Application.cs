@@ -10,12 +10,9 @@ namespace UnityEngine
 	{
 		public static List<string> openedURLs = new List<string>();
 		public static string loadedLevelName = "";
-		public static bool isQuitting;
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static string version { get { return EngineHost.Version; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 
 		// EngineHost.PersistentDataPath, else the env var UNITY_PERSISTENT_DATA_PATH, else ~/.solitaire-atlantis.
 		public static string persistentDataPath
@@ -37,8 +34,6 @@ namespace UnityEngine
 			openedURLs.Add(url);
 			EngineHost.Log("OpenURL " + url);
 		}
-
-		public static void Quit() { isQuitting = true; }
 	}
 
 	// Stand-in for UnityEngine.Screen: the size is a setting (EngineHost.ScreenWidth/ScreenHeight).
@@ -47,7 +42,6 @@ namespace UnityEngine
 		public static int width { get { return EngineHost.ScreenWidth; } }
 		public static int height { get { return EngineHost.ScreenHeight; } }
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
-		public static float dpi { get { return 320f; } }
 	}
 
 	// Stand-in for UnityEngine.SystemInfo: a device identity; the unique id is kept in a file under persistentDataPath.
@@ -55,7 +49,6 @@ namespace UnityEngine
 	{
 		public static string deviceModel { get { return "Headless Android"; } }
 		public static string operatingSystem { get { return "Android OS 4.4.2 / API-19 (headless)"; } }
-		public static string deviceName { get { return "headless"; } }
 		public static string deviceUniqueIdentifier
 		{
 			get

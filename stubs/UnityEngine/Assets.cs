@@ -1,6 +1,5 @@
 // Stand-in for Unity's asset types Texture, Texture2D, Material, Shader, AudioClip, TextAsset (Unity engine): nothing is drawn or
 // played; a texture keeps its size and image bytes (PNG sizes are read from the header; EncodeToPNG writes a blank PNG of that size).
-using System;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -14,7 +13,6 @@ namespace UnityEngine
 		public virtual int height { get { return h; } set { h = value; } }
 		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-		public int anisoLevel = 1;
 	}
 
 	public class Texture2D : Texture
@@ -60,8 +58,6 @@ namespace UnityEngine
 		}
 
 		public void Apply() {}
-		public void Apply(bool updateMipmaps) {}
-		public bool Resize(int width, int height) { w = width; h = height; image = null; return true; }
 
 		public byte[] EncodeToPNG()
 		{
@@ -127,35 +123,22 @@ namespace UnityEngine
 		public Shader shader;
 		public Texture mainTexture;
 		public Vector2 mainTextureScale = Vector2.one;
-		public Vector2 mainTextureOffset = Vector2.zero;
-		public Color color = Color.white;
 
 		public Material(Shader shader)
 		{
 			this.shader = shader;
 			name = shader == null ? "" : shader.name;
 		}
-		public Material(Material source)
-		{
-			shader = source.shader;
-			mainTexture = source.mainTexture;
-			mainTextureScale = source.mainTextureScale;
-			mainTextureOffset = source.mainTextureOffset;
-			color = source.color;
-			name = source.name;
-		}
 	}
 
 	// A silent clip.
 	public class AudioClip : Object
 	{
-		public float length = 1f;
 	}
 
 	public class TextAsset : Object
 	{
 		internal byte[] data = new byte[0];
 		public string text { get { return Encoding.UTF8.GetString(data); } }
-		public byte[] bytes { get { return data; } }
 	}
 }

@@ -7,10 +7,10 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute {}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum RuntimePlatform { IPhonePlayer, Android }
+	public enum FilterMode { Bilinear }
 	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
+	public enum TextureFormat { RGBA32 = 4, DXT1 = 10, BGRA32 = 14 }
 
 	public static class SleepTimeout
 	{

@@ -6,16 +6,8 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f;
-		public float pitch = 1f;
-		public bool loop;
-		public bool mute;
-		public bool playOnAwake = true;
 		double playStart = -1;
 
-		public bool isPlaying
-		{
-			get { return playStart >= 0 && (loop || clip == null || Time.timeD - playStart < clip.length); }
-		}
 		public float time
 		{
 			get { return playStart < 0 ? 0f : (float)(Time.timeD - playStart); }
@@ -23,15 +15,12 @@ namespace UnityEngine
 		}
 		public void Play() { playStart = Time.timeD; }
 		public void Stop() { playStart = -1; }
-		public void Pause() { playStart = -1; }
 		public void PlayOneShot(AudioClip clip) {}
-		public void PlayOneShot(AudioClip clip, float volumeScale) {}
 	}
 
 	public class TextMesh : Component
 	{
 		public string text = "";
-		public Color color = Color.white;
 	}
 
 	public class Collider : Component
@@ -48,8 +37,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public Material material;
-		public Material sharedMaterial;
 	}
 
 	public class Camera : Behaviour

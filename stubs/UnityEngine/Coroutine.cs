@@ -14,13 +14,10 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction {}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction {}
-
 	// A running coroutine: a stack of enumerators (a yielded IEnumerator runs nested) and what it waits for.
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal string methodName;
 		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal float resumeTime = -1f;
@@ -28,13 +25,6 @@ namespace UnityEngine
 		internal WWW www;
 		internal Coroutine waitFor;
 		internal int lastStepFrame = -1;
-
-		internal bool Runs(IEnumerator routine)
-		{
-			foreach (IEnumerator e in stack)
-				if (e == routine) return true;
-			return false;
-		}
 
 		internal bool Ready(bool endOfFrame)
 		{

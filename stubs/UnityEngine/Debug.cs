@@ -12,22 +12,14 @@ namespace UnityEngine
 			EngineHost.DebugOutput.WriteLine(line);
 		}
 		public static void Log(object message) { Write("", message); }
-		public static void Log(object message, Object context) { Write("", message); }
 		public static void LogWarning(object message) { EngineHost.DebugOutput.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Write("Error: ", message); }
-		public static void LogError(object message, Object context) { Write("Error: ", message); }
 		public static void LogException(Exception exception) { Write("Exception: ", exception); }
-		public static void LogException(Exception exception, Object context) { Write("Exception: ", exception); }
-		public static void DrawLine(Vector3 start, Vector3 end) {}
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) {}
-		public static bool isDebugBuild { get { return true; } }
 	}
 
 	public class UnityException : Exception
 	{
 		public UnityException() {}
 		public UnityException(string message) : base(message) {}
-		public UnityException(string message, Exception inner) : base(message, inner) {}
 	}
 }

@@ -23,7 +23,6 @@ namespace UnityEngine
 			public MonoBehaviour target;
 			public string method;
 			public double time;
-			public float repeat;
 		}
 
 		internal static void Reset()
@@ -194,11 +193,10 @@ namespace UnityEngine
 
 		// ---- coroutines and Invoke ----
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			Coroutine co = new Coroutine();
 			co.owner = owner;
-			co.methodName = methodName;
 			co.stack.Push(routine);
 			co.Step();
 			if (!co.done) coroutines.Add(co);
@@ -215,24 +213,13 @@ namespace UnityEngine
 				}
 		}
 
-		internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour target, string method, float time)
 		{
 			Invocation i = new Invocation();
 			i.target = target;
 			i.method = method;
 			i.time = Time.timeD + time;
-			i.repeat = repeat;
 			invokes.Add(i);
-		}
-
-		internal static void CancelInvoke(MonoBehaviour target, string method)
-		{
-			invokes.RemoveAll(i => i.target == target && (method == null || i.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string method)
-		{
-			return invokes.Exists(i => i.target == target && (method == null || i.method == method));
 		}
 
 		// ---- the frame ----
@@ -265,8 +252,7 @@ namespace UnityEngine
 			foreach (Invocation i in invokes.ToArray())
 			{
 				if (i.time > Time.timeD + 1e-6 || !invokes.Contains(i)) continue;
-				if (i.repeat >= 0f) i.time += Math.Max(i.repeat, 1e-4f);
-				else invokes.Remove(i);
+				invokes.Remove(i);
 				if (!i.target.destroyed) Invoke(i.target, i.method, null, false);
 			}
 
@@ -291,7 +277,6 @@ namespace UnityEngine
 				foreach (GameObject go in objects.ToArray())
 					if (go.transform.parent == null && !go.keepOnLoad) DestroyNow(go);
 				Application.loadedLevelName = scene;
-				Time.levelLoadTime = Time.timeD;
 				try
 				{
 					scenes[scene]();

@@ -42,15 +42,6 @@ namespace UnityEngine
 			Engine.sceneToLoad = name;
 		}
 
-		// A prefab: a template outside the scene (never awake, updated, found or shown, as a Unity prefab asset) whose
-		// Instantiate clones are active scene objects. Build it like any object: AddComponent, children parented to it.
-		public static GameObject NewPrefab(string name)
-		{
-			GameObject go = new GameObject(name);
-			go.isPrefab = true;
-			return go;
-		}
-
 		public static void Frame() { Engine.Frame(); }
 
 		public static void Wait(float seconds)
@@ -70,7 +61,6 @@ namespace UnityEngine
 			PlayerPrefs.Reset();
 			Application.openedURLs.Clear();
 			Application.loadedLevelName = "";
-			Application.isQuitting = false;
 			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 			LoadedScene = null;
 			Errors.Clear();
@@ -123,7 +113,7 @@ namespace UnityEngine
 			foreach (bool byPath in new bool[] { true, false })
 				foreach (bool active in new bool[] { true, false })
 					foreach (GameObject go in all)
-						if (!go.transform.root.gameObject.isPrefab && go.activeInHierarchy == active && (byPath ? ("/" + Path(go)).EndsWith("/" + nameOrPath) : go.name == nameOrPath)) return go;
+						if (go.activeInHierarchy == active && (byPath ? ("/" + Path(go)).EndsWith("/" + nameOrPath) : go.name == nameOrPath)) return go;
 			return null;
 		}
 
@@ -150,7 +140,7 @@ namespace UnityEngine
 			LoadScene(firstScene);
 			Wait(1f);
 			string line;
-			while (!Application.isQuitting && (line = input.ReadLine()) != null)
+			while ((line = input.ReadLine()) != null)
 			{
 				line = line.Trim();
 				if (line == "") continue;

@@ -9,7 +9,6 @@ namespace UnityEngine
 		internal List<Component> components = new List<Component>();
 		internal bool selfActive = true;
 		internal bool keepOnLoad;
-		internal bool isPrefab;
 		public string tag = "Untagged";
 		public int layer;
 
@@ -41,7 +40,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (destroyed || !selfActive || isPrefab) return false;
+				if (destroyed || !selfActive) return false;
 				Transform p = transform.parent;
 				return p == null || p.gameObject.activeInHierarchy;
 			}
@@ -72,12 +71,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components)
-				if (!c.destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
 
 		public Component[] GetComponents(Type type)
 		{
@@ -108,7 +101,6 @@ namespace UnityEngine
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
 
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> list = new List<Component>();
@@ -142,15 +134,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
 		}
 
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			if (!activeInHierarchy) return;
-			SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in transform.children.ToArray()) child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-
 		// Find by name ("Button") or by path ("UI Root/Panel/Button"); only active objects, as in Unity.
 		public static GameObject Find(string name)
 		{
@@ -169,13 +152,6 @@ namespace UnityEngine
 			}
 			foreach (GameObject go in Engine.AllObjects())
 				if (go.name == name && go.activeInHierarchy) return go;
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.AllObjects())
-				if (go.tag == tag && go.activeInHierarchy) return go;
 			return null;
 		}
 	}

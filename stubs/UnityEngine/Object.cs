@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.Object (Unity engine): names, Destroy at the end of the frame, Instantiate cloning a hierarchy, FindObjectOfType.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -44,8 +42,6 @@ namespace UnityEngine
 			if ((object)obj == null) return;
 			Engine.DestroyLater(obj, t);
 		}
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -81,8 +77,6 @@ namespace UnityEngine
 
 		public static Object[] FindSceneObjectsOfType(Type type) { return FindObjectsOfType(type); }
 
-		public static Object Instantiate(Object original) { return Cloner.Clone(original); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, true, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
 	}
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.PlayerPrefs (Unity engine): typed key/values kept in Application.persistentDataPath/playerprefs.txt,
 // written on every change (one "type<TAB>key<TAB>value" line each, with \ escapes).
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -61,7 +60,6 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Set(key, 'i', value.ToString(CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { Set(key, 's', value ?? ""); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue)
@@ -69,24 +67,9 @@ namespace UnityEngine
 			string v = Get(key, 'i');
 			return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture);
 		}
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue)
-		{
-			string v = Get(key, 'f');
-			return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture);
-		}
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, 's') ?? defaultValue; }
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key)
-		{
-			if (Prefs.Remove(key)) Save();
-		}
-		public static void DeleteAll()
-		{
-			Prefs.Clear();
-			Save();
-		}
 
 		public static void Save()
 		{

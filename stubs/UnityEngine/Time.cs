@@ -6,26 +6,16 @@ namespace UnityEngine
 		public const float Step = 1f / 30f;
 		internal static double timeD;
 		static double realTime;
-		static float scale = 1f;
 
 		public static float time { get { return (float)timeD; } }
-		public static float deltaTime { get { return Step * scale; } }
-		public static float unscaledDeltaTime { get { return Step; } }
-		public static float fixedDeltaTime { get { return Step; } }
+		public static float deltaTime { get { return Step; } }
 		public static float realtimeSinceStartup { get { return (float)realTime; } }
-		public static float timeSinceLevelLoad { get { return (float)(timeD - levelLoadTime); } }
 		public static int frameCount { get; private set; }
-		internal static double levelLoadTime;
-		public static float timeScale
-		{
-			get { return scale; }
-			set { scale = value; }
-		}
 
 		internal static void Advance()
 		{
 			frameCount++;
-			timeD += (double)Step * scale;
+			timeD += (double)Step;
 			realTime += Step;
 		}
 
@@ -34,8 +24,6 @@ namespace UnityEngine
 			frameCount = 0;
 			timeD = 0;
 			realTime = 0;
-			scale = 1f;
-			levelLoadTime = 0;
 		}
 	}
 }

@@ -2,7 +2,6 @@
 // loop waits for it at the end of the frame, and only then is it done, so a run gives the same result every time.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -22,7 +21,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, null) {}
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) {}
-		public WWW(string url, byte[] postData) : this(url, postData, null) {}
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -74,7 +72,6 @@ namespace UnityEngine
 		}
 
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
 		public string error { get { return err; } }
 		public byte[] bytes { get { return data; } }
 		public string text { get { return Encoding.UTF8.GetString(data); } }
@@ -96,7 +93,6 @@ namespace UnityEngine
 		public void Dispose() { Engine.requests.Remove(this); }
 
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace("+", " ")); }
 	}
 
 	public class WWWForm

@@ -8,7 +8,7 @@ using UnityEngine;
 public class iTween : MonoBehaviour
 {
 	public enum EaseType { linear, easeOutExpo, easeOutCirc, easeInOutCirc, easeInOutElastic }
-	public enum LoopType { none, loop, pingPong }
+	public enum LoopType { none, pingPong }
 
 	string type;      // "move", "scale" or "punch"
 	Hashtable args;

@@ -1,6 +1,5 @@
 // Jobs S1 to S5 of the Start scene, run as the start builds it, against the game server's stand-in started in-process.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -100,15 +99,22 @@ public class StartSceneTests : IDisposable
 		StartGame();
 		EngineHost.Click("GuestButton");
 		NextScene();
+		GameServer.Player player = _server.Players[Device];
+		player.HiScores[1] = 100;
+		player.Lives = 2.5;
+		player.LivesTime = _server.State.Now;
+		StartGame();
+		EngineHost.Click("GuestButton");
+		NextScene();
 
-		List<int> ids = AppModel.Instance.packages.ConvertAll(p => p.id);
 		Assert.DoesNotContain(AppModel.Instance.packages, p => p.server_id == 1 || p.server_id == 6);
 		Assert.Equal(1, AppModel.Instance.packages.Find(p => p.server_id == 2).id);
 		Assert.Equal(5, AppModel.Instance.packages.Find(p => p.server_id == 15).id);
 		Assert.Equal(10, AppModel.Instance.packages.Find(p => p.server_id == 16).id);
 		Assert.Equal(11, AppModel.Instance.packages.Find(p => p.server_id == 11).id);
 
-		Assert.Equal(ChronoModel.Instance.current_time + AppConfig.Instance.LIFE_REFILL_TIME, ChronoModel.Instance.life_refill_time, 0);
+		Assert.Equal(2, PlayerModel.Instance.player.lives);
+		Assert.InRange(ChronoModel.Instance.life_refill_time - ChronoModel.Instance.current_time, AppConfig.Instance.LIFE_REFILL_TIME / 2 - 5, AppConfig.Instance.LIFE_REFILL_TIME / 2);
 
 		Assert.Equal(10, AppConfig.Instance.TREASURES[0].stars);
 		Assert.Equal(100, AppConfig.Instance.TREASURES[0].coins);
