@@ -23,12 +23,6 @@ public class TweenAlpha : UITweener
 		}
 	}
 
-	UIWidget Widget()
-	{
-		UIWidget w = GetComponent<UIWidget>();
-		return w != null ? w : GetComponentInChildren<UIWidget>();
-	}
-
 	protected override void OnUpdate(float factor, bool isFinished)
 	{
 		alpha = Mathf.Lerp(from, to, factor);

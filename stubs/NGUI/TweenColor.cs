@@ -20,12 +20,6 @@ public class TweenColor : UITweener
 		}
 	}
 
-	UIWidget Widget()
-	{
-		UIWidget w = GetComponent<UIWidget>();
-		return w != null ? w : GetComponentInChildren<UIWidget>();
-	}
-
 	protected override void OnUpdate(float factor, bool isFinished)
 	{
 		color = Color.Lerp(from, to, factor);

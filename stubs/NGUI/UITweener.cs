@@ -55,6 +55,13 @@ public abstract class UITweener : MonoBehaviour
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
 
+	// The widget that an alpha or colour tween acts on: the object's own, else a child's.
+	protected UIWidget Widget()
+	{
+		UIWidget w = GetComponent<UIWidget>();
+		return w != null ? w : GetComponentInChildren<UIWidget>();
+	}
+
 	// Adds the tweener to the object or reuses the one there, and starts it from the beginning.
 	public static T Begin<T>(GameObject go, float duration) where T : UITweener
 	{

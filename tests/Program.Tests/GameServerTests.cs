@@ -2,8 +2,6 @@
 // REST addresses built as ApplicationInitCommand builds them, forms as the shop pop-ups fill them), and the server's state after it.
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -22,10 +20,7 @@ public class GameServerTests : IDisposable
 	public GameServerTests()
 	{
 		EngineHost.Reset();
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		int port = Ports.Free();
 		_server = new GameServer.Server();
 		_server.Start(port);
 		_api = "http://localhost:" + port + "/api";

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -38,21 +37,12 @@ public class RemoteManagerTests : IDisposable
 	{
 		EngineHost.Reset();
 		EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "atlantis-test-" + Guid.NewGuid().ToString("N"));
-		port = FreePort();
+		port = Ports.Free();
 	}
 
 	public void Dispose()
 	{
 		if (listener != null) listener.Close();
-	}
-
-	static int FreePort()
-	{
-		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int p = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		return p;
 	}
 
 	// Answers one request: echoes "got:" + the body, or fails with the given status.

@@ -1,8 +1,6 @@
 // Jobs S1 to S5 of the Start scene, run as the start builds it, against the game server's stand-in started in-process.
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -15,10 +13,7 @@ public class StartSceneTests : IDisposable
 
 	public StartSceneTests()
 	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		int port = Ports.Free();
 		_server = new GameServer.Server();
 		_server.Start(port);
 		_data_path = Path.Combine(Path.GetTempPath(), "atlantis-start-" + Guid.NewGuid().ToString("N"));
