@@ -160,7 +160,7 @@ public class StartSceneTests : IDisposable
 	}
 
 	[Fact]
-	public void NewLevelsVersionFetchesTheLevelsAgain()
+	public void NewAreaLevelsAreMergedIntoTheCacheAndANewLevelsVersionFetchesThemAgain()
 	{
 		StartGame();
 		EngineHost.Click("GuestButton");
@@ -168,17 +168,20 @@ public class StartSceneTests : IDisposable
 		EngineHost.Wait(6f);
 		Assert.Equal("1", PlayerPrefs.GetString("levels_version"));
 
-		_server.LevelsVersion = "2";
-		_server.Players[Device].AreasOwned.Add(2);
 		string levels = Path.Combine(_data_path, "levels.bin");
 		long before = new FileInfo(levels).Length;
+		_server.Players[Device].AreasOwned.Add(2);
+		StartGame();
+		EngineHost.Click("GuestButton");
+		NextScene();
+		Assert.True(new FileInfo(levels).Length > before);
+		Assert.Equal(2, PlayerPrefs.GetInt("maxArea"));
+
+		_server.LevelsVersion = "2";
 		StartGame();
 		EngineHost.Click("GuestButton");
 		NextScene();
 		EngineHost.Wait(6f);
-
 		Assert.Equal("2", PlayerPrefs.GetString("levels_version"));
-		Assert.True(new FileInfo(levels).Length > before);
-		Assert.Equal(2, PlayerPrefs.GetInt("maxArea"));
 	}
 }
