@@ -10,7 +10,13 @@ public static class Program
 		{
 			AppConfig.Instance.REST_API_BASE_URL = args[0];
 		}
-		EngineHost.RegisterScene("Start", StartScene.Setup);
+		RegisterScenes();
 		EngineHost.Run(System.Console.In, System.Console.Out, "Start");
+	}
+
+	public static void RegisterScenes()
+	{
+		EngineHost.RegisterScene("Start", StartScene.Setup);
+		EngineHost.RegisterScene("LevelScene", LevelScene.Setup);
 	}
 }

@@ -26,6 +26,12 @@ public static class SceneBuilder
 		return go;
 	}
 
+	// A prefab: a template kept under an inactive holder, so that it never wakes; Instantiate and NGUITools.AddChild clone it active.
+	public static GameObject Prefab(GameObject holder, string name)
+	{
+		return Add(holder, name);
+	}
+
 	public static UILabel Label(GameObject parent, string name, string text)
 	{
 		UILabel label = Add<UILabel>(parent, name);
@@ -48,6 +54,49 @@ public static class SceneBuilder
 		ClickSender click_sender = go.AddComponent<ClickSender>();
 		click_sender.label_go = Label(go, "Label", "").gameObject;
 		return click_sender;
+	}
+
+	// The "connection_problem" pop-up that every scene's controller shows on a failed call.
+	public static ConnectionProblemPanel ConnectionProblem(GameObject pop_ups)
+	{
+		ConnectionProblemPanel connection_problem = AddInactive(pop_ups, "connection_problem").AddComponent<ConnectionProblemPanel>();
+		connection_problem.pop_ups_controller = pop_ups;
+		connection_problem.title = Label(connection_problem.gameObject, "Title", "");
+		connection_problem.description = Label(connection_problem.gameObject, "Description", "");
+		connection_problem.reload_btn = Button(connection_problem.gameObject, "Reload").gameObject;
+		connection_problem.close_btn = Button(connection_problem.gameObject, "Close").gameObject;
+		return connection_problem;
+	}
+
+	// The "cash" shop pop-up: five package slots, Buy and close.
+	public static BuyCash BuyCash(GameObject pop_ups)
+	{
+		GameObject panel = AddInactive(pop_ups, "cash");
+		panel.AddComponent<RemoteManagerSimple>();
+		BuyCash buy_cash = panel.AddComponent<BuyCash>();
+		buy_cash.pop_ups_controller = pop_ups;
+		buy_cash.label_txt = Label(panel, "Title", "").gameObject;
+		buy_cash.close_btn = Button(panel, "Close").gameObject;
+		buy_cash.buy_btn = Button(panel, "Buy").gameObject;
+		buy_cash.slot_1_btn = BuySlot(panel, "Slot1");
+		buy_cash.slot_2_btn = BuySlot(panel, "Slot2");
+		buy_cash.slot_3_btn = BuySlot(panel, "Slot3");
+		buy_cash.slot_4_btn = BuySlot(panel, "Slot4");
+		buy_cash.slot_5_btn = BuySlot(panel, "Slot5");
+		return buy_cash;
+	}
+
+	// A shop's package row: a button with a checkbox, the package's text and price, and its coin or cash icon.
+	public static GameObject BuySlot(GameObject panel, string name)
+	{
+		GameObject slot_go = Button(panel, name).gameObject;
+		slot_go.AddComponent<UICheckbox>();
+		BuySlot slot = slot_go.AddComponent<BuySlot>();
+		slot.info = Label(slot_go, "Info", "").gameObject;
+		slot.price = Label(slot_go, "Price", "").gameObject;
+		slot.coin_icon = Sprite(slot_go, "CoinIcon", "coin_icon").gameObject;
+		slot.cash_icon = Sprite(slot_go, "CashIcon", "cash_icon").gameObject;
+		return slot_go;
 	}
 
 	public static Texture2D Texture(string name, int width, int height)

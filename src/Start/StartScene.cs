@@ -20,12 +20,7 @@ public static class StartScene
 		PopUpsController pop_ups_controller = pop_ups.AddComponent<PopUpsController>();
 		pop_ups_controller.Audio_Source = pop_ups.AddComponent<AudioSource>();
 		pop_ups_controller.waiting = waiting;
-		ConnectionProblemPanel connection_problem = SceneBuilder.AddInactive(pop_ups, "connection_problem").AddComponent<ConnectionProblemPanel>();
-		connection_problem.pop_ups_controller = pop_ups;
-		connection_problem.title = SceneBuilder.Label(connection_problem.gameObject, "Title", "");
-		connection_problem.description = SceneBuilder.Label(connection_problem.gameObject, "Description", "");
-		connection_problem.reload_btn = SceneBuilder.Button(connection_problem.gameObject, "Reload").gameObject;
-		connection_problem.close_btn = SceneBuilder.Button(connection_problem.gameObject, "Close").gameObject;
+		SceneBuilder.ConnectionProblem(pop_ups);
 
 		GameObject command_go = SceneBuilder.Add(null, "ApplicationInitCommand");
 		command_go.AddComponent<RemoteManagerSimple>();

@@ -22,6 +22,9 @@ namespace GameServer
 			public CallError(string message) : base(message) {}
 		}
 
+		// The target of the last call handled (Service.method), for the server's log.
+		public string LastTarget;
+
 		// Returns the AMF answer; ok is false when the call was refused (the HTTP status then says so, and the game's failHandler runs).
 		public byte[] Handle(byte[] request, out bool ok)
 		{
@@ -33,6 +36,7 @@ namespace GameServer
 			short bodyCount = parser.ReadInt16();
 			AmfBody body = bodyCount > 0 ? AmfBody.Read(parser) : new AmfBody { Target = "", Response = "/0" };
 
+			LastTarget = body.Target;
 			AmfBody answer = new AmfBody { Response = "null" };
 			try {
 				answer.Content = Dispatch(headers.FirstOrDefault(h => h.Name == "data"), body.Target, Args(body.Content));

@@ -9,6 +9,7 @@ namespace GameServer
 		{
 			int port = args.Length > 0 ? int.Parse(args[0]) : 8090;
 			Server server = new Server();
+			server.Log = System.Console.Out;
 			server.Start(port);
 			System.Console.WriteLine("GameServer listening on " + server.BaseUrl + "/ (REST under /api, AMF at /gateway.php); Ctrl+C stops it");
 			System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);

@@ -17,6 +17,8 @@ namespace GameServer
 		public RestApi Rest;
 		public AmfGateway Gateway;
 		public int Port;
+		// Each request served, with the AMF call's target (the program prints them; tests leave it silent).
+		public TextWriter Log = TextWriter.Null;
 
 		HttpListener _listener;
 		Thread _thread;
@@ -89,18 +91,22 @@ namespace GameServer
 				int status;
 				string contentType;
 				byte[] answer;
+				string call = path;
 				lock (State) {
 					if (path == "/gateway.php" && request.HttpMethod == "POST") {
 						bool ok;
 						answer = Gateway.Handle(body, out ok);
 						status = ok ? 200 : 500;
 						contentType = "application/x-amf";
+						call += " " + Gateway.LastTarget;
 					} else {
 						RestAnswer rest = Rest.Handle(request.HttpMethod, path, Form(request, body), origin);
 						status = rest.Status;
 						contentType = rest.ContentType;
 						answer = rest.Body;
 					}
+					Log.WriteLine(request.HttpMethod + " " + call + " -> " + status);
+					Log.Flush();
 				}
 				response.StatusCode = status;
 				response.ContentType = contentType;

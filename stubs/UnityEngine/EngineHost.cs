@@ -66,10 +66,19 @@ namespace UnityEngine
 			Errors.Clear();
 		}
 
+		// The object's path; where siblings share its name, its place among them follows as "#n" (1-based).
 		public static string Path(GameObject go)
 		{
 			Transform p = go.transform.parent;
-			return p == null ? go.name : Path(p.gameObject) + "/" + go.name;
+			if (p == null) return go.name;
+			int same = 0, index = 0;
+			foreach (Transform t in p.children)
+			{
+				if (t.gameObject.name != go.name) continue;
+				same++;
+				if (t == go.transform) index = same;
+			}
+			return Path(p.gameObject) + "/" + go.name + (same > 1 ? "#" + index : "");
 		}
 
 		// Each active object's path, with the `text` or `spriteName` found on its enabled components.

@@ -5,41 +5,11 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
-public class StartSceneTests : IDisposable
+public class StartSceneTests : GameTest
 {
 	const string Device = "start-device";
-	GameServer.Server _server;
-	string _data_path;
 
-	public StartSceneTests()
-	{
-		int port = Ports.Free();
-		_server = new GameServer.Server();
-		_server.Start(port);
-		_data_path = Path.Combine(Path.GetTempPath(), "atlantis-start-" + Guid.NewGuid().ToString("N"));
-		EngineHost.PersistentDataPath = _data_path;
-		EngineHost.DeviceId = Device;
-		Prime31.FacebookAndroid.userId = null;
-		AppConfig.Instance.REST_API_BASE_URL = "http://localhost:" + port + "/api";
-		EngineHost.RegisterScene("Start", StartScene.Setup);
-	}
-
-	public void Dispose()
-	{
-		_server.Stop();
-		Prime31.FacebookAndroid.userId = null;
-		EngineHost.Reset();
-	}
-
-	// The game started again on the same device: the scene "Start" and its first second.
-	static void StartGame()
-	{
-		EngineHost.Reset();
-		EngineHost.LoadScene("Start");
-		EngineHost.Frame();
-		EngineHost.LoadedScene = null;
-		EngineHost.Wait(1f);
-	}
+	public StartSceneTests() : base(Device) {}
 
 	// Frames run until the game asks for another scene.
 	static string NextScene()
@@ -115,7 +85,7 @@ public class StartSceneTests : IDisposable
 		Assert.Equal(100, AppConfig.Instance.TREASURES[0].coins);
 		Assert.Equal(2, AppConfig.Instance.TREASURES[1].cash);
 		Assert.True(AppConfig.Instance.INVITE_DISPLAY[6]);
-		Assert.Equal(1, AppConfig.Instance.TUTORIALS[9]);
+		Assert.Equal(2, AppConfig.Instance.TUTORIALS[2]);
 		FriendHelperVO helper = AppConfig.Instance.FRIEND_HELPER[5];
 		Assert.Equal(new int[] { 50, 5, 3 }, new int[] { helper.chance, helper.card_threshold, helper.cards_add });
 	}

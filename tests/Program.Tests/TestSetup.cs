@@ -1,5 +1,8 @@
+using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using UnityEngine;
 
 // The engine stand-in is static: the tests run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -14,5 +17,43 @@ public static class Ports
 		int p = ((IPEndPoint)l.LocalEndpoint).Port;
 		l.Stop();
 		return p;
+	}
+}
+
+// A game on one device, its scenes registered as the start registers them, against the game server's stand-in started in-process on a
+// free port, with a fresh persistent data path.
+public abstract class GameTest : IDisposable
+{
+	protected GameServer.Server _server;
+	protected string _data_path;
+
+	protected GameTest(string device)
+	{
+		int port = Ports.Free();
+		_server = new GameServer.Server();
+		_server.Start(port);
+		_data_path = Path.Combine(Path.GetTempPath(), "atlantis-" + Guid.NewGuid().ToString("N"));
+		EngineHost.PersistentDataPath = _data_path;
+		EngineHost.DeviceId = device;
+		Prime31.FacebookAndroid.userId = null;
+		AppConfig.Instance.REST_API_BASE_URL = "http://localhost:" + port + "/api";
+		Program.RegisterScenes();
+	}
+
+	public void Dispose()
+	{
+		_server.Stop();
+		Prime31.FacebookAndroid.userId = null;
+		EngineHost.Reset();
+	}
+
+	// The game started again on the same device: the scene "Start" and its first second.
+	protected static void StartGame()
+	{
+		EngineHost.Reset();
+		EngineHost.LoadScene("Start");
+		EngineHost.Frame();
+		EngineHost.LoadedScene = null;
+		EngineHost.Wait(1f);
 	}
 }

@@ -214,7 +214,7 @@ public class TableWithCards : MonoBehaviour {
 		
 		yield return new WaitForSeconds(0.2f);
 		
-		LevelModel.Instance.is_paused = false;
+		LevelModel.Instance.PauseLevel(false);
 	}
 	
 	private IEnumerator WaitForAllCards(){
