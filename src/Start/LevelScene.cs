@@ -14,7 +14,7 @@ public static class LevelScene
 		GameObject card_pf = CardPrefab(prefabs);
 		GameObject tooltip_pf = TooltipPrefab(prefabs, "tooltip");
 		GameObject tooltip_phones_pf = TooltipPrefab(prefabs, "tooltip_phones");
-		GameObject tip_pf = TipPricePrefab(prefabs);
+		GameObject tip_pf = SceneBuilder.TipPricePrefab(prefabs);
 
 		PopUpsControllerGame pop_ups_controller = PopUps(root, card_pf);
 		GameObject pop_ups = pop_ups_controller.gameObject;
@@ -25,8 +25,8 @@ public static class LevelScene
 		game.pop_ups_controller = pop_ups;
 		game.tooltip_pf = tooltip_pf;
 		game.tooltip_phones_pf = tooltip_phones_pf;
-		game.tutorial_view_pf = TutorialViewPrefab(prefabs, "tutorial_view");
-		game.tutorial_view_mobile_pf = TutorialViewPrefab(prefabs, "tutorial_view_mobile");
+		game.tutorial_view_pf = SceneBuilder.TutorialViewPrefab(prefabs, "tutorial_view");
+		game.tutorial_view_mobile_pf = SceneBuilder.TutorialViewPrefab(prefabs, "tutorial_view_mobile");
 		game.elf_anim_pf = SceneBuilder.Prefab(prefabs, "elf_anim");
 		GameObject ferry_pf = SceneBuilder.Prefab(prefabs, "ferry_friend_helper");
 		ferry_pf.AddComponent<BoxCollider>();
@@ -237,32 +237,6 @@ public static class LevelScene
 		tooltip.cash_icon_go = SceneBuilder.Sprite(tooltip_go, "CashIcon", "cash_icon").gameObject;
 		tooltip.coin_icon_go = SceneBuilder.Sprite(tooltip_go, "CoinIcon", "coin_icon").gameObject;
 		return tooltip_go;
-	}
-
-	static GameObject TipPricePrefab(GameObject prefabs)
-	{
-		GameObject tip_go = SceneBuilder.Prefab(prefabs, "tip_price");
-		TipPrice tip = tip_go.AddComponent<TipPrice>();
-		tip.label_1_go = SceneBuilder.Label(tip_go, "Title", "").gameObject;
-		tip.label_2_go = SceneBuilder.Label(tip_go, "Price", "").gameObject;
-		tip.label_3_go = SceneBuilder.Label(tip_go, "Description", "").gameObject;
-		tip.bg_go = SceneBuilder.Sprite(tip_go, "Background", "tip_bg").gameObject;
-		tip.cash_icon_go = SceneBuilder.Sprite(tip_go, "CashIcon", "cash_icon").gameObject;
-		tip.coin_icon_go = SceneBuilder.Sprite(tip_go, "CoinIcon", "coin_icon").gameObject;
-		return tip_go;
-	}
-
-	static GameObject TutorialViewPrefab(GameObject prefabs, string name)
-	{
-		GameObject view_go = SceneBuilder.Prefab(prefabs, name);
-		TutorialView view = view_go.AddComponent<TutorialView>();
-		view.bg_go = SceneBuilder.Sprite(view_go, "Background", "tutorial_bg").gameObject;
-		view.bg_decor_top = SceneBuilder.Sprite(view_go, "DecorTop", "tutorial_decor");
-		view.bg_decor_bottom = SceneBuilder.Sprite(view_go, "DecorBottom", "tutorial_decor");
-		view.arrow_go = SceneBuilder.Sprite(view_go, "Arrow", "tutorial_arrow").gameObject;
-		view.arrow_2_go = SceneBuilder.Sprite(view_go, "Arrow2", "tutorial_arrow").gameObject;
-		view.label_go = SceneBuilder.Label(view_go, "Label", "").gameObject;
-		return view_go;
 	}
 
 	// A slot for the open card: its save-card button and its lock (blitz).

@@ -18,5 +18,6 @@ public static class Program
 	{
 		EngineHost.RegisterScene("Start", StartScene.Setup);
 		EngineHost.RegisterScene("LevelScene", LevelScene.Setup);
+		EngineHost.RegisterScene("MapScene", MapScene.Setup);
 	}
 }

@@ -56,6 +56,34 @@ public static class SceneBuilder
 		return click_sender;
 	}
 
+	// A booster's price tip (TipPrice): its title, price, description and coin or cash icon.
+	public static GameObject TipPricePrefab(GameObject prefabs)
+	{
+		GameObject tip_go = Prefab(prefabs, "tip_price");
+		TipPrice tip = tip_go.AddComponent<TipPrice>();
+		tip.label_1_go = Label(tip_go, "Title", "").gameObject;
+		tip.label_2_go = Label(tip_go, "Price", "").gameObject;
+		tip.label_3_go = Label(tip_go, "Description", "").gameObject;
+		tip.bg_go = Sprite(tip_go, "Background", "tip_bg").gameObject;
+		tip.cash_icon_go = Sprite(tip_go, "CashIcon", "cash_icon").gameObject;
+		tip.coin_icon_go = Sprite(tip_go, "CoinIcon", "coin_icon").gameObject;
+		return tip_go;
+	}
+
+	// A tutorial step's arrow and text (TutorialView).
+	public static GameObject TutorialViewPrefab(GameObject prefabs, string name)
+	{
+		GameObject view_go = Prefab(prefabs, name);
+		TutorialView view = view_go.AddComponent<TutorialView>();
+		view.bg_go = Sprite(view_go, "Background", "tutorial_bg").gameObject;
+		view.bg_decor_top = Sprite(view_go, "DecorTop", "tutorial_decor");
+		view.bg_decor_bottom = Sprite(view_go, "DecorBottom", "tutorial_decor");
+		view.arrow_go = Sprite(view_go, "Arrow", "tutorial_arrow").gameObject;
+		view.arrow_2_go = Sprite(view_go, "Arrow2", "tutorial_arrow").gameObject;
+		view.label_go = Label(view_go, "Label", "").gameObject;
+		return view_go;
+	}
+
 	// The "connection_problem" pop-up that every scene's controller shows on a failed call.
 	public static ConnectionProblemPanel ConnectionProblem(GameObject pop_ups)
 	{

@@ -27,8 +27,10 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			foreach (GameObject go in objects.ToArray())
-				if (go.transform.parent == null) DestroyNow(go);
+			// objects that a destroyed script's OnDisable or OnDestroy makes (a model's Instance asked again) go too
+			for (int pass = 0; pass < 5 && objects.Count > 0; pass++)
+				foreach (GameObject go in objects.ToArray())
+					if (go.transform.parent == null) DestroyNow(go);
 			objects.Clear();
 			coroutines.Clear();
 			invokes.Clear();

@@ -63,6 +63,7 @@ namespace UnityEngine
 			Application.loadedLevelName = "";
 			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 			LoadedScene = null;
+			lastClicked = null;
 			Errors.Clear();
 		}
 
@@ -126,18 +127,25 @@ namespace UnityEngine
 			return null;
 		}
 
-		// Sends OnPress(true), OnPress(false) and OnClick to the object, as NGUI's camera does, then runs one frame.
+		static GameObject lastClicked;
+		static float lastClickTime = -1f;
+
+		// Sends OnPress(true), OnPress(false) and OnClick to a shown object, as NGUI's camera does (and OnDoubleClick when the same
+		// object was clicked less than 0.25 s before), then runs one frame.
 		public static bool Click(string nameOrPath)
 		{
 			GameObject go = FindTarget(nameOrPath);
-			if (go == null)
+			if (go == null || !go.activeInHierarchy)
 			{
-				Log("no object \"" + nameOrPath + "\"");
+				Log("no object \"" + nameOrPath + "\" shown");
 				return false;
 			}
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			if (go == lastClicked && Time.time < lastClickTime + 0.25f) go.SendMessage("OnDoubleClick", SendMessageOptions.DontRequireReceiver);
+			lastClicked = go;
+			lastClickTime = Time.time;
 			Frame();
 			return true;
 		}

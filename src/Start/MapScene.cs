@@ -1,0 +1,319 @@
+using UnityEngine;
+
+// The "MapScene" scene: the "Map panel" (Intro) with its textures, levels, chests and gates containers and the more-levels sign; the HUD
+// with coins, cash, lives and their timer and the gifts button; the settings buttons; the "Pop ups panel" with the map's pop-ups; and
+// the prefabs that Intro adds (placeholders, a pack of 11, a chest, the flying coin and cash, the balloon), under an inactive holder.
+public static class MapScene
+{
+	public static void Setup()
+	{
+		// built inactive, so that each script wakes with its fields set, as a loaded scene's do
+		GameObject root = SceneBuilder.AddInactive(null, "UI Root (2D)");
+		root.AddComponent<UIRoot>();
+		root.AddComponent<Console>();
+		GameObject prefabs = SceneBuilder.AddInactive(null, "Prefabs");
+
+		PopUpsController pop_ups_controller = PopUps(root);
+		GameObject pop_ups = pop_ups_controller.gameObject;
+
+		GameObject map_go = SceneBuilder.Add(root, "Map panel");
+		map_go.AddComponent<RemoteManager>();
+		Intro intro = map_go.AddComponent<Intro>();
+		intro.pop_ups_controller = pop_ups;
+		intro.texture_container = SceneBuilder.Add<BoxCollider>(map_go, "Textures").gameObject;
+		intro.levelsContainer = SceneBuilder.Add(map_go, "Levels").transform;
+		intro.chestsContainer = SceneBuilder.Add(map_go, "Chests").transform;
+		intro.gatesContainer = SceneBuilder.Add(map_go, "Gates").transform;
+		MoreLevelsManager more_levels = SceneBuilder.AddInactive(map_go, "MoreLevels").AddComponent<MoreLevelsManager>();
+		more_levels.message_label = SceneBuilder.Label(more_levels.gameObject, "Message", "");
+		more_levels.date_label = SceneBuilder.Label(more_levels.gameObject, "Date", "");
+		intro.moreLevelsSign = more_levels.gameObject;
+
+		GameObject arrow_pf = SceneBuilder.TutorialViewPrefab(prefabs, "tutorial_arrow");
+		GameObject animation_pf = SceneBuilder.Prefab(prefabs, "placeholder_animation");
+		GameObject avatar_pf = AvatarPrefab(prefabs);
+		intro.levelPlaceHolder_pf = Placeholder(prefabs, "level", arrow_pf, animation_pf, avatar_pf).gameObject;
+		GameObject pack_pf = SceneBuilder.Prefab(prefabs, "placeholders_pack");
+		PlaceholdersPackManager pack = pack_pf.AddComponent<PlaceholdersPackManager>();
+		pack.levels = new LevelPlaceholder[11];
+		for (int i = 0; i < pack.levels.Length; i++)
+		{
+			pack.levels[i] = Placeholder(pack_pf, "level", arrow_pf, animation_pf, avatar_pf);
+			// shown by Intro when it places them; the pack's unused ones stay out of sight
+			pack.levels[i].gameObject.SetActive(false);
+		}
+		intro.placeholdersPack_pf = pack_pf;
+		GameObject chest_pf = SceneBuilder.Prefab(prefabs, "chest");
+		Chest chest = chest_pf.AddComponent<Chest>();
+		chest.sprite = SceneBuilder.Sprite(chest_pf, "Sprite", "chest");
+		chest.label_txt = SceneBuilder.Label(chest_pf, "Label", "");
+		intro.chest_pf = chest_pf;
+		intro.coin_pf = Award(prefabs, "coin");
+		intro.cash_pf = Award(prefabs, "cash");
+		intro.baloon_pf = BaloonPrefab(prefabs);
+
+		GameObject hud_go = SceneBuilder.Add(root, "HUD");
+		HUD hud = hud_go.AddComponent<HUD>();
+		hud.coins_label = SceneBuilder.Label(hud_go, "Coins", "");
+		CashIcon cash = SceneBuilder.Add<CashIcon>(hud_go, "Cash");
+		cash.label = SceneBuilder.Label(cash.gameObject, "Label", "");
+		hud.lives_label = SceneBuilder.Label(hud_go, "Lives", "");
+		hud.lives_time_label = SceneBuilder.Label(hud_go, "LivesTime", "");
+		ClickSender gifts = SceneBuilder.Button(hud_go, "Gifts");
+		gifts.gameObject.AddComponent<GiftsButtonManager>().counter = SceneBuilder.Label(gifts.gameObject, "Counter", "");
+		intro.hud = hud_go;
+
+		Settings(root, pop_ups);
+		root.SetActive(true);
+	}
+
+	// A level's placeholder: its number, background, bottom and stars, its tutorial arrow, "new" animation and avatar.
+	static LevelPlaceholder Placeholder(GameObject parent, string name, GameObject arrow_pf, GameObject animation_pf, GameObject avatar_pf)
+	{
+		GameObject go = SceneBuilder.Add(parent, name);
+		go.AddComponent<BoxCollider>();
+		LevelPlaceholder placeholder = go.AddComponent<LevelPlaceholder>();
+		placeholder.ui_label = SceneBuilder.Label(go, "Number", "");
+		placeholder.background = SceneBuilder.Sprite(go, "Background", "level_normal");
+		placeholder.bottom = SceneBuilder.Sprite(go, "Bottom", "level_normal_bottom");
+		placeholder.starSprite = SceneBuilder.Sprite(go, "Stars", "");
+		placeholder.arrow = arrow_pf;
+		placeholder.placeholderAnimation = animation_pf;
+		placeholder.avatarPlaceholder = avatar_pf;
+		placeholder.tr = go.transform;
+		return placeholder;
+	}
+
+	static GameObject AvatarPrefab(GameObject prefabs)
+	{
+		GameObject go = SceneBuilder.Prefab(prefabs, "avatar");
+		LevelPlaceholderAvatar avatar = go.AddComponent<LevelPlaceholderAvatar>();
+		avatar.collider = go.AddComponent<BoxCollider>();
+		avatar.avatarPhoto = SceneBuilder.Add<UITexture>(go, "Photo");
+		avatar.avatarHolder = SceneBuilder.Sprite(go, "Holder", "avatar_holder");
+		avatar.gift = SceneBuilder.Sprite(go, "Gift", "gift");
+		avatar.friendTexture = SceneBuilder.Texture("friend", 50, 50);
+		return go;
+	}
+
+	// A coin or a cash note that the treasure throws and that flies to the HUD.
+	static GameObject Award(GameObject prefabs, string name)
+	{
+		GameObject go = SceneBuilder.Prefab(prefabs, name);
+		go.AddComponent<UISprite>().spriteName = name;
+		go.AddComponent<TweenPosition>().enabled = false;
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<ClickSender>();
+		return go;
+	}
+
+	// The balloon that brings the player to a newly reached level, with its bubbles.
+	static GameObject BaloonPrefab(GameObject prefabs)
+	{
+		GameObject go = SceneBuilder.Prefab(prefabs, "baloon");
+		BaloonManager baloon = go.AddComponent<BaloonManager>();
+		baloon.panel = go.AddComponent<UIPanel>();
+		baloon.ship = SceneBuilder.Sprite(go, "Ship", "ship").gameObject;
+		baloon.baloonTop = SceneBuilder.Sprite(go, "Top", "baloon_top");
+		baloon.baloonScrew = SceneBuilder.Sprite(go, "Screw", "baloon_screw");
+		baloon.baloonShadow = SceneBuilder.Sprite(go, "Shadow", "baloon_shadow");
+		baloon.bubbleGenerator = SceneBuilder.Add<BubblesGeneratorSubmarineMap>(go, "Bubbles");
+		GameObject bubble_pf = SceneBuilder.Prefab(prefabs, "bubble");
+		bubble_pf.AddComponent<BubbleManagerMap>().bubbleSprite = bubble_pf.AddComponent<UISprite>();
+		baloon.bubbleGenerator.bubble_pf = bubble_pf;
+		return go;
+	}
+
+	// The settings: logout, like, privacy, contact us, more games, the language and its flag, the console switch.
+	static void Settings(GameObject root, GameObject pop_ups)
+	{
+		GameObject settings = SceneBuilder.Add(root, "Settings");
+		LogoutButtonManager logout = SettingsButton<LogoutButtonManager>(settings, "Logout");
+		logout.label = Label(settings, "Logout");
+		logout.go_settingsPanel = settings;
+		SettingsButton<LikeButtonManager>(settings, "Like").label = Label(settings, "Like");
+		SettingsButton<PrivacyButtonManager>(settings, "Privacy").label = Label(settings, "Privacy");
+		SettingsButton<ContactUsButtonManager>(settings, "ContactUs").label = Label(settings, "ContactUs");
+		SettingsButton<MoreGamesButtonManager>(settings, "MoreGames").label = Label(settings, "MoreGames");
+		SettingsButton<ConsoleSwitcher>(settings, "ConsoleSwitch");
+
+		FlagButtonManager flag = SceneBuilder.Add<FlagButtonManager>(settings, "Flag");
+		flag.flagTexture = SceneBuilder.Add<UITexture>(flag.gameObject, "Texture");
+		string[] locales = { "en", "de", "fr", "pt", "it", "el", "es", "tr", "sv", "nl", "nb" };
+		flag.materials = new Material[locales.Length];
+		for (int i = 0; i < locales.Length; i++)
+		{
+			flag.materials[i] = new Material(Shader.Find("Unlit/Transparent Colored"));
+			flag.materials[i].name = "flag_" + locales[i];
+		}
+
+		LanguageSelector selector = SceneBuilder.Add<LanguageSelector>(settings, "Language");
+		selector.pop_ups_controller_go = pop_ups;
+		selector.change_lang_go = SceneBuilder.Button(selector.gameObject, "Change").gameObject;
+		GameObject[] flags = Flags(selector.gameObject);
+		selector.belgium_go = flags[0];
+		selector.france_go = flags[1];
+		selector.germany_go = flags[2];
+		selector.greece_go = flags[3];
+		selector.italy_go = flags[4];
+		selector.norway_go = flags[5];
+		selector.portugal_go = flags[6];
+		selector.spain_go = flags[7];
+		selector.sweden_go = flags[8];
+		selector.turkey_go = flags[9];
+		selector.us_go = flags[10];
+
+		LanguagesPanel languages = SceneBuilder.AddInactive(pop_ups, "language").AddComponent<LanguagesPanel>();
+		languages.language_selector_go = selector.gameObject;
+		flags = Flags(languages.gameObject);
+		languages.belgium_go = flags[0];
+		languages.france_go = flags[1];
+		languages.germany_go = flags[2];
+		languages.greece_go = flags[3];
+		languages.italy_go = flags[4];
+		languages.norway_go = flags[5];
+		languages.portugal_go = flags[6];
+		languages.spain_go = flags[7];
+		languages.sweden_go = flags[8];
+		languages.turkey_go = flags[9];
+		languages.us_go = flags[10];
+		selector.languages_go = languages.gameObject;
+	}
+
+	static T SettingsButton<T>(GameObject settings, string name) where T : Component
+	{
+		GameObject go = SceneBuilder.Add(settings, name);
+		go.AddComponent<BoxCollider>();
+		SceneBuilder.Label(go, "Label", "");
+		return go.AddComponent<T>();
+	}
+
+	static UILabel Label(GameObject settings, string button)
+	{
+		return settings.transform.Find(button + "/Label").GetComponent<UILabel>();
+	}
+
+	// The eleven flags, in the order belgium, france, germany, greece, italy, norway, portugal, spain, sweden, turkey, us.
+	static GameObject[] Flags(GameObject parent)
+	{
+		string[] names = { "belgium", "france", "germany", "greece", "italy", "norway", "portugal", "spain", "sweden", "turkey", "us" };
+		GameObject[] flags = new GameObject[names.Length];
+		for (int i = 0; i < names.Length; i++)
+		{
+			ClickSender flag = SceneBuilder.Button(parent, names[i]);
+			flag.gameObject.AddComponent<UISprite>().spriteName = "flag_" + names[i];
+			flags[i] = flag.gameObject;
+		}
+		return flags;
+	}
+
+	// The pop-up controller, its waiting veil and the map's panels, inactive until shown.
+	static PopUpsController PopUps(GameObject root)
+	{
+		GameObject pop_ups = SceneBuilder.Add(root, "Pop ups panel");
+		PopUpsController pop_ups_controller = pop_ups.AddComponent<PopUpsController>();
+		pop_ups_controller.Audio_Source = pop_ups.AddComponent<AudioSource>();
+		WaitingManager waiting = SceneBuilder.AddInactive(pop_ups, "Waiting").AddComponent<WaitingManager>();
+		waiting.back = SceneBuilder.Sprite(waiting.gameObject, "Back", "black").gameObject;
+		pop_ups_controller.waiting = waiting;
+
+		GameObject bonus_go = SceneBuilder.AddInactive(pop_ups, "bonus_daily");
+		bonus_go.AddComponent<RemoteManager>();
+		BonusDaily bonus = bonus_go.AddComponent<BonusDaily>();
+		bonus.pop_ups_controller_go = pop_ups;
+		bonus.label_txt_go = SceneBuilder.Label(bonus_go, "Title", "").gameObject;
+		bonus.daily_bonus_txt_go = SceneBuilder.Label(bonus_go, "DailyBonus", "").gameObject;
+		bonus.daily_amount_txt_go = SceneBuilder.Label(bonus_go, "Amount", "").gameObject;
+		bonus.close_btn_go = SceneBuilder.Button(bonus_go, "Close").gameObject;
+		bonus.collect_btn_go = SceneBuilder.Button(bonus_go, "Collect").gameObject;
+		bonus.slot_1_go = DailyBonusSlot(bonus_go, "Day1", 1);
+		bonus.slot_2_go = DailyBonusSlot(bonus_go, "Day2", 2);
+		bonus.slot_3_go = DailyBonusSlot(bonus_go, "Day3", 3);
+		bonus.slot_4_go = DailyBonusSlot(bonus_go, "Day4", 4);
+		bonus.slot_5_go = DailyBonusSlot(bonus_go, "Day5", 5);
+		DoubleDailyBonus double_bonus = SceneBuilder.Add<DoubleDailyBonus>(bonus_go, "DoubleBonus");
+		double_bonus.buy_btn_go = SceneBuilder.Button(double_bonus.gameObject, "Buy").gameObject;
+		double_bonus.buy_icon_go = SceneBuilder.Sprite(double_bonus.gameObject, "BuyIcon", "cash_icon").gameObject;
+		double_bonus.double_bonus_go = SceneBuilder.Sprite(double_bonus.gameObject, "Double", "double_bonus").gameObject;
+		double_bonus.double_bonus_big_go = SceneBuilder.Sprite(double_bonus.gameObject, "DoubleBig", "double_bonus_big").gameObject;
+		double_bonus.label_txt_1_go = SceneBuilder.Label(double_bonus.gameObject, "Text1", "").gameObject;
+		double_bonus.label_txt_2_go = SceneBuilder.Label(double_bonus.gameObject, "Text2", "").gameObject;
+		double_bonus.label_txt_3_go = SceneBuilder.Label(double_bonus.gameObject, "Text3", "").gameObject;
+		bonus.doub_daily_go = double_bonus.gameObject;
+		GameObject bonus_coin_pf = SceneBuilder.Prefab(SceneBuilder.AddInactive(bonus_go, "Prefabs"), "coin");
+		bonus_coin_pf.AddComponent<UISprite>().spriteName = "coin";
+		bonus.coinPrefab = bonus_coin_pf;
+
+		GameObject booster_go = SceneBuilder.AddInactive(pop_ups, "permanent_booster");
+		booster_go.AddComponent<RemoteManager>();
+		PermanentBoosterPanel booster = booster_go.AddComponent<PermanentBoosterPanel>();
+		booster.pop_ups_controller = pop_ups;
+		booster.label_txt = SceneBuilder.Label(booster_go, "Title", "").gameObject;
+		booster.name = SceneBuilder.Label(booster_go, "Name", "").gameObject;
+		booster.description = SceneBuilder.Label(booster_go, "Description", "").gameObject;
+		booster.price = SceneBuilder.Label(booster_go, "Price", "").gameObject;
+		booster.booster_icon = SceneBuilder.Sprite(booster_go, "Icon", "");
+		booster.close_btn = SceneBuilder.Button(booster_go, "Close").gameObject;
+		booster.play_btn = SceneBuilder.Button(booster_go, "Buy").gameObject;
+
+		GameObject life_go = SceneBuilder.AddInactive(pop_ups, "life");
+		life_go.AddComponent<RemoteManagerSimple>();
+		BuyLife life = life_go.AddComponent<BuyLife>();
+		life.pop_ups_controller = pop_ups;
+		life.label_txt = SceneBuilder.Label(life_go, "Title", "").gameObject;
+		life.close_btn = SceneBuilder.Button(life_go, "Close").gameObject;
+		life.buy_btn = SceneBuilder.Button(life_go, "Buy").gameObject;
+		life.slot_1_btn = BuyLifeSlot(life_go, "Slot1");
+		life.slot_2_btn = BuyLifeSlot(life_go, "Slot2");
+		life.slot_3_btn = BuyLifeSlot(life_go, "Slot3");
+		life.slot_4_btn = BuyLifeSlot(life_go, "Slot4");
+
+		SceneBuilder.BuyCash(pop_ups);
+		GameObject coins_go = SceneBuilder.AddInactive(pop_ups, "coins");
+		coins_go.AddComponent<RemoteManagerSimple>();
+		BuyCoins coins = coins_go.AddComponent<BuyCoins>();
+		coins.pop_ups_controller = pop_ups;
+		coins.label_txt = SceneBuilder.Label(coins_go, "Title", "").gameObject;
+		coins.close_btn = SceneBuilder.Button(coins_go, "Close").gameObject;
+		coins.buy_btn = SceneBuilder.Button(coins_go, "Buy").gameObject;
+		coins.slot_1_btn = SceneBuilder.BuySlot(coins_go, "Slot1");
+		coins.slot_2_btn = SceneBuilder.BuySlot(coins_go, "Slot2");
+		coins.slot_3_btn = SceneBuilder.BuySlot(coins_go, "Slot3");
+		coins.slot_4_btn = SceneBuilder.BuySlot(coins_go, "Slot4");
+		coins.slot_5_btn = SceneBuilder.BuySlot(coins_go, "Slot5");
+
+		SceneBuilder.ConnectionProblem(pop_ups);
+		// opened by the code, their scripts are not in the repository
+		SceneBuilder.AddInactive(pop_ups, "unlock_area");
+		SceneBuilder.AddInactive(pop_ups, "simple_message");
+		SceneBuilder.AddInactive(pop_ups, "facebook_login");
+		return pop_ups_controller;
+	}
+
+	// A day of the daily bonus: its border, back and coin, and its labels.
+	static GameObject DailyBonusSlot(GameObject panel, string name, int day)
+	{
+		GameObject go = SceneBuilder.Add(panel, name);
+		go.AddComponent<UIPanel>();
+		DailyBonusSlot slot = go.AddComponent<DailyBonusSlot>();
+		slot.border = SceneBuilder.Sprite(go, "Border", "pre_level_img_bg");
+		slot.back = SceneBuilder.Sprite(go, "Back", "gift_slot_bg");
+		slot.coin = SceneBuilder.Sprite(go, "Coin", "coin");
+		slot.label_1_txt_go = SceneBuilder.Label(go, "Day", day.ToString()).gameObject;
+		slot.label_3_txt_go = SceneBuilder.Label(go, "Amount", "").gameObject;
+		return go;
+	}
+
+	// A row of the life shop: a button with a checkbox, its text, price, background and icon.
+	static GameObject BuyLifeSlot(GameObject panel, string name)
+	{
+		GameObject go = SceneBuilder.Button(panel, name).gameObject;
+		go.AddComponent<UICheckbox>();
+		BuyLifeSlot slot = go.AddComponent<BuyLifeSlot>();
+		slot.info = SceneBuilder.Label(go, "Info", "").gameObject;
+		slot.price = SceneBuilder.Label(go, "Price", "").gameObject;
+		slot.background = SceneBuilder.Sprite(go, "Background", "shop_slot_bg");
+		slot.icon = SceneBuilder.Sprite(go, "Icon", "");
+		return go;
+	}
+}

@@ -1,0 +1,222 @@
+// Jobs M1 to M7 of MapScene: a guest who played level 1 starts again, against the game server's stand-in started in-process.
+using System;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class MapSceneTests : GameTest
+{
+	const string Device = "map-device";
+
+	public MapSceneTests() : base(Device) {}
+
+	// A new guest (who gets level 1); the server's record of him then changes as the test says.
+	GameServer.Player NewPlayer()
+	{
+		StartGame();
+		EngineHost.Click("GuestButton");
+		for (int i = 0; i < 600 && Application.loadedLevelName != "LevelScene"; i++) EngineHost.Frame();
+		GameServer.Player player = _server.Players[Device];
+		player.HiScores[1] = 150;
+		player.Stars[1] = 2;
+		player.MaxLevel = 2;
+		return player;
+	}
+
+	// The guest starts again: the map.
+	static void StartAgain()
+	{
+		StartGame();
+		EngineHost.Click("GuestButton");
+		for (int i = 0; i < 600 && Application.loadedLevelName != "MapScene"; i++) EngineHost.Frame();
+		EngineHost.Wait(3f);
+	}
+
+	static string Screen() { return EngineHost.ScreenText(); }
+
+	static bool Shown(string path)
+	{
+		GameObject go = EngineHost.FindTarget(path);
+		return go != null && go.activeInHierarchy;
+	}
+
+	[Fact]
+	public void TheMapShowsTheLevelsByProgressTheAvatarTheChestAndTheHud()
+	{
+		GameServer.Player player = NewPlayer();
+		player.HiScores[2] = 300;
+		player.Stars[2] = 3;
+		player.MaxLevel = 3;
+		StartAgain();
+
+		string screen = Screen();
+		Assert.Contains("Levels/level#1/Number \"1\"", screen);
+		Assert.Contains("Levels/level#1/Background [level_normal]", screen);
+		Assert.Contains("Levels/level#1/Stars [star_2]", screen);
+		Assert.Contains("Levels/level#2/Stars [star_3]", screen);
+		Assert.Contains("Levels/level#3/Background [level_new]", screen);
+		Assert.DoesNotContain("Levels/level#3/Stars", screen);
+		Assert.DoesNotContain("level#4", screen);
+		Assert.Contains("Levels/level#3/avatar(Clone)/Holder [avatar_holder]", screen);
+		Assert.Contains("Levels/chest(Clone)/Label \"5/10\"", screen);
+		Assert.Contains("HUD/Coins \"" + player.Coins + "\"", screen);
+		Assert.Contains("HUD/Cash/Label \"" + player.Cash + "\"", screen);
+		Assert.Contains("HUD/Lives \"" + (player.LifeSlots - 1) + "\"", screen);
+	}
+
+	[Fact]
+	public void ALevelClickedOpensItsPreLevelOrWithNoLivesTheLifeShop()
+	{
+		GameServer.Player player = NewPlayer();
+		StartAgain();
+
+		EngineHost.Click("Levels/level#2");
+		Assert.Equal(2, LevelModel.Instance.current_level);
+		Assert.Equal(2, LevelModel.Instance.level.number);
+		Assert.Contains("[PopUpsController] no panel named pre_level_puzzle_tablet", string.Join("\n", EngineHost.Errors));
+
+		player.Lives = 0;
+		player.LivesTime = _server.State.Now;
+		StartAgain();
+		EngineHost.Click("Levels/level#2");
+		Assert.True(Shown("Pop ups panel/life"));
+	}
+
+	[Fact]
+	public void TheDailyBonusOfTheSecondDayIsCollectedAndOffersTheDoubleBonus()
+	{
+		GameServer.Player player = NewPlayer();
+		player.LastBonusDay--;
+		StartAgain();
+
+		string screen = Screen();
+		Assert.Contains("bonus_daily/Day1/Amount \"50\"", screen);
+		Assert.Contains("bonus_daily/Day2/Border [pre_level_img_bg_cyan]", screen);
+		Assert.Contains("bonus_daily/Day3/Border [pre_level_img_bg]", screen);
+		int coins = PlayerModel.Instance.player.coins;
+		Assert.Equal(coins + 100 + 50 + 100, player.Coins);
+
+		EngineHost.Click("bonus_daily/Collect");
+		EngineHost.Wait(4f);
+		Assert.False(Shown("Pop ups panel/bonus_daily"));
+		Assert.Contains("HUD/Coins \"" + player.Coins + "\"", Screen());
+
+		player.LastBonusDay--;
+		StartAgain();
+		EngineHost.Click("DoubleBonus/Buy");
+		Assert.Contains("permanent_booster/Name \"Double Bonus\"", Screen());
+	}
+
+	[Fact]
+	public void WinningTheLastLevelOfAnAreaClaimsTheNextAndTheBalloonBringsThePlayerThere()
+	{
+		GameServer.Player player = NewPlayer();
+		player.AreasOwned.Add(1);
+		player.HiScores[4] = 200;
+		player.Stars[4] = 1;
+		player.MaxLevel = 4;
+		StartAgain();
+		EngineHost.Wait(5f);
+
+		Assert.Contains(2, player.AreasOwned);
+		Assert.Equal(5, PlayerModel.Instance.player.max_level);
+		Assert.Contains("Levels/level(Clone)/Number \"5\"", Screen());
+		Assert.Contains("Levels/level(Clone)/Background [level_new]", Screen());
+	}
+
+	[Fact]
+	public void WithNoAreaLeftTheMoreLevelsSignShowsItsDate()
+	{
+		GameServer.Player player = NewPlayer();
+		player.AreasOwned.Add(2);
+		player.AreasOwned.Add(3);
+		player.HiScores[8] = 150;
+		player.Stars[8] = 2;
+		player.MaxLevel = 8;
+		StartAgain();
+
+		Assert.True(Shown("Pop ups panel/simple_message"));
+		string screen = Screen();
+		Assert.Contains("MoreLevels/Message \"More Levels Coming:\"", screen);
+		Assert.Contains("MoreLevels/Date \"15.01.2027\"", screen);
+	}
+
+	[Fact]
+	public void AWonChestThrowsItsCoinsAndCashToTheHud()
+	{
+		NewPlayer();
+		StartAgain();
+		int coins = PlayerModel.Instance.player.coins;
+		int cash = PlayerModel.Instance.player.cash;
+		TreasureVO treasure = AppConfig.Instance.TREASURES[0];
+
+		PlayerModel.Instance.player.overall_stars = treasure.stars;
+		LevelModel.Instance.is_treasure_won = true;
+		EngineHost.LoadScene("MapScene");
+		EngineHost.Wait(10f);
+
+		Assert.Equal(coins + treasure.coins / 15 * 15, PlayerModel.Instance.player.coins);
+		Assert.Equal(cash + treasure.cash, PlayerModel.Instance.player.cash);
+		Assert.Contains("HUD/Coins \"" + PlayerModel.Instance.player.coins + "\"", Screen());
+	}
+
+	[Fact]
+	public void WhenTheLifeTimerRunsOutTheLivesAndTheirRefillTimeComeFromTheServer()
+	{
+		GameServer.Player player = NewPlayer();
+		StartAgain();
+		Assert.Contains("HUD/Lives \"" + (player.LifeSlots - 1) + "\"", Screen());
+
+		int refill = _server.State.RefillTime;
+		double now = _server.State.Now + refill / 2;
+		_server.State.Clock = () => now;
+		ChronoModel.Instance.life_refill_time = ChronoModel.Instance.current_time + 1;
+		EngineHost.Wait(2f);
+		Assert.Equal(player.LifeSlots - 1, PlayerModel.Instance.player.lives);
+		Assert.InRange(ChronoModel.Instance.life_refill_time - ChronoModel.Instance.current_time, refill / 2 - 5, refill / 2);
+
+		now += refill;
+		ChronoModel.Instance.life_refill_time = ChronoModel.Instance.current_time + 1;
+		EngineHost.Wait(2f);
+		Assert.Contains("HUD/Lives \"" + player.LifeSlots + "\"", Screen());
+		Assert.Equal("-", ChronoModel.Instance.lives_time);
+	}
+
+	[Fact]
+	public void TheSettingsButtonsOpenTheirPagesSwitchTheLanguageAndTheConsole()
+	{
+		NewPlayer();
+		StartAgain();
+
+		EngineHost.Click("Settings/Like");
+		EngineHost.Click("Settings/Privacy");
+		Assert.Equal(2, Application.openedURLs.Count);
+		Assert.Contains("facebook.com", Application.openedURLs[0]);
+
+		EngineHost.Click("Language/Change");
+		EngineHost.Wait(1f);
+		EngineHost.Click("language/germany");
+		EngineHost.Wait(1f);
+		Assert.Equal("de", PlayerPrefs.GetString("s_t_lang" + AppConfig.Instance.app_version));
+		Assert.True(Shown("Settings/Language/germany"));
+
+		EngineHost.Click("Settings/ConsoleSwitch");
+		EngineHost.Click("Settings/ConsoleSwitch");
+		Assert.Equal(1, PlayerPrefs.GetInt("console"));
+
+		EngineHost.Click("Settings/Logout");
+		Assert.True(Shown("Pop ups panel/facebook_login"));
+		Assert.False(Shown("UI Root (2D)/Settings"));
+	}
+
+	[Fact]
+	public void MoreGamesLoadsThePromotion()
+	{
+		NewPlayer();
+		StartAgain();
+
+		EngineHost.Click("Settings/MoreGames");
+		EngineHost.Wait(1f);
+		Assert.Equal("Promo", EngineHost.LoadedScene);
+	}
+}
