@@ -244,6 +244,10 @@ public static class MapScene
 		bonus_coin_pf.AddComponent<UISprite>().spriteName = "coin";
 		bonus.coinPrefab = bonus_coin_pf;
 
+		GameObject tip_pf = SceneBuilder.TipPricePrefab(SceneBuilder.AddInactive(pop_ups, "Prefabs"));
+		PreLevel(pop_ups, "pre_level_puzzle", false, tip_pf);
+		PreLevel(pop_ups, "pre_level_puzzle_tablet", true, tip_pf);
+
 		GameObject booster_go = SceneBuilder.AddInactive(pop_ups, "permanent_booster");
 		booster_go.AddComponent<RemoteManager>();
 		PermanentBoosterPanel booster = booster_go.AddComponent<PermanentBoosterPanel>();
@@ -288,6 +292,72 @@ public static class MapScene
 		SceneBuilder.AddInactive(pop_ups, "simple_message");
 		SceneBuilder.AddInactive(pop_ups, "facebook_login");
 		return pop_ups_controller;
+	}
+
+	// The pre-level pop-up: the level, five booster buttons, the chosen boosters' slots, the booster tutorial and the friends list.
+	static void PreLevel(GameObject pop_ups, string name, bool tablet_mode, GameObject tip_pf)
+	{
+		GameObject go = SceneBuilder.AddInactive(pop_ups, name);
+		go.AddComponent<RemoteManager>();
+		PreLevelPuzzle pre_level = go.AddComponent<PreLevelPuzzle>();
+		pre_level.pop_ups_controller = pop_ups;
+		pre_level.tablet_mode = tablet_mode;
+		pre_level.label_txt = SceneBuilder.Label(go, "Title", "");
+		pre_level.close_btn = SceneBuilder.Button(go, "Close").gameObject;
+		pre_level.play_btn = SceneBuilder.Button(go, "Play").gameObject;
+		pre_level.booster_1 = BoosterSelector(go, "Booster1", tip_pf);
+		pre_level.booster_2 = BoosterSelector(go, "Booster2", tip_pf);
+		pre_level.booster_3 = BoosterSelector(go, "Booster3", tip_pf);
+		pre_level.booster_4 = BoosterSelector(go, "Booster4", tip_pf);
+		pre_level.booster_5 = BoosterSelector(go, "Booster5", tip_pf);
+		pre_level.booster_slots = new BoosterSlot[5];
+		for (int i = 0; i < pre_level.booster_slots.Length; i++)
+		{
+			BoosterSlot slot = SceneBuilder.Add<BoosterSlot>(go, "Slot" + (i + 1));
+			slot.backgroundSprite = SceneBuilder.Sprite(slot.gameObject, "Background", "booster_slot_bg");
+			slot.boosterIcon = SceneBuilder.Sprite(slot.gameObject, "Icon", "");
+			slot.quantity = SceneBuilder.Label(slot.gameObject, "Quantity", "");
+			pre_level.booster_slots[i] = slot;
+		}
+
+		GameObject tutorial_go = SceneBuilder.AddInactive(go, "Tutorial");
+		tutorial_go.AddComponent<BoxCollider>();
+		PreLevelTutorialPanelManager tutorial = tutorial_go.AddComponent<PreLevelTutorialPanelManager>();
+		tutorial.preLevelPanel = pre_level;
+		tutorial.arrow = SceneBuilder.AddInactive(tutorial_go, "Arrow").AddComponent<UISprite>().transform;
+		tutorial.arrow.GetComponent<UISprite>().spriteName = "tutorial_arrow";
+		tutorial.textPanel = SceneBuilder.Add<TutorialTextPanelManager>(tutorial_go, "Text");
+		tutorial.textPanel.title = SceneBuilder.Label(tutorial.textPanel.gameObject, "Title", "");
+		tutorial.textPanel.description = SceneBuilder.Label(tutorial.textPanel.gameObject, "Description", "");
+		tutorial.textPanel.background = SceneBuilder.Sprite(tutorial.textPanel.gameObject, "Background", "tutorial_text_bg");
+		tutorial.tutorialCircle = SceneBuilder.AddInactive(tutorial_go, "Circle").AddComponent<TutorialCircleManager>();
+		tutorial.tutorialCircle.gameObject.AddComponent<BoxCollider>();
+		tutorial.tutorialCircle.gameObject.AddComponent<UISprite>().spriteName = "tutorial_circle";
+		tutorial.tutorialCircle.panelManager = tutorial;
+		tutorial.tutorial1Boxes = SceneBuilder.AddInactive(tutorial_go, "Boxes").AddComponent<TutorialBoxesManager>();
+		tutorial.tutorial1Boxes.gameObject.AddComponent<BoxCollider>();
+		tutorial.tutorial1Boxes.box1 = SceneBuilder.Add<Renderer>(tutorial.tutorial1Boxes.gameObject, "Box");
+		tutorial.tutorial1Boxes.panelManager = tutorial;
+		pre_level.tutorial = tutorial;
+
+		SceneBuilder.FriendsList(go);
+	}
+
+	// A booster button: its icon, coin icon and price, its owned quantity and its chosen look; holding it shows its tip.
+	static BoosterSelector BoosterSelector(GameObject panel, string name, GameObject tip_pf)
+	{
+		ClickSender button = SceneBuilder.Button(panel, name);
+		BoosterSelector booster = button.gameObject.AddComponent<BoosterSelector>();
+		booster.tip_pf = tip_pf;
+		booster.bg = SceneBuilder.Sprite(button.gameObject, "Background", "pre_level_booster_bg").gameObject;
+		booster.box_bg = SceneBuilder.Sprite(button.gameObject, "Box", "pre_level_box");
+		booster.selected_bg = SceneBuilder.Sprite(button.gameObject, "Selected", "pre_level_selected");
+		booster.booster_icon = SceneBuilder.Sprite(button.gameObject, "Icon", "");
+		booster.booster_plus_2 = SceneBuilder.Sprite(button.gameObject, "Plus2", "pre_level_plus_2");
+		booster.coin_icon = SceneBuilder.Sprite(button.gameObject, "CoinIcon", "coin_icon");
+		booster.label = SceneBuilder.Label(button.gameObject, "Price", "");
+		booster.qty_txt_go = SceneBuilder.Label(button.gameObject, "Quantity", "").gameObject;
+		return booster;
 	}
 
 	// A day of the daily bonus: its border, back and coin, and its labels.

@@ -84,6 +84,39 @@ public static class SceneBuilder
 		return view_go;
 	}
 
+	// The friends' best scores on the level (FriendsList) in six slots: avatar, place, name and score, heart and plus.
+	public static FriendsList FriendsList(GameObject parent)
+	{
+		GameObject go = Add(parent, "FriendsList");
+		go.AddComponent<UIPanel>();
+		FriendsList list = go.AddComponent<FriendsList>();
+		list.topScores = Label(go, "Top", "");
+		GameObject[] slots = new GameObject[6];
+		for (int i = 0; i < slots.Length; i++)
+		{
+			GameObject slot_go = Button(go, "Friend" + (i + 1)).gameObject;
+			slot_go.AddComponent<UIPanel>();
+			FriendSlot slot = slot_go.AddComponent<FriendSlot>();
+			slot.avatar = Add<UITexture>(slot_go, "Avatar");
+			slot.def_avatar = Texture("def_avatar", 50, 50);
+			slot.friendTexture = Texture("friend", 50, 50);
+			slot.number_holder = Sprite(slot_go, "NumberHolder", "number_holder");
+			slot.number_txt_go = Label(slot_go, "Number", "").gameObject;
+			slot.up_txt_go = Label(slot_go, "Name", "").gameObject;
+			slot.down_txt_go = Label(slot_go, "Score", "").gameObject;
+			slot.heart_go = Sprite(slot_go, "Heart", "heart");
+			slot.plus_go = Sprite(slot_go, "Plus", "plus");
+			slots[i] = slot_go;
+		}
+		list.slot_1 = slots[0];
+		list.slot_2 = slots[1];
+		list.slot_3 = slots[2];
+		list.slot_4 = slots[3];
+		list.slot_5 = slots[4];
+		list.slot_6 = slots[5];
+		return list;
+	}
+
 	// The "connection_problem" pop-up that every scene's controller shows on a failed call.
 	public static ConnectionProblemPanel ConnectionProblem(GameObject pop_ups)
 	{

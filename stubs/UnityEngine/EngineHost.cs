@@ -127,6 +127,15 @@ namespace UnityEngine
 			return null;
 		}
 
+		// The shown object a click or a hold means; when there is none, the run says so.
+		static GameObject Shown(string nameOrPath)
+		{
+			GameObject go = FindTarget(nameOrPath);
+			if (go != null && go.activeInHierarchy) return go;
+			Log("no object \"" + nameOrPath + "\" shown");
+			return null;
+		}
+
 		static GameObject lastClicked;
 		static float lastClickTime = -1f;
 
@@ -134,12 +143,8 @@ namespace UnityEngine
 		// object was clicked less than 0.25 s before), then runs one frame.
 		public static bool Click(string nameOrPath)
 		{
-			GameObject go = FindTarget(nameOrPath);
-			if (go == null || !go.activeInHierarchy)
-			{
-				Log("no object \"" + nameOrPath + "\" shown");
-				return false;
-			}
+			GameObject go = Shown(nameOrPath);
+			if (go == null) return false;
 			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
@@ -150,7 +155,20 @@ namespace UnityEngine
 			return true;
 		}
 
-		// The command loop: loads the first scene and runs its first second, then reads `screen`, `click <name or path>`, `wait <seconds>`, `quit`.
+		// A press held for 0.7 s (longer than a click) and then let go: OnPress(true), frames, OnPress(false) and OnClick.
+		public static bool Hold(string nameOrPath)
+		{
+			GameObject go = Shown(nameOrPath);
+			if (go == null) return false;
+			go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			Wait(0.7f);
+			go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			Frame();
+			return true;
+		}
+
+		// The command loop: loads the first scene and runs its first second, then reads `screen`, `click <name or path>`, `hold <name or path>`, `wait <seconds>`, `quit`.
 		public static void Run(TextReader input, TextWriter output, string firstScene)
 		{
 			Output = output;
@@ -168,8 +186,9 @@ namespace UnityEngine
 				if (command == "quit") break;
 				else if (command == "screen") output.Write(ScreenText());
 				else if (command == "click" && arg != "") Click(arg);
+				else if (command == "hold" && arg != "") Hold(arg);
 				else if (command == "wait" && float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) Wait(seconds);
-				else output.WriteLine("commands: screen | click <name or path> | wait <seconds> | quit");
+				else output.WriteLine("commands: screen | click <name or path> | hold <name or path> | wait <seconds> | quit");
 				output.Flush();
 			}
 			output.Flush();

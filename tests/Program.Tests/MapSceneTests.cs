@@ -73,7 +73,7 @@ public class MapSceneTests : GameTest
 		EngineHost.Click("Levels/level#2");
 		Assert.Equal(2, LevelModel.Instance.current_level);
 		Assert.Equal(2, LevelModel.Instance.level.number);
-		Assert.Contains("[PopUpsController] no panel named pre_level_puzzle_tablet", string.Join("\n", EngineHost.Errors));
+		Assert.True(Shown("Pop ups panel/pre_level_puzzle_tablet"));
 
 		player.Lives = 0;
 		player.LivesTime = _server.State.Now;

@@ -92,7 +92,7 @@ public class PreLevelPuzzle : MonoBehaviour
 		
 		ShowSlots();
 		
-		if(tutorial != null && !PlayerModel.Instance.player.hi_scores.ContainsKey(level - 1))
+		if(tutorial != null && level >= PlayerModel.Instance.player.max_level)
 		{
 			IEnumerator tutorial_steps = null;
 			if(level == 5) tutorial_steps = tutorial.StartTutorial5();
