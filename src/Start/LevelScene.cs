@@ -72,6 +72,26 @@ public static class LevelScene
 		table_cards.time_line.leftHolder = SceneBuilder.Sprite(table_cards.time_line.gameObject, "LeftHolder", "time_line_holder");
 		table_cards.time_line.rightHolder = SceneBuilder.Sprite(table_cards.time_line.gameObject, "RightHolder", "time_line_holder");
 		table.table_cards_container = table_cards.gameObject;
+		table.cure_wax_anim_cont_pf = CurePrefab<WaxCureAnim>(prefabs, "cure_wax_anim", true);
+		table.cure_wax_anim_cont_pf.GetComponent<WaxCureAnim>().anim = AnimatedSprite(table.cure_wax_anim_cont_pf, "wax_cure_").GetComponent<UISpriteAnimation>();
+		table.cure_infected_cont_pf = CurePrefab<InfectedCure>(prefabs, "cure_infected", true);
+		table.cure_infected_cont_pf.GetComponent<InfectedCure>().infected_cure_pf = SceneBuilder.Sprite(table.cure_infected_cont_pf, "Cure", "infected_cure").gameObject;
+		table.cure_infected_anim_cont_pf = CurePrefab<InfectedCureAnim>(prefabs, "cure_infected_anim", false);
+		table.cure_infected_anim_cont_pf.GetComponent<InfectedCureAnim>().sprite = AnimatedSprite(table.cure_infected_anim_cont_pf, "infected_cure_");
+		table.cure_sand_cont_pf = CurePrefab<SandCure>(prefabs, "cure_sand", true);
+		table.cure_sand_cont_pf.GetComponent<SandCure>().sand_cure_pf = SceneBuilder.Sprite(table.cure_sand_cont_pf, "Cure", "sand_cure").gameObject;
+		table.cure_sand_anim_cont_pf = CurePrefab<SandCureAnim>(prefabs, "cure_sand_anim", false);
+		table.cure_sand_anim_cont_pf.GetComponent<SandCureAnim>().sprite = AnimatedSprite(table.cure_sand_anim_cont_pf, "sand_cure_");
+		table.cure_ice_cont_pf = CurePrefab<IceCure>(prefabs, "cure_ice", false);
+		table.cure_ice_cont_pf.AddComponent<TweenScale>().enabled = false;
+		table.cure_ice_cont_pf.GetComponent<IceCure>().ice_cure_pf = SceneBuilder.Sprite(table.cure_ice_cont_pf, "Cure", "ice_cure");
+		table.cure_ice_anim_cont_pf = CurePrefab<IceCureAnim>(prefabs, "cure_ice_anim", false);
+		table.cure_ice_anim_cont_pf.GetComponent<IceCureAnim>().anim = AnimatedSprite(table.cure_ice_anim_cont_pf, "ice_cure_").GetComponent<UISpriteAnimation>();
+		table.cure_wood_pf = CurePrefab<WoodCureAnim>(prefabs, "cure_wood", false);
+		table.cure_wood_pf.GetComponent<WoodCureAnim>().anim = AnimatedSprite(table.cure_wood_pf, "wood_cure_").GetComponent<UISpriteAnimation>();
+		table.show_cards_pf = CurePrefab<TweenContainer>(prefabs, "show_cards", true);
+		table.show_cards_anim_pf = CurePrefab<AnimContainer>(prefabs, "show_cards_anim", false);
+		table.show_cards_anim_pf.GetComponent<AnimContainer>().anim = AnimatedSprite(table.show_cards_anim_pf, "show_card_").GetComponent<UISpriteAnimation>();
 
 		GameObject hud_go = SceneBuilder.Add(game_go, "HUD");
 		hud_go.AddComponent<RemoteManager>();
@@ -165,14 +185,41 @@ public static class LevelScene
 		game.sand_decor_puzzle = SceneBuilder.Add<UIPanel>(game_go, "SandDecorPuzzle");
 		game.sand_decor_blitz = SceneBuilder.Add<UIPanel>(game_go, "SandDecorBlitz");
 		game.colliderBlocker = SceneBuilder.Add<BoxCollider>(game_go, "ColliderBlocker");
+
+		WildCardsPanel wild_cards = SceneBuilder.AddInactive(pop_ups, "wild_cards").AddComponent<WildCardsPanel>();
+		wild_cards.game_go = game_go;
+		wild_cards.hud_game_go = hud_go;
+		wild_cards.card_cont_pf = card_pf;
+		wild_cards.close_btn_go = SceneBuilder.Button(wild_cards.gameObject, "Close").gameObject;
+		wild_cards.left_btn_go = WildScrollButton(wild_cards.gameObject, "Left");
+		wild_cards.right_btn_go = WildScrollButton(wild_cards.gameObject, "Right");
+		GameObject carousel = SceneBuilder.Add(wild_cards.gameObject, "Cards");
+		carousel.AddComponent<BoxCollider>();
+		carousel.AddComponent<Carousel>();
+		wild_cards.wild_cards_container = carousel;
+
+		TutorialPanelManager tutorial = SceneBuilder.AddInactive(pop_ups, "tutorial_panel").AddComponent<TutorialPanelManager>();
+		tutorial.joker = joker_container;
+		tutorial.arrow = SceneBuilder.AddInactive(tutorial.gameObject, "Arrow").AddComponent<UISprite>().transform;
+		tutorial.arrow.GetComponent<UISprite>().spriteName = "tutorial_arrow";
+		tutorial.textPanel = SceneBuilder.Add<TutorialTextPanelManager>(tutorial.gameObject, "Text");
+		tutorial.textPanel.title = SceneBuilder.Label(tutorial.textPanel.gameObject, "Title", "");
+		tutorial.textPanel.description = SceneBuilder.Label(tutorial.textPanel.gameObject, "Description", "");
+		tutorial.textPanel.background = SceneBuilder.Sprite(tutorial.textPanel.gameObject, "Background", "tutorial_text_bg");
+		tutorial.tutorialCircle = SceneBuilder.AddInactive(tutorial.gameObject, "Circle").AddComponent<TutorialCircleManagerInLevel>();
+		tutorial.tutorialCircle.gameObject.AddComponent<BoxCollider>();
+		tutorial.tutorialCircle.gameObject.AddComponent<UISprite>().spriteName = "tutorial_circle";
+		tutorial.tutorialCircle.panelManager = tutorial;
+		pop_ups_controller.tutorialPanel = tutorial;
 		root.SetActive(true);
 	}
 
-	// The card: its back, front, face and colour, and one child sprite for each mark and obstacle; its vanish and match animations.
+	// The card (a button in the wild-cards pop-up): its back, front, face and colour, and one child sprite for each mark and obstacle; its vanish and match animations.
 	static GameObject CardPrefab(GameObject prefabs)
 	{
 		GameObject card_go = SceneBuilder.Prefab(prefabs, "card");
 		card_go.AddComponent<BoxCollider>();
+		card_go.AddComponent<ClickSender>();
 		card_go.AddComponent<TweenPosition>().enabled = false;
 		Card card = card_go.AddComponent<Card>();
 		card.card_back_pf = SceneBuilder.Sprite(card_go, "Back", Card.BACK_SPRITE);
@@ -208,6 +255,26 @@ public static class LevelScene
 		return card_go;
 	}
 
+	// A cure's or an animation's prefab root (with the TweenPosition that moves it, where it moves).
+	static GameObject CurePrefab<T>(GameObject prefabs, string name, bool moves) where T : Component
+	{
+		GameObject go = SceneBuilder.Prefab(prefabs, name);
+		go.AddComponent<T>();
+		if (moves)
+		{
+			go.AddComponent<TweenPosition>().enabled = false;
+		}
+		return go;
+	}
+
+	// A child sprite that plays its frames once.
+	static UISprite AnimatedSprite(GameObject parent, string frame_prefix)
+	{
+		UISprite sprite = SceneBuilder.Add<UISprite>(parent, "Anim");
+		Animation(sprite.gameObject, frame_prefix);
+		return sprite;
+	}
+
 	static UISprite Mark(GameObject card_go, string name)
 	{
 		UISprite sprite = SceneBuilder.Sprite(card_go, name, name.ToLower());
@@ -237,6 +304,14 @@ public static class LevelScene
 		tooltip.cash_icon_go = SceneBuilder.Sprite(tooltip_go, "CashIcon", "cash_icon").gameObject;
 		tooltip.coin_icon_go = SceneBuilder.Sprite(tooltip_go, "CoinIcon", "coin_icon").gameObject;
 		return tooltip_go;
+	}
+
+	// An arrow of the wild-cards pop-up: a button with its background.
+	static GameObject WildScrollButton(GameObject panel, string name)
+	{
+		ClickSender button = SceneBuilder.Button(panel, name);
+		button.gameObject.AddComponent<WildScrollButton>().background = SceneBuilder.Sprite(button.gameObject, "Background", "wild_scroll");
+		return button.gameObject;
 	}
 
 	// A slot for the open card: its save-card button and its lock (blitz).

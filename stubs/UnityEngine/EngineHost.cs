@@ -82,7 +82,8 @@ namespace UnityEngine
 			return Path(p.gameObject) + "/" + go.name + (same > 1 ? "#" + index : "");
 		}
 
-		// Each active object's path, with the `text` or `spriteName` found on its enabled components.
+		// Each active object's path (not under a disabled UIPanel), with the `text` or `spriteName` found on its enabled components,
+		// and "(grey)" for a greyed widget.
 		public static string ScreenText()
 		{
 			StringBuilder b = new StringBuilder();
@@ -94,6 +95,8 @@ namespace UnityEngine
 		static void Describe(GameObject go, StringBuilder b)
 		{
 			if (!go.activeInHierarchy) return;
+			foreach (Component c in go.components)
+				if (c is Behaviour && !((Behaviour)c).enabled && c.GetType().Name == "UIPanel") return; // NGUI draws nothing of a disabled panel
 			b.Append(Path(go));
 			foreach (Component c in go.components)
 			{
@@ -102,10 +105,14 @@ namespace UnityEngine
 				if (text != null) b.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
 				string sprite = Member(c, "spriteName");
 				if (sprite != null) b.Append(" [").Append(sprite).Append(']');
+				FieldInfo tint = c.GetType().GetField("color", BindingFlags.Instance | BindingFlags.Public);
+				if (tint != null && tint.FieldType == typeof(Color) && IsGrey((Color)tint.GetValue(c))) b.Append(" (grey)");
 			}
 			b.Append('\n');
 			foreach (Transform t in go.transform.children.ToArray()) Describe(t.gameObject, b);
 		}
+
+		static bool IsGrey(Color c) { return c.r == c.g && c.g == c.b && c.r < 1f; }
 
 		static string Member(Component c, string name)
 		{

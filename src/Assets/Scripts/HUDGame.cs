@@ -206,20 +206,21 @@ public class HUDGame : MonoBehaviour
 		game.CheckHightLights();
 	}
 
-	// No card of that obstacle is left: its cure button goes.
+	// No card of that obstacle is left: its cure button is greyed and takes no more clicks.
 	public void DeactivateCure(string cure_name)
 	{
-		if (cure_1.GetComponent<ClickSender>().click_sender_event.id == cure_name)
+		foreach (GameObject cure_go in new GameObject[] { cure_1, cure_2 })
 		{
-			NGUITools.SetActive(cure_1, false);
-		}
-		if (cure_2.GetComponent<ClickSender>().click_sender_event.id == cure_name)
-		{
-			NGUITools.SetActive(cure_2, false);
+			ClickSender cs = cure_go.GetComponent<ClickSender>();
+			if (cs.click_sender_event.id == cure_name)
+			{
+				cs.is_locked = true;
+				TweenColor.Begin(cure_go, 0.01f, Color.gray);
+			}
 		}
 	}
 
-	// After a play: a cure button whose obstacle is gone from the table goes.
+	// After a play: a cure button whose obstacle is gone from the table is greyed.
 	public void CheckCureBoostersActual()
 	{
 		CheckCure(cure_1);

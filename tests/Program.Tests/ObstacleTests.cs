@@ -1,0 +1,239 @@
+// Jobs L2 and L3 of LevelScene: obstacles and their cures, the joker, wild cards and the HUD's helpers, on the server stand-in's levels.
+using System;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class ObstacleTests : GameTest
+{
+	const string Device = "obstacle-device";
+	GameServer.Player _player;
+
+	public ObstacleTests() : base(Device) {}
+
+	// A guest who owns every area and has reached the level starts it as the map's Play starts it; the level's pop-ups are closed.
+	void StartLevel(int number)
+	{
+		StartGame();
+		EngineHost.Click("GuestButton");
+		for (int i = 0; i < 600 && Application.loadedLevelName != "LevelScene"; i++) EngineHost.Frame();
+		_player = _server.Players[Device];
+		_player.HiScores[1] = 150;
+		_player.Stars[1] = 2;
+		_player.MaxLevel = number;
+		_player.AreasOwned.Add(2);
+		_player.AreasOwned.Add(3);
+		StartGame();
+		EngineHost.Click("GuestButton");
+		for (int i = 0; i < 600 && Application.loadedLevelName != "MapScene"; i++) EngineHost.Frame();
+		EngineHost.Wait(1f);
+		LevelModel.Instance.current_level = number;
+		LevelModel.Instance.level = AppModel.Instance.levels_library[number - 1];
+		LevelModel.Instance.level.InitLevelData();
+		PlayerModel.Instance.player.current_level = number;
+		EngineHost.LoadScene("LevelScene");
+		EngineHost.Wait(2f);
+		if (Shown("tutorial")) EngineHost.Click("tutorial/Play");
+		EngineHost.Click("task_panel/Play");
+		EngineHost.Wait(3f);
+	}
+
+	static bool Shown(string panel)
+	{
+		GameObject go = EngineHost.FindTarget("Pop Ups Controller/" + panel);
+		return go != null && go.activeInHierarchy;
+	}
+
+	static string Screen() { return EngineHost.ScreenText(); }
+
+	static Deck Deck() { return UnityEngine.Object.FindObjectOfType<Deck>(); }
+
+	static Card TableCard(int index) { return UnityEngine.Object.FindObjectOfType<TableCardsContainer>()._cards[index]; }
+
+	static string Look(int index) { return EngineHost.Path(TableCard(index).gameObject); }
+
+	// The open card becomes one rank below the card, so that the card matches it; then the card is played.
+	static void Play(Card card)
+	{
+		CardOperations rules = new CardOperations();
+		int rank = rules.IntForFace(card.getFace());
+		Deck().slot_1.ChangeOpenCard(AppConfig.Instance.CardValue(rank == 1 ? 12 : rank - 2));
+		Assert.True(EngineHost.Click(EngineHost.Path(card.gameObject)));
+		EngineHost.Wait(3f);
+	}
+
+	[Fact]
+	public void EachCureCardFreesTheCardsItCures()
+	{
+		StartLevel(2);
+		Assert.Contains(Look(2) + "/Wax [wax]", Screen());
+		Assert.Contains(Look(4) + "/WaxCure [waxcure]", Screen());
+		Play(TableCard(4));
+		Assert.DoesNotContain(Look(2) + "/Wax", Screen());
+
+		StartLevel(3);
+		Assert.Contains(Look(3) + "/Ice [ice]", Screen());
+		Play(TableCard(6));
+		Assert.DoesNotContain(Look(3) + "/Ice", Screen());
+
+		StartLevel(5);
+		Assert.Contains(Look(2) + "/Sand [sand]", Screen());
+		Play(TableCard(7));
+		Assert.DoesNotContain(Look(2) + "/Sand", Screen());
+
+		StartLevel(6);
+		Assert.Contains(Look(3) + "/Infected [infected]", Screen());
+		Play(TableCard(8));
+		Assert.DoesNotContain(Look(3) + "/Infected", Screen());
+	}
+
+	[Fact]
+	public void TheCureButtonCuresForCashAndIsGreyedWithNothingToCure()
+	{
+		StartLevel(5);
+		int cash = _player.Cash;
+		Assert.Contains("HUD/Cure1 [booster_icon_cure_all_sand]", Screen());
+		EngineHost.Click("HUD/Cure1");
+		EngineHost.Wait(3f);
+		Assert.DoesNotContain(Look(2) + "/Sand", Screen());
+		Assert.Equal(cash - AppModel.Instance.items_library[AppConfig.BOOST_CURE_ALL_SAND].price, _player.Cash);
+		Assert.Contains("HUD/Cure1 [booster_icon_cure_all_sand] (grey)", Screen());
+		EngineHost.Click("HUD/Cure1");
+		EngineHost.Wait(1f);
+		Assert.Equal(cash - AppModel.Instance.items_library[AppConfig.BOOST_CURE_ALL_SAND].price, _player.Cash);
+	}
+
+	[Fact]
+	public void ACobwebCardIsPlayedTwiceAndWoodComesWithDraws()
+	{
+		StartLevel(7);
+		Assert.Contains(Look(1) + "/Cobweb [cobweb]", Screen());
+		Play(TableCard(6));
+		Play(TableCard(5));
+		Card cobweb = TableCard(1);
+		Play(cobweb);
+		Assert.False(cobweb.killed);
+		Assert.DoesNotContain(Look(1) + "/Cobweb", Screen());
+		Play(cobweb);
+		Assert.True(cobweb.killed);
+
+		StartLevel(8);
+		Assert.Contains(Look(0) + "/Wood [wood_2]", Screen());
+		Play(TableCard(8));
+		Assert.Contains(Look(0) + "/Wood [wood_1]", Screen());
+		Deck deck = Deck();
+		EngineHost.Click(EngineHost.Path(deck._cards[deck._selected_card_id].gameObject));
+		Assert.Contains(Look(0) + "/Wood [wood_2]", Screen());
+	}
+
+	[Fact]
+	public void TheJokerAndAWildCardArePlayedOnTheSlot()
+	{
+		StartLevel(7);
+		EngineHost.Wait(2f);
+		Assert.Contains("Jokers/Quantity/Label \"x1\"", Screen());
+		EngineHost.Click("Jokers/JokerButton");
+		EngineHost.Wait(2f);
+		Assert.Equal(CardOperations.JOKER, Deck().slot_1.OpenCardFace());
+		Assert.Contains("Jokers/Quantity/Label \"x0\"", Screen());
+		int cash = _player.Cash;
+		EngineHost.Click("Jokers/JokerButton");
+		EngineHost.Wait(2f);
+		Assert.Equal(cash - AppModel.Instance.items_library[AppConfig.BOOST_DECK_JOKER].price, _player.Cash);
+
+		string face = TableCard(5).getFace();
+		Play(TableCard(5));
+		Assert.Contains("HUD/WildCards/card(Clone)/Face [" + face + "]", Screen());
+		EngineHost.Click("HUD/WildCards");
+		EngineHost.Wait(1f);
+		string wild = "wild_cards/Cards/card(Clone)#" + (new CardOperations().IntForFace(face));
+		Assert.Contains(wild + "/Face [" + face + "]\n", Screen());
+		EngineHost.Click(wild);
+		EngineHost.Wait(2f);
+		Assert.False(Shown("wild_cards"));
+		Assert.Equal(face, Deck().slot_1.OpenCardFace());
+	}
+
+	[Fact]
+	public void TheHudHelpersChangeTheOpenCardShowStrikeAndRemoveCards()
+	{
+		StartLevel(2);
+		_player.Items[AppConfig.BOOST_WIZARD] = 1;
+		AppModel.Instance.items_library[AppConfig.BOOST_WIZARD].quantity = 1;
+		TableWithCards table = UnityEngine.Object.FindObjectOfType<TableWithCards>();
+		int cash = _player.Cash;
+
+		EngineHost.Click("HUD/Wizard");
+		EngineHost.Wait(1f);
+		int best = 0;
+		for (int i = 0; i < 13; i++) best = Math.Max(best, table.MatchingCards(AppConfig.Instance.CardValue(i)).Count);
+		Assert.Equal(best, table.MatchingCards(Deck().slot_1.OpenCardFace()).Count);
+		Assert.Contains("HUD/Wizard/Quantity/Label \"x0\"", Screen());
+		Assert.Equal(0, _player.Items[AppConfig.BOOST_WIZARD]);
+
+		EngineHost.Click("HUD/Goblin");
+		EngineHost.Wait(1f);
+		Assert.Contains(Look(0) + "/Face [", Screen());
+		Assert.Equal(cash - AppModel.Instance.items_library[AppConfig.BOOST_GOBLIN].price, _player.Cash);
+
+		int left = UnityEngine.Object.FindObjectOfType<TableCardsContainer>().RemainingCards();
+		EngineHost.Click("HUD/Dwarf");
+		EngineHost.Wait(2f);
+		Assert.Equal(left - 3, UnityEngine.Object.FindObjectOfType<TableCardsContainer>().RemainingCards());
+
+		Card open = Array.Find(UnityEngine.Object.FindObjectOfType<TableCardsContainer>()._cards, c => !c.killed && c.activated);
+		EngineHost.Click("HUD/Elf");
+		EngineHost.Click(EngineHost.Path(open.gameObject));
+		EngineHost.Wait(2f);
+		Assert.True(open.killed);
+	}
+
+	[Fact]
+	public void AnIncidentalBoosterShowsAfterItsMovesAndFiresWhenItsCardIsPlayed()
+	{
+		StartLevel(2);
+		LevelModel.Instance.level.i_b_percent = new int[] { 100, 0, 0 };
+		IncidentalBoosterController controller = UnityEngine.Object.FindObjectOfType<IncidentalBoosterController>();
+		controller.Init();
+		Assert.DoesNotContain("IncidentalBoosters/Positive", Screen());
+		int moves = LevelModel.Instance.level.i_b_moves;
+		for (int i = 0; i < moves; i++) Play(Array.Find(UnityEngine.Object.FindObjectOfType<TableCardsContainer>()._cards, c => !c.killed && c.activated));
+		Assert.Contains("IncidentalBoosters/Positive", Screen());
+		Card card = controller.I_b_card;
+		int deck = Deck()._selected_card_id;
+		int hidden = UnityEngine.Object.FindObjectOfType<TableCardsContainer>().HiddenCards().Count;
+		Play(card);
+		EngineHost.Wait(2f);
+		Assert.True(Deck()._selected_card_id > deck || UnityEngine.Object.FindObjectOfType<TableCardsContainer>().HiddenCards().Count < hidden);
+	}
+
+	[Fact]
+	public void TheFriendHelperComesAtItsThresholdAndBringsItsCards()
+	{
+		StartLevel(5);
+		FriendHelperVO helper = AppConfig.Instance.FRIEND_HELPER[5];
+		helper.chance = 100;
+		Deck deck = Deck();
+		while (deck._selected_card_id > helper.card_threshold - 5) EngineHost.Click(EngineHost.Path(deck._cards[deck._selected_card_id].gameObject));
+		EngineHost.Wait(2f);
+		Assert.Contains("Game/ferry_friend_helper(Clone)", Screen());
+		int left = deck._selected_card_id;
+		EngineHost.Click("Game/ferry_friend_helper(Clone)");
+		EngineHost.Wait(3f);
+		Assert.Equal(left + helper.cards_add, deck._selected_card_id);
+	}
+
+	[Fact]
+	public void TheInLevelTutorialOfLevelSevenUsesTheWizardForFree()
+	{
+		StartLevel(7);
+		EngineHost.Wait(2f);
+		int cash = _player.Cash;
+		Assert.Contains("tutorial_panel/Text/Title \"Wizard\"", Screen());
+		EngineHost.Click("tutorial_panel/Circle");
+		EngineHost.Wait(2f);
+		Assert.False(Shown("tutorial_panel/Circle"));
+		Assert.Equal(cash, _player.Cash);
+		Assert.Equal(0, AppModel.Instance.items_library[AppConfig.BOOST_WIZARD].quantity);
+	}
+}
