@@ -19,5 +19,7 @@ public static class Program
 		EngineHost.RegisterScene("Start", StartScene.Setup);
 		EngineHost.RegisterScene("LevelScene", LevelScene.Setup);
 		EngineHost.RegisterScene("MapScene", MapScene.Setup);
+		EngineHost.RegisterScene("Promo", PromoScene.Setup);
+		EngineHost.RegisterScene("PromoNoLives", PromoScene.SetupNoLives);
 	}
 }

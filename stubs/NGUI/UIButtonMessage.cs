@@ -1,0 +1,16 @@
+// Stand-in for NGUI's UIButtonMessage (outside library): a click sends the function's name to the target (itself when none), with
+// this object as the argument.
+using UnityEngine;
+
+public class UIButtonMessage : MonoBehaviour
+{
+	public GameObject target;
+	public string functionName;
+
+	void OnClick()
+	{
+		if (!enabled || string.IsNullOrEmpty(functionName)) return;
+		if (target == null) target = gameObject;
+		target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+	}
+}
