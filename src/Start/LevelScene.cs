@@ -67,7 +67,7 @@ public static class LevelScene
 		TableWithCards table = SceneBuilder.Add<TableWithCards>(game_go, "Table");
 		table.card_cont_pf = card_pf;
 		TableCardsContainer table_cards = SceneBuilder.Add<TableCardsContainer>(table.gameObject, "Cards");
-		table_cards.time_line = SceneBuilder.AddInactive(table_cards.gameObject, "TimeLine").AddComponent<TimeLine>();
+		table_cards.time_line = SceneBuilder.Add<TimeLine>(table_cards.gameObject, "TimeLine");
 		table_cards.time_line.line = SceneBuilder.Sprite(table_cards.time_line.gameObject, "Line", "time_line");
 		table_cards.time_line.leftHolder = SceneBuilder.Sprite(table_cards.time_line.gameObject, "LeftHolder", "time_line_holder");
 		table_cards.time_line.rightHolder = SceneBuilder.Sprite(table_cards.time_line.gameObject, "RightHolder", "time_line_holder");
@@ -182,6 +182,14 @@ public static class LevelScene
 		game.bottom_deck_ui = SceneBuilder.Sprite(game_go, "BottomDeck", "bottom_deck");
 		game.bottom_boosters_ui = SceneBuilder.Sprite(game_go, "BottomBoosters", "bottom_boosters");
 		game.bottom_wild_ui = SceneBuilder.Sprite(game_go, "BottomWild", "bottom_wild");
+		game.deck_puzzle_right_decor = SceneBuilder.Sprite(game_go, "DeckPuzzleRightDecor", "deck_puzzle_right_decor");
+		game.wild_puzzle_right_decor = SceneBuilder.Sprite(game_go, "WildPuzzleRightDecor", "wild_puzzle_right_decor");
+		game.deck_blitz_right_decor = SceneBuilder.Sprite(game_go, "DeckBlitzRightDecor", "deck_blitz_right_decor");
+		game.deck_blitz_right_decor.enabled = false;
+		game.deck_blitz_left_panel = SceneBuilder.Sprite(game_go, "DeckBlitzLeftPanel", "deck_blitz_left_panel");
+		game.deck_blitz_left_panel.enabled = false;
+		game.boosters_left_decor = SceneBuilder.Sprite(game_go, "BoostersLeftDecor", "boosters_left_decor");
+		game.boosters_top_decor = SceneBuilder.Sprite(game_go, "BoostersTopDecor", "boosters_top_decor");
 		game.sand_decor_puzzle = SceneBuilder.Add<UIPanel>(game_go, "SandDecorPuzzle");
 		game.sand_decor_blitz = SceneBuilder.Add<UIPanel>(game_go, "SandDecorBlitz");
 		game.colliderBlocker = SceneBuilder.Add<BoxCollider>(game_go, "ColliderBlocker");

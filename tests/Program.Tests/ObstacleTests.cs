@@ -11,31 +11,9 @@ public class ObstacleTests : GameTest
 
 	public ObstacleTests() : base(Device) {}
 
-	// A guest who owns every area and has reached the level starts it as the map's Play starts it; the level's pop-ups are closed.
 	void StartLevel(int number)
 	{
-		StartGame();
-		EngineHost.Click("GuestButton");
-		for (int i = 0; i < 600 && Application.loadedLevelName != "LevelScene"; i++) EngineHost.Frame();
-		_player = _server.Players[Device];
-		_player.HiScores[1] = 150;
-		_player.Stars[1] = 2;
-		_player.MaxLevel = number;
-		_player.AreasOwned.Add(2);
-		_player.AreasOwned.Add(3);
-		StartGame();
-		EngineHost.Click("GuestButton");
-		for (int i = 0; i < 600 && Application.loadedLevelName != "MapScene"; i++) EngineHost.Frame();
-		EngineHost.Wait(1f);
-		LevelModel.Instance.current_level = number;
-		LevelModel.Instance.level = AppModel.Instance.levels_library[number - 1];
-		LevelModel.Instance.level.InitLevelData();
-		PlayerModel.Instance.player.current_level = number;
-		EngineHost.LoadScene("LevelScene");
-		EngineHost.Wait(2f);
-		if (Shown("tutorial")) EngineHost.Click("tutorial/Play");
-		EngineHost.Click("task_panel/Play");
-		EngineHost.Wait(3f);
+		_player = StartLevel(Device, number);
 	}
 
 	static bool Shown(string panel)

@@ -56,4 +56,32 @@ public abstract class GameTest : IDisposable
 		EngineHost.LoadedScene = null;
 		EngineHost.Wait(1f);
 	}
+
+	// A guest who owns every area and has reached the level starts it as the map's Play starts it; the level's pop-ups are closed.
+	protected GameServer.Player StartLevel(string device, int number)
+	{
+		StartGame();
+		EngineHost.Click("GuestButton");
+		for (int i = 0; i < 600 && Application.loadedLevelName != "LevelScene"; i++) EngineHost.Frame();
+		GameServer.Player player = _server.Players[device];
+		player.HiScores[1] = 150;
+		player.Stars[1] = 2;
+		player.MaxLevel = number;
+		player.AreasOwned.Add(2);
+		player.AreasOwned.Add(3);
+		StartGame();
+		EngineHost.Click("GuestButton");
+		for (int i = 0; i < 600 && Application.loadedLevelName != "MapScene"; i++) EngineHost.Frame();
+		EngineHost.Wait(1f);
+		LevelModel.Instance.current_level = number;
+		LevelModel.Instance.level = AppModel.Instance.levels_library[number - 1];
+		LevelModel.Instance.level.InitLevelData();
+		PlayerModel.Instance.player.current_level = number;
+		EngineHost.LoadScene("LevelScene");
+		EngineHost.Wait(2f);
+		foreach (string panel in new string[] { "tutorial", "task_panel" })
+			if (EngineHost.FindTarget("Pop Ups Controller/" + panel).activeInHierarchy) EngineHost.Click("Pop Ups Controller/" + panel + "/Play");
+		EngineHost.Wait(3f);
+		return player;
+	}
 }
