@@ -1,8 +1,9 @@
 using UnityEngine;
 
 // The "MapScene" scene: the "Map panel" (Intro) with its textures, levels, chests and gates containers and the more-levels sign; the HUD
-// with coins, cash, lives and their timer and the gifts button; the settings buttons; the "Pop ups panel" with the map's pop-ups; and
-// the prefabs that Intro adds (placeholders, a pack of 11, a chest, the flying coin and cash, the balloon), under an inactive holder.
+// with coins, cash and lives (each opening its shop), the lives' timer and the gifts button; the settings buttons; the "Pop ups panel"
+// with the map's pop-ups; and the prefabs that Intro adds (placeholders, a pack of 11, a chest, the flying coin and cash, the balloon),
+// under an inactive holder.
 public static class MapScene
 {
 	public static void Setup()
@@ -55,9 +56,12 @@ public static class MapScene
 		GameObject hud_go = SceneBuilder.Add(root, "HUD");
 		HUD hud = hud_go.AddComponent<HUD>();
 		hud.coins_label = SceneBuilder.Label(hud_go, "Coins", "");
+		ShopButton(hud.coins_label.gameObject, "coins", pop_ups_controller);
 		CashIcon cash = SceneBuilder.Add<CashIcon>(hud_go, "Cash");
 		cash.label = SceneBuilder.Label(cash.gameObject, "Label", "");
+		ShopButton(cash.gameObject, "cash", pop_ups_controller);
 		hud.lives_label = SceneBuilder.Label(hud_go, "Lives", "");
+		ShopButton(hud.lives_label.gameObject, "life", pop_ups_controller);
 		hud.lives_time_label = SceneBuilder.Label(hud_go, "LivesTime", "");
 		ClickSender gifts = SceneBuilder.Button(hud_go, "Gifts");
 		gifts.gameObject.AddComponent<GiftsButtonManager>().counter = SceneBuilder.Label(gifts.gameObject, "Counter", "");
@@ -65,6 +69,15 @@ public static class MapScene
 
 		Settings(root, pop_ups);
 		root.SetActive(true);
+	}
+
+	// A HUD count that opens its shop: its click event names the panel and goes to the controller's ShowPanel(ClickSenderEvent).
+	static void ShopButton(GameObject go, string panel_id, PopUpsController pop_ups_controller)
+	{
+		go.AddComponent<BoxCollider>();
+		ClickSender click_sender = go.AddComponent<ClickSender>();
+		click_sender.click_sender_event.panel_id = panel_id;
+		click_sender.MouseClick += pop_ups_controller.ShowPanel;
 	}
 
 	// A level's placeholder: its number, background, bottom and stars, its tutorial arrow, "new" animation and avatar.
@@ -377,8 +390,7 @@ public static class MapScene
 	// A row of the life shop: a button with a checkbox, its text, price, background and icon.
 	static GameObject BuyLifeSlot(GameObject panel, string name)
 	{
-		GameObject go = SceneBuilder.Button(panel, name).gameObject;
-		go.AddComponent<UICheckbox>();
+		GameObject go = SceneBuilder.ShopSlot(panel, name);
 		BuyLifeSlot slot = go.AddComponent<BuyLifeSlot>();
 		slot.info = SceneBuilder.Label(go, "Info", "").gameObject;
 		slot.price = SceneBuilder.Label(go, "Price", "").gameObject;

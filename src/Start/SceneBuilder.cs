@@ -150,13 +150,22 @@ public static class SceneBuilder
 	// A shop's package row: a button with a checkbox, the package's text and price, and its coin or cash icon.
 	public static GameObject BuySlot(GameObject panel, string name)
 	{
-		GameObject slot_go = Button(panel, name).gameObject;
-		slot_go.AddComponent<UICheckbox>();
+		GameObject slot_go = ShopSlot(panel, name);
 		BuySlot slot = slot_go.AddComponent<BuySlot>();
 		slot.info = Label(slot_go, "Info", "").gameObject;
 		slot.price = Label(slot_go, "Price", "").gameObject;
 		slot.coin_icon = Sprite(slot_go, "CoinIcon", "coin_icon").gameObject;
 		slot.cash_icon = Sprite(slot_go, "CashIcon", "cash_icon").gameObject;
+		return slot_go;
+	}
+
+	// A shop's row as the shops click and check it: a collider, a ClickSender (no label) and a checkbox.
+	public static GameObject ShopSlot(GameObject panel, string name)
+	{
+		GameObject slot_go = Add(panel, name);
+		slot_go.AddComponent<BoxCollider>();
+		slot_go.AddComponent<ClickSender>();
+		slot_go.AddComponent<UICheckbox>();
 		return slot_go;
 	}
 

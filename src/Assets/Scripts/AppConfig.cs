@@ -28,7 +28,8 @@ public class AppConfig : MonoBehaviour
 	public string SAVE_USER_DATA_METHOD = "saveUserData";
 
 	public string app_version = "1.0";
-	public string PRODUCT_ID = "solitaire_atlantis_package_";
+	// The store SKU is PRODUCT_ID + the package id: the shops and AppModel read the id back after the SKU's last ".".
+	public string PRODUCT_ID = "com.solitaireatlantis.package.";
 	public string SUPPORT_EMAIL = string.Empty;
 	public string FACEBOOK_PAGE_ID = string.Empty;
 	public string LEVELS_VERSION = string.Empty;
