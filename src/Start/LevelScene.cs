@@ -469,7 +469,7 @@ public static class LevelScene
 			task.description = SceneBuilder.Label(task.gameObject, "Description", "");
 			result.tasks[i] = task;
 		}
-		result.friends_list_go = SceneBuilder.Add<UIPanel>(result.gameObject, "FriendsList").gameObject;
+		result.friends_list_go = SceneBuilder.FriendsList(result.gameObject).gameObject;
 		ClickSender close = SceneBuilder.Button(result.gameObject, "Close");
 		close.colliding_sprite = SceneBuilder.Sprite(close.gameObject, "Background", "btn_close").gameObject;
 		result.close_btn = close.gameObject;

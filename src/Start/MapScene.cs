@@ -65,6 +65,8 @@ public static class MapScene
 		hud.lives_time_label = SceneBuilder.Label(hud_go, "LivesTime", "");
 		ClickSender gifts = SceneBuilder.Button(hud_go, "Gifts");
 		gifts.gameObject.AddComponent<GiftsButtonManager>().counter = SceneBuilder.Label(gifts.gameObject, "Counter", "");
+		gifts.click_sender_event.panel_id = "gifts";
+		gifts.MouseClick += pop_ups_controller.ShowPanel;
 		intro.hud = hud_go;
 
 		Settings(root, pop_ups);
@@ -299,6 +301,13 @@ public static class MapScene
 		coins.slot_4_btn = SceneBuilder.BuySlot(coins_go, "Slot4");
 		coins.slot_5_btn = SceneBuilder.BuySlot(coins_go, "Slot5");
 
+		Gifts gifts = SceneBuilder.AddInactive(pop_ups, "gifts").AddComponent<Gifts>();
+		gifts.close_btn = SceneBuilder.Button(gifts.gameObject, "Close").gameObject;
+		gifts.grid = SceneBuilder.Add<UIGrid>(gifts.gameObject, "Grid");
+		GiftGiveTab give_tab = SceneBuilder.Add<GiftGiveTab>(gifts.gameObject, "GiveTab");
+		give_tab.sprites = new UISprite[] { SceneBuilder.Sprite(give_tab.gameObject, "Life", "life_1") };
+		gifts.gift_slot_pf = GiftSlotPrefab(SceneBuilder.AddInactive(gifts.gameObject, "Prefabs"));
+
 		SceneBuilder.ConnectionProblem(pop_ups);
 		// opened by the code, their scripts are not in the repository
 		SceneBuilder.AddInactive(pop_ups, "unlock_area");
@@ -371,6 +380,26 @@ public static class MapScene
 		booster.label = SceneBuilder.Label(button.gameObject, "Price", "");
 		booster.qty_txt_go = SceneBuilder.Label(button.gameObject, "Quantity", "").gameObject;
 		return booster;
+	}
+
+	// A gift's row: the sender's avatar and name, the gift's icon and title, its cooldown, and the accept button.
+	static GameObject GiftSlotPrefab(GameObject prefabs)
+	{
+		GameObject go = SceneBuilder.Prefab(prefabs, "gift");
+		PanelPositionInit panel_init = go.AddComponent<PanelPositionInit>();
+		panel_init.enabled = false;
+		GiftSlot slot = go.AddComponent<GiftSlot>();
+		slot.panelInit = panel_init;
+		slot.avatar = SceneBuilder.Add<UITexture>(go, "Avatar");
+		slot.icon = SceneBuilder.Sprite(go, "Icon", "");
+		slot.arrow = SceneBuilder.Sprite(go, "Arrow", "gift_arrow");
+		slot.title_txt = SceneBuilder.Label(go, "Title", "");
+		slot.info_txt = SceneBuilder.Label(go, "From", "");
+		slot.time_txt = SceneBuilder.Label(go, "Time", "");
+		ClickSender accept = SceneBuilder.Button(go, "Accept");
+		accept.colliding_sprite = SceneBuilder.Sprite(accept.gameObject, "Background", "btn_green").gameObject;
+		slot.accept_btn_go = accept.gameObject;
+		return go;
 	}
 
 	// A day of the daily bonus: its border, back and coin, and its labels.

@@ -22,6 +22,9 @@ namespace GameServer
 			public CallError(string message) : base(message) {}
 		}
 
+		// Where this server is reached ("http://localhost:port"): a Facebook player's photo is a blank image under its /resources.
+		public string BaseUrl = "";
+
 		// The target of the last call handled (Service.method), for the server's log.
 		public string LastTarget;
 
@@ -211,7 +214,7 @@ namespace GameServer
 			Amf3Object o = new Amf3Object();
 			o["userId"] = p.UserId;
 			o["username"] = p.Username;
-			o["photoPath"] = p.PhotoPath;
+			o["photoPath"] = p.PhotoPath == "" && p.UserType == "fb" ? BaseUrl + "/resources/avatars/square/" + p.UserId : p.PhotoPath;
 			o["value"] = 0;
 			o["treasures"] = p.Treasures;
 			o["overallScore"] = p.OverallScore;

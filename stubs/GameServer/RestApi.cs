@@ -1,4 +1,5 @@
-// Stand-in for the game server's REST side (outside service): /api (init, merge, payment checks), /stats, /resources images, /xpromo.
+// Stand-in for the game server's REST side (outside service): /api (init, merge, payment checks), /stats, /resources images, /xpromo,
+// and the game backend's Open Graph posts (/service_og_post.php/<action>), which the engine stand-in's WWW sends here.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,6 +79,11 @@ namespace GameServer
 				_state.Stats.Add(parts[1] + " " + fields);
 				JsonObject o = new JsonObject { ["status"] = "ok", ["method"] = parts[1], ["count"] = _state.Stats.Count };
 				return RestAnswer.Text(200, "application/json", o.ToJsonString());
+			}
+			if (parts.Length == 2 && parts[0] == "service_og_post.php" && method == "POST") {
+				string fields = string.Join("&", form.Select(kv => kv.Key + "=" + kv.Value));
+				_state.OgPosts.Add(parts[1] + " " + fields);
+				return RestAnswer.Text(200, "application/json", new JsonObject { ["status"] = "ok", ["action"] = parts[1] }.ToJsonString());
 			}
 			if (parts.Length == 4 && parts[0] == "resources") {
 				return new RestAnswer { ContentType = "image/png", Body = BlankPng(64, 64) };

@@ -46,6 +46,7 @@ namespace GameServer
 		public void Start(int port)
 		{
 			Port = port;
+			Gateway.BaseUrl = BaseUrl;
 			_listener = new HttpListener();
 			_listener.Prefixes.Add("http://localhost:" + port + "/");
 			_listener.Start();

@@ -99,6 +99,7 @@ namespace GameServer
 		public JsonObject ServerConfig;    // the server's own rules (start coins, lives, rewards)
 		public JsonObject Xpromo;          // platform -> {game_name, text}
 		public List<string> Stats = new List<string>();   // "method field=value&..." of each stats post
+		public List<string> OgPosts = new List<string>(); // "action field=value&..." of each Open Graph post
 		public string LevelsVersion;
 		public Func<double> Clock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
 		int _nextMobiId = 1;

@@ -70,11 +70,12 @@ namespace Prime31
 			if (path == "me/invitable_friends")
 				return Data(Friends(FacebookAndroid.invitableFriends));
 			if (path == "me/apprequests")
-				return Data(FacebookAndroid.appRequests.FindAll(r => (string)((Dictionary<string, object>)r["to"])["id"] == FacebookAndroid.userId).ConvertAll(r => (object)r));
+				return Data(FacebookAndroid.AppRequests().FindAll(r => (string)((Dictionary<string, object>)r["to"])["id"] == FacebookAndroid.userId).ConvertAll(r => (object)r));
 
 			bool delete = verb == HTTPVerb.POST && parameters != null && parameters.ContainsKey("method") && parameters["method"].ToString() == "delete";
-			if (delete && FacebookAndroid.appRequests.RemoveAll(r => (string)r["id"] == path) > 0)
+			if (delete && FacebookAndroid.AppRequests().RemoveAll(r => (string)r["id"] == path) > 0)
 			{
+				FacebookAndroid.SaveRequests();
 				Dictionary<string, object> answer = new Dictionary<string, object>();
 				answer["success"] = true;
 				return answer;

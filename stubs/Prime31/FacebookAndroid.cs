@@ -2,7 +2,8 @@
 // Settings (environment): FB_USER_ID, FB_USER_NAME (the user; with no FB_USER_ID login fails), FB_FRIENDS and
 // FB_INVITABLE_FRIENDS ("id:name,id:name"), FB_PICTURE_URL (avatar address, "{0}" = user id; empty: no avatars).
 // The session is cached in a file under Application.persistentDataPath, as the SDK caches its token on the device.
-// Dialogs are recorded in `dialogs` and printed; game requests are kept in `appRequests` for the graph stand-in.
+// Dialogs are recorded in `dialogs` and printed; game requests are kept in `AppRequests()` for the graph stand-in, in a file under
+// the same folder, so that a recipient signed in on this device later finds them, as Facebook keeps them for him.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,7 +20,8 @@ namespace Prime31
 		public static string pictureUrl = Setting("FB_PICTURE_URL");
 
 		public static List<object> dialogs = new List<object>();
-		public static List<Dictionary<string, object>> appRequests = new List<Dictionary<string, object>>();
+		static List<Dictionary<string, object>> _appRequests = new List<Dictionary<string, object>>();
+		static string _requestsFrom;
 
 		static string _token;
 		static List<string> _permissions = new List<string>();
@@ -36,13 +38,13 @@ namespace Prime31
 			return Path.Combine(Application.persistentDataPath, "facebook_session.txt");
 		}
 
-		// Reads the cached session once per data folder: line 1 the user id, line 2 the token, line 3 the permissions.
+		// Reads the cached session once per data folder and user: line 1 the user id, line 2 the token, line 3 the permissions.
 		static void LoadSession()
 		{
 			string file = SessionFile();
-			if (_loadedFrom == file)
+			if (_loadedFrom == file + "\n" + userId)
 				return;
-			_loadedFrom = file;
+			_loadedFrom = file + "\n" + userId;
 			_token = null;
 			_permissions = new List<string>();
 			if (!File.Exists(file))
@@ -131,17 +133,61 @@ namespace Prime31
 		{
 			dialogs.Add(content);
 			EngineHost.Log("[Facebook] game request dialog to " + string.Join(",", content.recipients.ToArray()) + ": \"" + content.message + "\" " + content.data);
-			_requestCount++;
+			List<Dictionary<string, object>> requests = AppRequests();
 			foreach (string recipient in content.recipients)
 			{
 				Dictionary<string, object> request = new Dictionary<string, object>();
-				request["id"] = _requestCount + "_" + recipient;
+				request["id"] = (requests.Count + ++_requestCount) + "_" + recipient;
 				request["message"] = content.message;
 				request["data"] = content.data;
 				request["from"] = User(userId, userName);
 				request["to"] = User(recipient, FriendName(recipient));
-				appRequests.Add(request);
+				requests.Add(request);
 			}
+			SaveRequests();
+		}
+
+		static string RequestsFile()
+		{
+			return Path.Combine(Application.persistentDataPath, "facebook_requests.txt");
+		}
+
+		// The app requests kept on this device, read once per data folder: a line each with the id, the sender's id and name, the
+		// recipient's id and name, the message and the data, separated by tabs.
+		internal static List<Dictionary<string, object>> AppRequests()
+		{
+			string file = RequestsFile();
+			if (_requestsFrom == file)
+				return _appRequests;
+			_requestsFrom = file;
+			_appRequests = new List<Dictionary<string, object>>();
+			if (File.Exists(file))
+				foreach (string line in File.ReadAllLines(file))
+				{
+					string[] f = line.Split('\t');
+					if (f.Length < 7)
+						continue;
+					Dictionary<string, object> request = new Dictionary<string, object>();
+					request["id"] = f[0];
+					request["from"] = User(f[1], f[2]);
+					request["to"] = User(f[3], f[4]);
+					request["message"] = f[5];
+					request["data"] = f[6];
+					_appRequests.Add(request);
+				}
+			return _appRequests;
+		}
+
+		internal static void SaveRequests()
+		{
+			List<string> lines = new List<string>();
+			foreach (Dictionary<string, object> r in AppRequests())
+			{
+				Dictionary<string, object> from = (Dictionary<string, object>)r["from"];
+				Dictionary<string, object> to = (Dictionary<string, object>)r["to"];
+				lines.Add(string.Join("\t", new string[] { (string)r["id"], (string)from["id"], (string)from["name"], (string)to["id"], (string)to["name"], (string)r["message"], (string)r["data"] }));
+			}
+			File.WriteAllLines(RequestsFile(), lines.ToArray());
 		}
 
 		internal static Dictionary<string, object> User(string id, string name)

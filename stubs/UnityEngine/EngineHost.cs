@@ -17,6 +17,19 @@ namespace UnityEngine
 		public static int ScreenHeight = 800;
 		public static string DeviceId;
 		public static string Version = "1.0";
+		// Hosts whose requests WWW sends to another address instead ("host=http://localhost:8090,..."; UNITY_HOST_REDIRECTS).
+		public static Dictionary<string, string> HostRedirects = Redirects(Environment.GetEnvironmentVariable("UNITY_HOST_REDIRECTS") ?? "");
+
+		static Dictionary<string, string> Redirects(string setting)
+		{
+			Dictionary<string, string> redirects = new Dictionary<string, string>();
+			foreach (string pair in setting.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				int eq = pair.IndexOf('=');
+				if (eq > 0) redirects[pair.Substring(0, eq).Trim()] = pair.Substring(eq + 1).Trim().TrimEnd('/');
+			}
+			return redirects;
+		}
 
 		// Where Debug.* lines go (standard error by default) and the errors/exceptions logged since Reset.
 		public static TextWriter DebugOutput = System.Console.Error;

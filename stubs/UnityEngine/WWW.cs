@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.WWW and WWWForm (Unity engine): real HTTP through System.Net.Http. The request runs at once; the frame
-// loop waits for it at the end of the frame, and only then is it done, so a run gives the same result every time.
+// loop waits for it at the end of the frame, and only then is it done, so a run gives the same result every time. A request for a host
+// named in EngineHost.HostRedirects goes to the address given there instead.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -24,6 +25,9 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
+			Uri uri = new Uri(url);
+			string redirect;
+			if (EngineHost.HostRedirects.TryGetValue(uri.Host, out redirect)) url = redirect + uri.PathAndQuery;
 			HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
 			if (postData != null) request.Content = new ByteArrayContent(postData);
 			bool contentType = false;

@@ -44,6 +44,7 @@ public abstract class GameTest : IDisposable
 	{
 		_server.Stop();
 		Prime31.FacebookAndroid.userId = null;
+		Prime31.FacebookAndroid.friends = Prime31.FacebookAndroid.invitableFriends = Prime31.FacebookAndroid.pictureUrl = "";
 		EngineHost.Reset();
 	}
 

@@ -727,6 +727,7 @@ public class ApplicationInitCommand : MonoBehaviour
 				
 				if(AppModel.Instance.user_type != "guest"){
 						FacebookController.Instance.GetFBFriends();
+						FacebookController.Instance.GetFBInvitableFriends();
 				}
 				
 				AppModel.Instance.InitPricing();

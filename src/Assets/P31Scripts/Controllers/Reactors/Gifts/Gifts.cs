@@ -3,7 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 // The gifts pop-up: one GiftSlot row per pending gift (PlayerModel.gifts_pending). A row is locked, with its cooldown
-// counting down, while the player has already received the most gifts of that kind allowed in the cooldown.
+// counting down, while the player has already received the most gifts of that kind allowed in the cooldown. Accepting one
+// deletes its Facebook request and gives what it holds: a life (up to the life slots) or a booster to the player's items.
 public class Gifts : MonoBehaviour {
 	
 	public GameObject gift_slot_pf;
@@ -54,11 +55,50 @@ public class Gifts : MonoBehaviour {
 				}
 			}
 			slot.Lock(locked);
+			slot.click_sender.click_sender_event.id = gift.request_id;
+			slot.click_sender.MouseClick -= Accept;
+			slot.click_sender.MouseClick += Accept;
 			
 			_slots.Add(slot);
 		}
 		
 		grid.Reposition();
+	}
+	
+	// cse.id is the gift's request id. The kind's count received in its cooldown goes up, which may lock its other rows.
+	void Accept(ClickSenderEvent cse) {
+		GiftVO gift = PlayerModel.Instance.gifts_pending.Find(g => g.request_id == cse.id);
+		if(gift == null) return;
+		
+		FacebookController.Instance.DeleteAppRequest(gift.request_id);
+		PlayerModel.Instance.RemovePendingGift(gift.request_id);
+		
+		PlayerVO player = PlayerModel.Instance.player;
+		if(gift.label == AppConfig.Instance.GIFT_LIFE) {
+			player.lives = Mathf.Min(player.lives + gift.quantity, player.life_slots);
+		} else {
+			string booster = gift.label == AppConfig.Instance.GIFT_DWARF ? AppConfig.BOOST_DWARF : gift.label == AppConfig.Instance.GIFT_ELF ? AppConfig.BOOST_ELF : AppConfig.BOOST_WIZARD;
+			AppModel.Instance.items_library[booster].quantity += gift.quantity;
+		}
+		
+		double now = ChronoModel.Instance.current_time;
+		GiftVO received;
+		if(!PlayerModel.Instance.gifts_received.TryGetValue(gift.label, out received)) {
+			received = new GiftVO();
+			received.label = gift.label;
+			PlayerModel.Instance.gifts_received.Add(gift.label, received);
+		}
+		received.cooldown = AppConfig.Instance.giftsCooldowns[gift.label];
+		received.max_quantity = AppConfig.Instance.giftsMaxQnt[gift.label];
+		if(received.localTimeCounterFinish <= now) {
+			received.quantity = 0;
+			received.localTimeCounterFinish = now + received.cooldown;
+		}
+		received.quantity += gift.quantity;
+		
+		PlayerModel.Instance.Updated();
+		AppConfig.Instance.giftsButton.SetCount();
+		RefreshGiftsList();
 	}
 	
 	void CloseMe(ClickSenderEvent cse) {
