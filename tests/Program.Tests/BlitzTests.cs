@@ -10,17 +10,9 @@ public class BlitzTests : GameTest
 
 	public BlitzTests() : base(Device) {}
 
-	static string Screen() { return EngineHost.ScreenText(); }
-
 	static Deck Deck() { return UnityEngine.Object.FindObjectOfType<Deck>(); }
 
 	static TableCardsContainer Table() { return UnityEngine.Object.FindObjectOfType<TableCardsContainer>(); }
-
-	static bool Shown(string panel)
-	{
-		GameObject go = EngineHost.FindTarget("Pop Ups Controller/" + panel);
-		return go != null && go.activeInHierarchy;
-	}
 
 	// The seconds the timer shows.
 	static int TimeLeft()
@@ -52,7 +44,7 @@ public class BlitzTests : GameTest
 	[Fact]
 	public void ABlitzLevelDealsItsColumnsPlaysIntoItsSlotsAndEndsOnTime()
 	{
-		StartLevel(Device, 4);
+		StartLevel(4);
 		string screen = Screen();
 		Assert.Contains("Deck/Slot1/card(Clone)/Face [", screen);
 		Assert.Contains("Deck/Slot2/Lock [slot_lock]", screen);
@@ -82,7 +74,7 @@ public class BlitzTests : GameTest
 	[Fact]
 	public void AnOpenSlotTakesTheCardsThatMatchItsOwnAndTheTimeLineGivesItsBonus()
 	{
-		StartLevel(Device, 4);
+		StartLevel(4);
 		Play(Active(true), Deck().slot_1);
 		string open = Deck().slot_1.OpenCardFace();
 		Card card = Array.Find(Table()._cards, c => !c.killed && c.activated && !new CardOperations().CompareCards(c.getFace(), open));
@@ -106,7 +98,7 @@ public class BlitzTests : GameTest
 	[Fact]
 	public void EnoughPointsWhenTheTimeRunsOutWinTheLevel()
 	{
-		GameServer.Player player = StartLevel(Device, 4);
+		GameServer.Player player = StartLevel(4);
 		Play(Active(false), Deck().slot_1);
 		LevelModel.Instance.level.stars = new int[] { 10, 1000, 2000 };
 		EngineHost.Wait(TimeLeft() + 5f);

@@ -35,8 +35,6 @@ public class FriendsTests : GameTest
 		return friend;
 	}
 
-	static string Screen() { return EngineHost.ScreenText(); }
-
 	[Fact]
 	public void TheFriendsListOrdersFriendsByScoreWithThePlayerAndInvitesTheRestThenTheHeartSendsALife()
 	{

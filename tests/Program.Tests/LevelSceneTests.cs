@@ -30,8 +30,6 @@ public class LevelSceneTests : GameTest
 		EngineHost.Wait(3f);
 	}
 
-	static string Screen() { return EngineHost.ScreenText(); }
-
 	static Deck Deck() { return UnityEngine.Object.FindObjectOfType<Deck>(); }
 
 	static string OpenCard() { return Deck().OpenCardsValues()[0]; }
@@ -60,12 +58,6 @@ public class LevelSceneTests : GameTest
 	static void DrawAll()
 	{
 		while (Deck()._selected_card_id >= 0) Draw();
-	}
-
-	static bool Shown(string panel)
-	{
-		GameObject go = EngineHost.FindTarget("Pop Ups Controller/" + panel);
-		return go != null && go.activeInHierarchy;
 	}
 
 	// Plays the open matching cards, else draws, until the table is cleared or the deck is out; then the end of the level.

@@ -10,44 +10,10 @@ public class MapSceneTests : GameTest
 
 	public MapSceneTests() : base(Device) {}
 
-	// A new guest (who gets level 1); the server's record of him then changes as the test says.
-	GameServer.Player NewPlayer()
-	{
-		StartGame();
-		EngineHost.Click("GuestButton");
-		for (int i = 0; i < 600 && Application.loadedLevelName != "LevelScene"; i++) EngineHost.Frame();
-		GameServer.Player player = _server.Players[Device];
-		player.HiScores[1] = 150;
-		player.Stars[1] = 2;
-		player.MaxLevel = 2;
-		return player;
-	}
-
-	// The guest starts again: the map.
-	static void StartAgain()
-	{
-		StartGame();
-		EngineHost.Click("GuestButton");
-		for (int i = 0; i < 600 && Application.loadedLevelName != "MapScene"; i++) EngineHost.Frame();
-		EngineHost.Wait(3f);
-	}
-
-	static string Screen() { return EngineHost.ScreenText(); }
-
-	static bool Shown(string path)
-	{
-		GameObject go = EngineHost.FindTarget(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	[Fact]
 	public void TheMapShowsTheLevelsByProgressTheAvatarTheChestAndTheHud()
 	{
-		GameServer.Player player = NewPlayer();
-		player.HiScores[2] = 300;
-		player.Stars[2] = 3;
-		player.MaxLevel = 3;
-		StartAgain();
+		GameServer.Player player = PlayerOnMap(p => { p.HiScores[2] = 300; p.Stars[2] = 3; p.MaxLevel = 3; });
 
 		string screen = Screen();
 		Assert.Contains("Levels/level#1/Number \"1\"", screen);
@@ -67,8 +33,7 @@ public class MapSceneTests : GameTest
 	[Fact]
 	public void ALevelClickedOpensItsPreLevelOrWithNoLivesTheLifeShop()
 	{
-		GameServer.Player player = NewPlayer();
-		StartAgain();
+		GameServer.Player player = PlayerOnMap(p => {});
 
 		EngineHost.Click("Levels/level#2");
 		Assert.Equal(2, LevelModel.Instance.current_level);
@@ -77,7 +42,7 @@ public class MapSceneTests : GameTest
 
 		player.Lives = 0;
 		player.LivesTime = _server.State.Now;
-		StartAgain();
+		PlayerOnMap(p => {});
 		EngineHost.Click("Levels/level#2");
 		Assert.True(Shown("Pop ups panel/life"));
 	}
@@ -85,9 +50,7 @@ public class MapSceneTests : GameTest
 	[Fact]
 	public void TheDailyBonusOfTheSecondDayIsCollectedAndOffersTheDoubleBonus()
 	{
-		GameServer.Player player = NewPlayer();
-		player.LastBonusDay--;
-		StartAgain();
+		GameServer.Player player = PlayerOnMap(p => p.LastBonusDay--);
 
 		string screen = Screen();
 		Assert.Contains("bonus_daily/Day1/Amount \"50\"", screen);
@@ -102,7 +65,7 @@ public class MapSceneTests : GameTest
 		Assert.Contains("HUD/Coins \"" + player.Coins + "\"", Screen());
 
 		player.LastBonusDay--;
-		StartAgain();
+		PlayerOnMap(p => {});
 		EngineHost.Click("DoubleBonus/Buy");
 		Assert.Contains("permanent_booster/Name \"Double Bonus\"", Screen());
 	}
@@ -110,12 +73,7 @@ public class MapSceneTests : GameTest
 	[Fact]
 	public void WinningTheLastLevelOfAnAreaClaimsTheNextAndTheBalloonBringsThePlayerThere()
 	{
-		GameServer.Player player = NewPlayer();
-		player.AreasOwned.Add(1);
-		player.HiScores[4] = 200;
-		player.Stars[4] = 1;
-		player.MaxLevel = 4;
-		StartAgain();
+		GameServer.Player player = PlayerOnMap(p => { p.AreasOwned.Add(1); p.HiScores[4] = 200; p.Stars[4] = 1; p.MaxLevel = 4; });
 		EngineHost.Wait(5f);
 
 		Assert.Contains(2, player.AreasOwned);
@@ -127,13 +85,7 @@ public class MapSceneTests : GameTest
 	[Fact]
 	public void WithNoAreaLeftTheMoreLevelsSignShowsItsDate()
 	{
-		GameServer.Player player = NewPlayer();
-		player.AreasOwned.Add(2);
-		player.AreasOwned.Add(3);
-		player.HiScores[8] = 150;
-		player.Stars[8] = 2;
-		player.MaxLevel = 8;
-		StartAgain();
+		GameServer.Player player = PlayerOnMap(p => { p.AreasOwned.Add(2); p.AreasOwned.Add(3); p.HiScores[8] = 150; p.Stars[8] = 2; p.MaxLevel = 8; });
 
 		Assert.True(Shown("Pop ups panel/simple_message"));
 		string screen = Screen();
@@ -144,8 +96,7 @@ public class MapSceneTests : GameTest
 	[Fact]
 	public void AWonChestThrowsItsCoinsAndCashToTheHud()
 	{
-		NewPlayer();
-		StartAgain();
+		PlayerOnMap(p => {});
 		int coins = PlayerModel.Instance.player.coins;
 		int cash = PlayerModel.Instance.player.cash;
 		TreasureVO treasure = AppConfig.Instance.TREASURES[0];
@@ -163,8 +114,7 @@ public class MapSceneTests : GameTest
 	[Fact]
 	public void WhenTheLifeTimerRunsOutTheLivesAndTheirRefillTimeComeFromTheServer()
 	{
-		GameServer.Player player = NewPlayer();
-		StartAgain();
+		GameServer.Player player = PlayerOnMap(p => {});
 		Assert.Contains("HUD/Lives \"" + (player.LifeSlots - 1) + "\"", Screen());
 
 		int refill = _server.State.RefillTime;
@@ -185,8 +135,7 @@ public class MapSceneTests : GameTest
 	[Fact]
 	public void TheSettingsButtonsOpenTheirPagesSwitchTheLanguageAndTheConsole()
 	{
-		NewPlayer();
-		StartAgain();
+		PlayerOnMap(p => {});
 
 		EngineHost.Click("Settings/Like");
 		EngineHost.Click("Settings/Privacy");
@@ -212,8 +161,7 @@ public class MapSceneTests : GameTest
 	[Fact]
 	public void MoreGamesLoadsThePromotion()
 	{
-		NewPlayer();
-		StartAgain();
+		PlayerOnMap(p => {});
 
 		EngineHost.Click("Settings/MoreGames");
 		EngineHost.Wait(1f);

@@ -11,18 +11,6 @@ public class ObstacleTests : GameTest
 
 	public ObstacleTests() : base(Device) {}
 
-	void StartLevel(int number)
-	{
-		_player = StartLevel(Device, number);
-	}
-
-	static bool Shown(string panel)
-	{
-		GameObject go = EngineHost.FindTarget("Pop Ups Controller/" + panel);
-		return go != null && go.activeInHierarchy;
-	}
-
-	static string Screen() { return EngineHost.ScreenText(); }
 
 	static Deck Deck() { return UnityEngine.Object.FindObjectOfType<Deck>(); }
 
@@ -43,23 +31,23 @@ public class ObstacleTests : GameTest
 	[Fact]
 	public void EachCureCardFreesTheCardsItCures()
 	{
-		StartLevel(2);
+		_player = StartLevel(2);
 		Assert.Contains(Look(2) + "/Wax [wax]", Screen());
 		Assert.Contains(Look(4) + "/WaxCure [waxcure]", Screen());
 		Play(TableCard(4));
 		Assert.DoesNotContain(Look(2) + "/Wax", Screen());
 
-		StartLevel(3);
+		_player = StartLevel(3);
 		Assert.Contains(Look(3) + "/Ice [ice]", Screen());
 		Play(TableCard(6));
 		Assert.DoesNotContain(Look(3) + "/Ice", Screen());
 
-		StartLevel(5);
+		_player = StartLevel(5);
 		Assert.Contains(Look(2) + "/Sand [sand]", Screen());
 		Play(TableCard(7));
 		Assert.DoesNotContain(Look(2) + "/Sand", Screen());
 
-		StartLevel(6);
+		_player = StartLevel(6);
 		Assert.Contains(Look(3) + "/Infected [infected]", Screen());
 		Play(TableCard(8));
 		Assert.DoesNotContain(Look(3) + "/Infected", Screen());
@@ -68,7 +56,7 @@ public class ObstacleTests : GameTest
 	[Fact]
 	public void TheCureButtonCuresForCashAndIsGreyedWithNothingToCure()
 	{
-		StartLevel(5);
+		_player = StartLevel(5);
 		int cash = _player.Cash;
 		Assert.Contains("HUD/Cure1 [booster_icon_cure_all_sand]", Screen());
 		EngineHost.Click("HUD/Cure1");
@@ -84,7 +72,7 @@ public class ObstacleTests : GameTest
 	[Fact]
 	public void ACobwebCardIsPlayedTwiceAndWoodComesWithDraws()
 	{
-		StartLevel(7);
+		_player = StartLevel(7);
 		Assert.Contains(Look(1) + "/Cobweb [cobweb]", Screen());
 		Play(TableCard(6));
 		Play(TableCard(5));
@@ -95,7 +83,7 @@ public class ObstacleTests : GameTest
 		Play(cobweb);
 		Assert.True(cobweb.killed);
 
-		StartLevel(8);
+		_player = StartLevel(8);
 		Assert.Contains(Look(0) + "/Wood [wood_2]", Screen());
 		Play(TableCard(8));
 		Assert.Contains(Look(0) + "/Wood [wood_1]", Screen());
@@ -107,7 +95,7 @@ public class ObstacleTests : GameTest
 	[Fact]
 	public void TheJokerAndAWildCardArePlayedOnTheSlot()
 	{
-		StartLevel(7);
+		_player = StartLevel(7);
 		EngineHost.Wait(2f);
 		Assert.Contains("Jokers/Quantity/Label \"x1\"", Screen());
 		EngineHost.Click("Jokers/JokerButton");
@@ -135,7 +123,7 @@ public class ObstacleTests : GameTest
 	[Fact]
 	public void TheHudHelpersChangeTheOpenCardShowStrikeAndRemoveCards()
 	{
-		StartLevel(2);
+		_player = StartLevel(2);
 		_player.Items[AppConfig.BOOST_WIZARD] = 1;
 		AppModel.Instance.items_library[AppConfig.BOOST_WIZARD].quantity = 1;
 		TableWithCards table = UnityEngine.Object.FindObjectOfType<TableWithCards>();
@@ -169,7 +157,7 @@ public class ObstacleTests : GameTest
 	[Fact]
 	public void AnIncidentalBoosterShowsAfterItsMovesAndFiresWhenItsCardIsPlayed()
 	{
-		StartLevel(2);
+		_player = StartLevel(2);
 		LevelModel.Instance.level.i_b_percent = new int[] { 100, 0, 0 };
 		IncidentalBoosterController controller = UnityEngine.Object.FindObjectOfType<IncidentalBoosterController>();
 		controller.Init();
@@ -188,7 +176,7 @@ public class ObstacleTests : GameTest
 	[Fact]
 	public void TheFriendHelperComesAtItsThresholdAndBringsItsCards()
 	{
-		StartLevel(5);
+		_player = StartLevel(5);
 		FriendHelperVO helper = AppConfig.Instance.FRIEND_HELPER[5];
 		helper.chance = 100;
 		Deck deck = Deck();
@@ -204,7 +192,7 @@ public class ObstacleTests : GameTest
 	[Fact]
 	public void TheInLevelTutorialOfLevelSevenUsesTheWizardForFree()
 	{
-		StartLevel(7);
+		_player = StartLevel(7);
 		EngineHost.Wait(2f);
 		int cash = _player.Cash;
 		Assert.Contains("tutorial_panel/Text/Title \"Wizard\"", Screen());

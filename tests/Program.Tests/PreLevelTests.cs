@@ -11,32 +11,6 @@ public class PreLevelTests : GameTest
 
 	public PreLevelTests() : base(Device) {}
 
-	// A guest who played level 1 (the server's record then changes as the test says) starts again on the map.
-	GameServer.Player PlayerOnMap(Action<GameServer.Player> change)
-	{
-		StartGame();
-		EngineHost.Click("GuestButton");
-		for (int i = 0; i < 600 && Application.loadedLevelName != "LevelScene"; i++) EngineHost.Frame();
-		GameServer.Player player = _server.Players[Device];
-		player.HiScores[1] = 150;
-		player.Stars[1] = 2;
-		player.MaxLevel = 2;
-		change(player);
-		StartGame();
-		EngineHost.Click("GuestButton");
-		for (int i = 0; i < 600 && Application.loadedLevelName != "MapScene"; i++) EngineHost.Frame();
-		EngineHost.Wait(3f);
-		return player;
-	}
-
-	static string Screen() { return EngineHost.ScreenText(); }
-
-	static bool Shown(string path)
-	{
-		GameObject go = EngineHost.FindTarget(path);
-		return go != null && go.activeInHierarchy;
-	}
-
 	[Fact]
 	public void ChosenAndBoughtBoostersGoIntoTheLevel()
 	{
@@ -125,11 +99,7 @@ public class PreLevelTests : GameTest
 		Assert.Equal(50 - item.price, PlayerModel.Instance.player.cash);
 		Assert.False(Shown("Pop ups panel/permanent_booster"));
 
-		player.LastBonusDay--;
-		StartGame();
-		EngineHost.Click("GuestButton");
-		for (int i = 0; i < 600 && Application.loadedLevelName != "MapScene"; i++) EngineHost.Frame();
-		EngineHost.Wait(3f);
+		PlayerOnMap(p => p.LastBonusDay--);
 		GameObject.Find("Pop ups panel").GetComponent<PopUpsController>().ShowPanel(new ClickSenderEvent { panel_id = "permanent_booster", id = AppConfig.BOOST_UNDO });
 		EngineHost.Click("permanent_booster/Buy");
 		Assert.True(Shown("Pop ups panel/cash"));

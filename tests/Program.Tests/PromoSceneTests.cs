@@ -12,23 +12,6 @@ public class PromoSceneTests : GameTest
 
 	public PromoSceneTests() : base(Device) {}
 
-	// A guest who played level 1 (the server's record then changes as the test says) starts again on the map.
-	void PlayerOnMap(Action<GameServer.Player> change)
-	{
-		StartGame();
-		EngineHost.Click("GuestButton");
-		for (int i = 0; i < 600 && Application.loadedLevelName != "LevelScene"; i++) EngineHost.Frame();
-		GameServer.Player player = _server.Players[Device];
-		player.HiScores[1] = 150;
-		player.Stars[1] = 2;
-		player.MaxLevel = 2;
-		change(player);
-		StartGame();
-		EngineHost.Click("GuestButton");
-		for (int i = 0; i < 600 && Application.loadedLevelName != "MapScene"; i++) EngineHost.Frame();
-		EngineHost.Wait(3f);
-	}
-
 	string Answer(string key) { return (string)_server.State.Xpromo["android"][key]; }
 
 	[Fact]

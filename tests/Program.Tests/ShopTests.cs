@@ -14,27 +14,6 @@ public class ShopTests : GameTest
 
 	public ShopTests() : base(Device) {}
 
-	// A guest who played level 1 (the server's record then changes as the test says) starts again on the map.
-	GameServer.Player PlayerOnMap(Action<GameServer.Player> change)
-	{
-		if (!_server.Players.ContainsKey(Device))
-		{
-			StartGame();
-			EngineHost.Click("GuestButton");
-			for (int i = 0; i < 600 && Application.loadedLevelName != "LevelScene"; i++) EngineHost.Frame();
-			_server.Players[Device].HiScores[1] = 150;
-			_server.Players[Device].Stars[1] = 2;
-			_server.Players[Device].MaxLevel = 2;
-		}
-		GameServer.Player player = _server.Players[Device];
-		change(player);
-		StartGame();
-		EngineHost.Click("GuestButton");
-		for (int i = 0; i < 600 && Application.loadedLevelName != "MapScene"; i++) EngineHost.Frame();
-		EngineHost.Wait(3f);
-		return player;
-	}
-
 	// A new player in level 1 (with the facebook_id given, a Facebook player), out of deck cards and of cash: the end offer's Buy
 	// opens the cash shop.
 	GameServer.Player CashShopOverTheEndOffer(string facebook_id)
@@ -62,14 +41,6 @@ public class ShopTests : GameTest
 		Assert.True(Shown("end_booster"));
 		Assert.True(Shown("cash"));
 		return _server.Players[facebook_id ?? Device];
-	}
-
-	static string Screen() { return EngineHost.ScreenText(); }
-
-	static bool Shown(string path)
-	{
-		GameObject go = EngineHost.FindTarget(path);
-		return go != null && go.activeInHierarchy;
 	}
 
 	// Selects the shop's slot and buys it; the purchase that the game consumed, if any.

@@ -26,9 +26,11 @@ public abstract class GameTest : IDisposable
 {
 	protected GameServer.Server _server;
 	protected string _data_path;
+	protected string _device;
 
 	protected GameTest(string device)
 	{
+		_device = device;
 		int port = Ports.Free();
 		_server = new GameServer.Server();
 		_server.Start(port);
@@ -58,22 +60,40 @@ public abstract class GameTest : IDisposable
 		EngineHost.Wait(1f);
 	}
 
-	// A guest who owns every area and has reached the level starts it as the map's Play starts it; the level's pop-ups are closed.
-	protected GameServer.Player StartLevel(string device, int number)
+	protected static string Screen() { return EngineHost.ScreenText(); }
+
+	// The object (a whole path, its end or a name) is shown.
+	protected static bool Shown(string path)
 	{
-		StartGame();
-		EngineHost.Click("GuestButton");
-		for (int i = 0; i < 600 && Application.loadedLevelName != "LevelScene"; i++) EngineHost.Frame();
-		GameServer.Player player = _server.Players[device];
-		player.HiScores[1] = 150;
-		player.Stars[1] = 2;
-		player.MaxLevel = number;
-		player.AreasOwned.Add(2);
-		player.AreasOwned.Add(3);
+		GameObject go = EngineHost.FindTarget(path);
+		return go != null && go.activeInHierarchy;
+	}
+
+	// A guest who played level 1 (the server's record then changes as the test says) starts again on the map.
+	protected GameServer.Player PlayerOnMap(Action<GameServer.Player> change)
+	{
+		if (!_server.Players.ContainsKey(_device))
+		{
+			StartGame();
+			EngineHost.Click("GuestButton");
+			for (int i = 0; i < 600 && Application.loadedLevelName != "LevelScene"; i++) EngineHost.Frame();
+			_server.Players[_device].HiScores[1] = 150;
+			_server.Players[_device].Stars[1] = 2;
+			_server.Players[_device].MaxLevel = 2;
+		}
+		GameServer.Player player = _server.Players[_device];
+		change(player);
 		StartGame();
 		EngineHost.Click("GuestButton");
 		for (int i = 0; i < 600 && Application.loadedLevelName != "MapScene"; i++) EngineHost.Frame();
-		EngineHost.Wait(1f);
+		EngineHost.Wait(3f);
+		return player;
+	}
+
+	// That guest, who owns every area and has reached the level, starts it as the map's Play starts it; its pop-ups are closed.
+	protected GameServer.Player StartLevel(int number)
+	{
+		GameServer.Player player = PlayerOnMap(p => { p.MaxLevel = number; p.AreasOwned.Add(2); p.AreasOwned.Add(3); });
 		LevelModel.Instance.current_level = number;
 		LevelModel.Instance.level = AppModel.Instance.levels_library[number - 1];
 		LevelModel.Instance.level.InitLevelData();
@@ -81,7 +101,7 @@ public abstract class GameTest : IDisposable
 		EngineHost.LoadScene("LevelScene");
 		EngineHost.Wait(2f);
 		foreach (string panel in new string[] { "tutorial", "task_panel" })
-			if (EngineHost.FindTarget("Pop Ups Controller/" + panel).activeInHierarchy) EngineHost.Click("Pop Ups Controller/" + panel + "/Play");
+			if (Shown("Pop Ups Controller/" + panel)) EngineHost.Click("Pop Ups Controller/" + panel + "/Play");
 		EngineHost.Wait(3f);
 		return player;
 	}
