@@ -210,10 +210,7 @@ public static class LevelScene
 		tutorial.joker = joker_container;
 		tutorial.arrow = SceneBuilder.AddInactive(tutorial.gameObject, "Arrow").AddComponent<UISprite>().transform;
 		tutorial.arrow.GetComponent<UISprite>().spriteName = "tutorial_arrow";
-		tutorial.textPanel = SceneBuilder.Add<TutorialTextPanelManager>(tutorial.gameObject, "Text");
-		tutorial.textPanel.title = SceneBuilder.Label(tutorial.textPanel.gameObject, "Title", "");
-		tutorial.textPanel.description = SceneBuilder.Label(tutorial.textPanel.gameObject, "Description", "");
-		tutorial.textPanel.background = SceneBuilder.Sprite(tutorial.textPanel.gameObject, "Background", "tutorial_text_bg");
+		tutorial.textPanel = SceneBuilder.TutorialText(tutorial.gameObject);
 		tutorial.tutorialCircle = SceneBuilder.AddInactive(tutorial.gameObject, "Circle").AddComponent<TutorialCircleManagerInLevel>();
 		tutorial.tutorialCircle.gameObject.AddComponent<BoxCollider>();
 		tutorial.tutorialCircle.gameObject.AddComponent<UISprite>().spriteName = "tutorial_circle";
@@ -381,12 +378,8 @@ public static class LevelScene
 	// The pop-up controller, its waiting veil and the level's panels, inactive until shown.
 	static PopUpsControllerGame PopUps(GameObject root, GameObject card_pf)
 	{
-		GameObject pop_ups = SceneBuilder.Add(root, "Pop Ups Controller");
-		PopUpsControllerGame pop_ups_controller = pop_ups.AddComponent<PopUpsControllerGame>();
-		pop_ups_controller.Audio_Source = pop_ups.AddComponent<AudioSource>();
-		WaitingManager waiting = SceneBuilder.AddInactive(pop_ups, "Waiting").AddComponent<WaitingManager>();
-		waiting.back = SceneBuilder.Sprite(waiting.gameObject, "Back", "black").gameObject;
-		pop_ups_controller.waiting = waiting;
+		PopUpsControllerGame pop_ups_controller = SceneBuilder.PopUpsController<PopUpsControllerGame>(root, "Pop Ups Controller");
+		GameObject pop_ups = pop_ups_controller.gameObject;
 
 		Tutorial tutorial = SceneBuilder.AddInactive(pop_ups, "tutorial").AddComponent<Tutorial>();
 		tutorial.pop_ups_controller_go = pop_ups;

@@ -225,12 +225,8 @@ public static class MapScene
 	// The pop-up controller, its waiting veil and the map's panels, inactive until shown.
 	static PopUpsController PopUps(GameObject root)
 	{
-		GameObject pop_ups = SceneBuilder.Add(root, "Pop ups panel");
-		PopUpsController pop_ups_controller = pop_ups.AddComponent<PopUpsController>();
-		pop_ups_controller.Audio_Source = pop_ups.AddComponent<AudioSource>();
-		WaitingManager waiting = SceneBuilder.AddInactive(pop_ups, "Waiting").AddComponent<WaitingManager>();
-		waiting.back = SceneBuilder.Sprite(waiting.gameObject, "Back", "black").gameObject;
-		pop_ups_controller.waiting = waiting;
+		PopUpsController pop_ups_controller = SceneBuilder.PopUpsController<PopUpsController>(root, "Pop ups panel");
+		GameObject pop_ups = pop_ups_controller.gameObject;
 
 		GameObject bonus_go = SceneBuilder.AddInactive(pop_ups, "bonus_daily");
 		bonus_go.AddComponent<RemoteManager>();
@@ -348,10 +344,7 @@ public static class MapScene
 		tutorial.preLevelPanel = pre_level;
 		tutorial.arrow = SceneBuilder.AddInactive(tutorial_go, "Arrow").AddComponent<UISprite>().transform;
 		tutorial.arrow.GetComponent<UISprite>().spriteName = "tutorial_arrow";
-		tutorial.textPanel = SceneBuilder.Add<TutorialTextPanelManager>(tutorial_go, "Text");
-		tutorial.textPanel.title = SceneBuilder.Label(tutorial.textPanel.gameObject, "Title", "");
-		tutorial.textPanel.description = SceneBuilder.Label(tutorial.textPanel.gameObject, "Description", "");
-		tutorial.textPanel.background = SceneBuilder.Sprite(tutorial.textPanel.gameObject, "Background", "tutorial_text_bg");
+		tutorial.textPanel = SceneBuilder.TutorialText(tutorial_go);
 		tutorial.tutorialCircle = SceneBuilder.AddInactive(tutorial_go, "Circle").AddComponent<TutorialCircleManager>();
 		tutorial.tutorialCircle.gameObject.AddComponent<BoxCollider>();
 		tutorial.tutorialCircle.gameObject.AddComponent<UISprite>().spriteName = "tutorial_circle";

@@ -56,6 +56,28 @@ public static class SceneBuilder
 		return click_sender;
 	}
 
+	// A scene's pop-up controller with its sound and its waiting veil; the panels go under it, inactive.
+	public static T PopUpsController<T>(GameObject root, string name) where T : PopUpsControllerBase
+	{
+		GameObject pop_ups = Add(root, name);
+		T pop_ups_controller = pop_ups.AddComponent<T>();
+		pop_ups_controller.Audio_Source = pop_ups.AddComponent<AudioSource>();
+		WaitingManager waiting = AddInactive(pop_ups, "Waiting").AddComponent<WaitingManager>();
+		waiting.back = Sprite(waiting.gameObject, "Back", "black").gameObject;
+		pop_ups_controller.waiting = waiting;
+		return pop_ups_controller;
+	}
+
+	// A tutorial's title and description on their background (TutorialTextPanelManager).
+	public static TutorialTextPanelManager TutorialText(GameObject tutorial_go)
+	{
+		TutorialTextPanelManager text = Add<TutorialTextPanelManager>(tutorial_go, "Text");
+		text.title = Label(text.gameObject, "Title", "");
+		text.description = Label(text.gameObject, "Description", "");
+		text.background = Sprite(text.gameObject, "Background", "tutorial_text_bg");
+		return text;
+	}
+
 	// A booster's price tip (TipPrice): its title, price, description and coin or cash icon.
 	public static GameObject TipPricePrefab(GameObject prefabs)
 	{

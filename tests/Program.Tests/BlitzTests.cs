@@ -10,8 +10,6 @@ public class BlitzTests : GameTest
 
 	public BlitzTests() : base(Device) {}
 
-	static Deck Deck() { return UnityEngine.Object.FindObjectOfType<Deck>(); }
-
 	static TableCardsContainer Table() { return UnityEngine.Object.FindObjectOfType<TableCardsContainer>(); }
 
 	// The seconds the timer shows.
@@ -26,15 +24,7 @@ public class BlitzTests : GameTest
 		return digit("Minutes") * 60 + digit("TenSeconds") * 10 + digit("Seconds");
 	}
 
-	// The slot's open card becomes one rank below the card, so that the card matches it there; then the card is played.
-	static void Play(Card card, Slot slot)
-	{
-		CardOperations rules = new CardOperations();
-		int rank = rules.IntForFace(card.getFace());
-		slot.ChangeOpenCard(AppConfig.Instance.CardValue(rank == 1 ? 12 : rank - 2));
-		Assert.True(EngineHost.Click(EngineHost.Path(card.gameObject)));
-		EngineHost.Wait(1f);
-	}
+	static void Play(Card card, Slot slot) { PlayOn(slot, card, 1f); }
 
 	static Card Active(bool key)
 	{

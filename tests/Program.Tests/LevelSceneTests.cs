@@ -30,8 +30,6 @@ public class LevelSceneTests : GameTest
 		EngineHost.Wait(3f);
 	}
 
-	static Deck Deck() { return UnityEngine.Object.FindObjectOfType<Deck>(); }
-
 	static string OpenCard() { return Deck().OpenCardsValues()[0]; }
 
 	// An open table card that matches the open card (or, with matching false, one that does not).

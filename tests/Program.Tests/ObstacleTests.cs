@@ -12,21 +12,11 @@ public class ObstacleTests : GameTest
 	public ObstacleTests() : base(Device) {}
 
 
-	static Deck Deck() { return UnityEngine.Object.FindObjectOfType<Deck>(); }
-
 	static Card TableCard(int index) { return UnityEngine.Object.FindObjectOfType<TableCardsContainer>()._cards[index]; }
 
 	static string Look(int index) { return EngineHost.Path(TableCard(index).gameObject); }
 
-	// The open card becomes one rank below the card, so that the card matches it; then the card is played.
-	static void Play(Card card)
-	{
-		CardOperations rules = new CardOperations();
-		int rank = rules.IntForFace(card.getFace());
-		Deck().slot_1.ChangeOpenCard(AppConfig.Instance.CardValue(rank == 1 ? 12 : rank - 2));
-		Assert.True(EngineHost.Click(EngineHost.Path(card.gameObject)));
-		EngineHost.Wait(3f);
-	}
+	static void Play(Card card) { PlayOn(Deck().slot_1, card, 3f); }
 
 	[Fact]
 	public void EachCureCardFreesTheCardsItCures()

@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
+using Xunit;
 
 // The engine stand-in is static: the tests run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -67,6 +68,18 @@ public abstract class GameTest : IDisposable
 	{
 		GameObject go = EngineHost.FindTarget(path);
 		return go != null && go.activeInHierarchy;
+	}
+
+	protected static Deck Deck() { return UnityEngine.Object.FindObjectOfType<Deck>(); }
+
+	// The slot's open card becomes one rank below the card, so that the card matches it there; then the card is played and the
+	// seconds given pass.
+	protected static void PlayOn(Slot slot, Card card, float seconds)
+	{
+		int rank = new CardOperations().IntForFace(card.getFace());
+		slot.ChangeOpenCard(AppConfig.Instance.CardValue(rank == 1 ? 12 : rank - 2));
+		Assert.True(EngineHost.Click(EngineHost.Path(card.gameObject)));
+		EngineHost.Wait(seconds);
 	}
 
 	// A guest who played level 1 (the server's record then changes as the test says) starts again on the map.
