@@ -379,6 +379,9 @@ public static class LevelScene
 	static PopUpsControllerGame PopUps(GameObject root, GameObject card_pf)
 	{
 		PopUpsControllerGame pop_ups_controller = SceneBuilder.PopUpsController<PopUpsControllerGame>(root, "Pop Ups Controller");
+		// the level switches the veil on as it starts (Game.cs) and uses only its spinner: no black back
+		Object.Destroy(pop_ups_controller.waiting.back);
+		pop_ups_controller.waiting.back = null;
 		GameObject pop_ups = pop_ups_controller.gameObject;
 
 		Tutorial tutorial = SceneBuilder.AddInactive(pop_ups, "tutorial").AddComponent<Tutorial>();
@@ -424,7 +427,9 @@ public static class LevelScene
 		end_booster.label_txt_go = SceneBuilder.Label(end_booster_go, "Title", "").gameObject;
 		end_booster.description_txt_go = SceneBuilder.Label(end_booster_go, "Description", "").gameObject;
 		end_booster.close_btn_go = SceneBuilder.Button(end_booster_go, "Close").gameObject;
-		end_booster.buy_btn_go = SceneBuilder.Button(end_booster_go, "Buy").gameObject;
+		ClickSender buy = SceneBuilder.Button(end_booster_go, "Buy");
+		buy.label_2_go = SceneBuilder.Label(buy.gameObject, "Price", "").gameObject;
+		end_booster.buy_btn_go = buy.gameObject;
 		end_booster.exit_btn_go = SceneBuilder.Button(end_booster_go, "Exit").gameObject;
 
 		ExitGame exit_game = SceneBuilder.AddInactive(pop_ups, "exit_game").AddComponent<ExitGame>();
@@ -437,6 +442,12 @@ public static class LevelScene
 
 		ResultPanel(pop_ups, "completed");
 		ResultPanel(pop_ups, "game_over");
+		FriendPassed friend_passed = SceneBuilder.AddInactive(pop_ups, "friendpassed").AddComponent<FriendPassed>();
+		friend_passed.pop_ups_controller_go = pop_ups;
+		friend_passed.name_label = SceneBuilder.Label(friend_passed.gameObject, "Name", "");
+		friend_passed.avatar = SceneBuilder.Add<UITexture>(friend_passed.gameObject, "Avatar");
+		friend_passed.share_btn = SceneBuilder.Button(friend_passed.gameObject, "Share").gameObject;
+		friend_passed.close_btn = SceneBuilder.Button(friend_passed.gameObject, "Close").gameObject;
 		SceneBuilder.BuyCash(pop_ups);
 		SceneBuilder.ConnectionProblem(pop_ups);
 		return pop_ups_controller;

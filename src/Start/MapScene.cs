@@ -236,7 +236,9 @@ public static class MapScene
 		bonus.daily_bonus_txt_go = SceneBuilder.Label(bonus_go, "DailyBonus", "").gameObject;
 		bonus.daily_amount_txt_go = SceneBuilder.Label(bonus_go, "Amount", "").gameObject;
 		bonus.close_btn_go = SceneBuilder.Button(bonus_go, "Close").gameObject;
-		bonus.collect_btn_go = SceneBuilder.Button(bonus_go, "Collect").gameObject;
+		ClickSender collect = SceneBuilder.Button(bonus_go, "Collect");
+		collect.label_2_go = SceneBuilder.Label(collect.gameObject, "Coins", "").gameObject;
+		bonus.collect_btn_go = collect.gameObject;
 		bonus.slot_1_go = DailyBonusSlot(bonus_go, "Day1", 1);
 		bonus.slot_2_go = DailyBonusSlot(bonus_go, "Day2", 2);
 		bonus.slot_3_go = DailyBonusSlot(bonus_go, "Day3", 3);
@@ -305,11 +307,21 @@ public static class MapScene
 		gifts.gift_slot_pf = GiftSlotPrefab(SceneBuilder.AddInactive(gifts.gameObject, "Prefabs"));
 
 		SceneBuilder.ConnectionProblem(pop_ups);
-		// opened by the code, their scripts are not in the repository
+		// opened by the code, its script is not in the repository
 		SceneBuilder.AddInactive(pop_ups, "unlock_area");
-		SceneBuilder.AddInactive(pop_ups, "simple_message");
-		SceneBuilder.AddInactive(pop_ups, "facebook_login");
+		SimpleMessage(pop_ups, "simple_message");
+		SimpleMessage(pop_ups, "facebook_login");
 		return pop_ups_controller;
+	}
+
+	// A plain pop-up: its close button calls the panel's OnClickClose, as NGUI's button message does.
+	static void SimpleMessage(GameObject pop_ups, string name)
+	{
+		GameObject go = SceneBuilder.AddInactive(pop_ups, name);
+		go.AddComponent<SimpleMessage>();
+		UIButtonMessage close = SceneBuilder.Add<UIButtonMessage>(go, "Close");
+		close.target = go;
+		close.functionName = "OnClickClose";
 	}
 
 	// The pre-level pop-up: the level, five booster buttons, the chosen boosters' slots, the booster tutorial and the friends list.

@@ -313,7 +313,8 @@ namespace GameServer
 			return null;
 		}
 
-		// saveUserData: best score and stars, cash/coins differences, chests, won wild cards, advancing to the next level.
+		// saveUserData: best score and stars, cash/coins differences, chests, won wild cards, advancing to the next level. The game
+		// saves only a won level, which gives back the life that its start took.
 		public void SaveLevel(Player p, int level, int score, int stars, int coinsDiff, int cashDiff, int treasuresAdded,
 			List<string> wildCards, out bool hasAdvanced, out int goldWon)
 		{
@@ -335,6 +336,7 @@ namespace GameServer
 				hasAdvanced = true;
 			}
 			p.CurrentLevel = p.MaxLevel;
+			SetLives(p, Math.Min(CurrentLives(p) + 1, p.LifeSlots));
 		}
 
 		// ---- payments ----

@@ -92,6 +92,34 @@ public class FriendsTests : GameTest
 	}
 
 	[Fact]
+	public void AWinThatPassesAFriendShowsHimThenSharesThePassAndGoesToTheMap()
+	{
+		Friend("fa", 100).MaxLevel = 1;
+		SignIn("fb", "Bob", "fa:Ann");
+		EngineHost.HostRedirects["www.game-backend.example"] = "http://localhost:" + _server.Port;
+		try
+		{
+			LevelModel.Instance.has_advanced_level = true;
+			PlayerModel.Instance.player.max_level = 2;
+			GameObject.Find("Pop Ups Controller").GetComponent<PopUpsControllerGame>().ShowPanel("completed");
+			EngineHost.Wait(1f);
+			EngineHost.Click("completed/Close");
+			Assert.Contains("friendpassed/Name \"Friend\"", Screen());
+
+			EngineHost.Click("friendpassed/Share");
+			EngineHost.Wait(1f);
+			Prime31.FacebookShareContent share = (Prime31.FacebookShareContent)Prime31.FacebookAndroid.dialogs[Prime31.FacebookAndroid.dialogs.Count - 1];
+			Assert.Equal("Catch up - I just passed you in level 1", share.quote);
+			Assert.Equal(new string[] { "surpass_profile token=local-token-fb&user_id=fa&level_id=1" }, _server.State.OgPosts);
+			Assert.Equal("MapScene", EngineHost.LoadedScene);
+		}
+		finally
+		{
+			EngineHost.HostRedirects.Remove("www.game-backend.example");
+		}
+	}
+
+	[Fact]
 	public void TheOpenGraphPostsWaitForPublishPermissionThenReachTheBackend()
 	{
 		Friend("fa", 100);

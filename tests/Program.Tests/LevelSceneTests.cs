@@ -146,6 +146,7 @@ public class LevelSceneTests : GameTest
 		int stars = LevelModel.Instance.stars;
 		Assert.InRange(stars, 1, 3);
 		Assert.Equal(stars, player.Stars[1]);
+		Assert.Equal(player.LifeSlots, PlayerModel.Instance.player.lives);
 		string screen = Screen();
 		Assert.Contains("completed/Title \"Level 1\"", screen);
 		Assert.Contains("completed/Task1/Success [task_completed]", screen);

@@ -80,6 +80,17 @@ public class MapSceneTests : GameTest
 		Assert.Equal(5, PlayerModel.Instance.player.max_level);
 		Assert.Contains("Levels/level(Clone)/Number \"5\"", Screen());
 		Assert.Contains("Levels/level(Clone)/Background [level_new]", Screen());
+
+		// level 6, the last of area 2, won in the same run: back on the map, area 3 is claimed
+		player.HiScores[6] = 200;
+		player.Stars[6] = 1;
+		player.MaxLevel = 6;
+		PlayerModel.Instance.player.stars[5] = 1;
+		PlayerModel.Instance.player.max_level = 6;
+		EngineHost.LoadScene("MapScene");
+		EngineHost.Wait(5f);
+		Assert.Contains(3, player.AreasOwned);
+		Assert.Contains("Levels/level(Clone)/Number \"7\"", Screen());
 	}
 
 	[Fact]

@@ -31,11 +31,13 @@ public class ObstacleTests : GameTest
 		Assert.Contains(Look(3) + "/Ice [ice]", Screen());
 		Play(TableCard(6));
 		Assert.DoesNotContain(Look(3) + "/Ice", Screen());
+		Assert.Contains("HUD/Cure1 [booster_icon_cure_all_frozen] (grey)", Screen());
 
 		_player = StartLevel(5);
 		Assert.Contains(Look(2) + "/Sand [sand]", Screen());
 		Play(TableCard(7));
 		Assert.DoesNotContain(Look(2) + "/Sand", Screen());
+		Assert.Contains("HUD/Cure1 [booster_icon_cure_all_sand] (grey)", Screen());
 
 		_player = StartLevel(6);
 		Assert.Contains(Look(3) + "/Infected [infected]", Screen());

@@ -412,6 +412,10 @@ public class Card : MonoBehaviour {
 		return _sand_cure;
 	}
 
+	public bool IsSand(){
+		return _sand;
+	}
+
 	public void CureSand(){
 		TurnSand(false);
 	}

@@ -25,13 +25,18 @@ public class PopUpsControllerBase : MonoBehaviour
 		return panel.gameObject;
 	}
 
-	// The panel named by panel_id; an id is handed to the panel's DressMe (the permanent booster panel's item).
+	// The panel named by panel_id; an id is handed to the panel's DressMe (the permanent booster panel's item), the event to
+	// its SetEvent (the result that "friendpassed" reads).
 	public void ShowPanel(ClickSenderEvent cse)
 	{
 		GameObject panel = ShowPanel(cse.panel_id);
 		if (panel != null && cse.id != null)
 		{
 			panel.SendMessage("DressMe", cse.id, SendMessageOptions.DontRequireReceiver);
+		}
+		if (panel != null)
+		{
+			panel.SendMessage("SetEvent", cse, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

@@ -29,6 +29,7 @@ public class ConnectionProblemPanel : MonoBehaviour
 			_cs.SetLabel("Reload");
 			_cs.MouseClick 				+= Reload;	
 		}
+		(close_btn.GetComponent<ClickSender>() as ClickSender).MouseClick += CloseMe;
 				
 	}
 	
@@ -61,12 +62,6 @@ public class ConnectionProblemPanel : MonoBehaviour
 			_pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click"));
 		}
 		NGUITools.SetActive(gameObject, false);
-		
-		ClickSender clms			= close_btn.GetComponent<ClickSender>() as ClickSender;
-		clms.MouseClick 			-= CloseMe;
-
-		clms						= reload_btn.GetComponent<ClickSender>() as ClickSender;
-		clms.MouseClick 			-= Reload;		
 	}
 
 	private void Reload(ClickSenderEvent cse)

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 // Root of the "cure_ice_anim_cont_pf" prefab: plays the ice breaking once, then frees one frozen card of ice_cards (the first one
-// still frozen and in play), or all of them on the final cure, and destroys itself.
+// still frozen and in play), or all of them on the final cure, tells the HUD's cure buttons and destroys itself.
 public class IceCureAnim : MonoBehaviour {
 
 	public bool final_cure;
@@ -25,6 +25,7 @@ public class IceCureAnim : MonoBehaviour {
 					break;
 				}
 			}
+			FindObjectOfType<HUDGame>().CheckCureBoostersActual();
 			Destroy(gameObject);
 		}
 	}

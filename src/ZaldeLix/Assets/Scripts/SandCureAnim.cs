@@ -1,7 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// Root of the "cure_sand_anim_cont_pf" prefab: plays the sand clearing once, then cures every card in sand_cards and destroys itself.
+// Root of the "cure_sand_anim_cont_pf" prefab: plays the sand clearing once, then cures every card in sand_cards, tells the HUD's
+// cure buttons and destroys itself.
 public class SandCureAnim : MonoBehaviour {
 
 	public List<Card> sand_cards = new List<Card>();
@@ -19,6 +20,7 @@ public class SandCureAnim : MonoBehaviour {
 			for(int i = 0; i < sand_cards.Count; ++i){
 				sand_cards[i].CureSand();
 			}
+			FindObjectOfType<HUDGame>().CheckCureBoostersActual();
 			Destroy(gameObject);
 		}
 	}

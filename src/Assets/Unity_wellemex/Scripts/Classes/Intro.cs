@@ -1597,7 +1597,7 @@ public class Intro : MonoBehaviour
                 if (last_lvl == null || new_level.number > last_lvl.number )
                 {
 					AppModel.Instance.levels_library.Add(new_level);
-					AreaVO curr_arr						= AppModel.Instance.areas_library[new_level.area];
+					AreaVO curr_arr						= AppModel.Instance.areas_library[new_level.area - 1];
 					
 					if (curr_arr != null)
 					{
