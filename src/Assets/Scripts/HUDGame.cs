@@ -237,9 +237,9 @@ public class HUDGame : MonoBehaviour
 		TableWithCards table = game.table_with_cards.GetComponent<TableWithCards>();
 		int left = 0;
 		if (cure_name == AppConfig.BOOST_CURE_ALL_COBEWEB) left = table.GetCobwebCardsCount();
-		else if (cure_name == AppConfig.BOOST_CURE_ALL_FROZEN) left = CountLeft(table, table._tcc_cs.ice_cards, cure_name);
+		else if (cure_name == AppConfig.BOOST_CURE_ALL_FROZEN) left = CountLeft(table, table._tcc_cs.ice_cards, c => c.IsFrozen());
 		else if (cure_name == AppConfig.BOOST_CURE_ALL_INFECTED) left = table.GetInfectedCardsCount();
-		else if (cure_name == AppConfig.BOOST_CURE_ALL_SAND) left = CountLeft(table, table._tcc_cs.sand_cards, cure_name);
+		else if (cure_name == AppConfig.BOOST_CURE_ALL_SAND) left = CountLeft(table, table._tcc_cs.sand_cards, c => c.IsSand());
 		else if (cure_name == AppConfig.BOOST_CURE_ALL_WAX) left = table.GetWaxCardsCount();
 		else if (cure_name == AppConfig.BOOST_CURE_ALL_WOOD) left = table.GetWoodCardsCount();
 		if (left < 1)
@@ -249,13 +249,13 @@ public class HUDGame : MonoBehaviour
 	}
 
 	// The ice and sand lists keep the cards that the cure cards freed: only those still frozen or in sand are left to cure.
-	private int CountLeft(TableWithCards table, List<int> card_ids, string cure_name)
+	private int CountLeft(TableWithCards table, List<int> card_ids, System.Predicate<Card> covered)
 	{
 		int left = 0;
 		foreach (int id in card_ids)
 		{
 			Card c = table._tcc_cs.GetCard(id);
-			if (!c.killed && (cure_name == AppConfig.BOOST_CURE_ALL_FROZEN ? c.IsFrozen() : c.IsSand()))
+			if (!c.killed && covered(c))
 			{
 				left++;
 			}

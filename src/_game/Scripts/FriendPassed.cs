@@ -11,8 +11,8 @@ public class FriendPassed : MonoBehaviour
 	public GameObject close_btn;
 
 	PopUpsControllerGame _pop_ups_controller;
+	Result _result;
 	UserVO _friend;
-	UserVO.EventHandlerFriend _avatar_callback;
 
 	void Start()
 	{
@@ -28,12 +28,12 @@ public class FriendPassed : MonoBehaviour
 	void SetEvent(ClickSenderEvent cse)
 	{
 		_pop_ups_controller = pop_ups_controller_go.GetComponent<PopUpsControllerGame>();
-		_friend = cse.clicked_game_object.GetComponent<Result>().passedFriend;
+		_result = cse.clicked_game_object.GetComponent<Result>();
+		_friend = _result.passedFriend;
 		name_label.text = _friend.FirstName();
 		if (!string.IsNullOrEmpty(_friend.photo_Path))
 		{
-			_avatar_callback = OnAvatar;
-			_friend.GetFriendsTexture(_avatar_callback);
+			_friend.GetFriendsTexture(OnAvatar);
 			_friend.Refresh();
 		}
 	}
@@ -41,7 +41,7 @@ public class FriendPassed : MonoBehaviour
 	void OnAvatar(UserVO friend)
 	{
 		avatar.mainTexture = friend.GetFriendsTexture();
-		friend.RemoveListener(_avatar_callback);
+		friend.RemoveListener(OnAvatar);
 	}
 
 	void Share(ClickSenderEvent cse)
@@ -52,21 +52,11 @@ public class FriendPassed : MonoBehaviour
 		CloseMe(cse);
 	}
 
-	// The promo every PROMO_LEVELS_DELTA tries, else the map.
+	// Goes on as the result does when no friend is passed.
 	void CloseMe(ClickSenderEvent cse)
 	{
 		if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click"));
 		NGUITools.SetActive(gameObject, false);
-
-		int lv = PlayerPrefs.GetInt("levels_tries");
-		if (lv > 0 && lv % AppConfig.Instance.PROMO_LEVELS_DELTA == 0)
-		{
-			PlayerPrefs.SetInt("levels_tries", 0);
-			_pop_ups_controller.GoToPromo();
-		}
-		else
-		{
-			_pop_ups_controller.GoToMap();
-		}
+		_result.GoOn();
 	}
 }

@@ -397,7 +397,12 @@ public class Result : MonoBehaviour
 		}
 
 		NGUITools.SetActive(gameObject, false);
+		GoOn();
+	}
 
+	// The promo every PROMO_LEVELS_DELTA tries, else the map; "friendpassed" goes on here too.
+	public void GoOn()
+	{
 		int lv = 0;
 		if(PlayerPrefs.HasKey("levels_tries")) {
 			lv = PlayerPrefs.GetInt("levels_tries");

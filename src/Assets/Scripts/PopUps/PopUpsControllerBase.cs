@@ -30,13 +30,14 @@ public class PopUpsControllerBase : MonoBehaviour
 	public void ShowPanel(ClickSenderEvent cse)
 	{
 		GameObject panel = ShowPanel(cse.panel_id);
-		if (panel != null && cse.id != null)
+		if (panel == null)
+		{
+			return;
+		}
+		if (cse.id != null)
 		{
 			panel.SendMessage("DressMe", cse.id, SendMessageOptions.DontRequireReceiver);
 		}
-		if (panel != null)
-		{
-			panel.SendMessage("SetEvent", cse, SendMessageOptions.DontRequireReceiver);
-		}
+		panel.SendMessage("SetEvent", cse, SendMessageOptions.DontRequireReceiver);
 	}
 }
