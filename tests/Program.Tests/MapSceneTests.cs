@@ -144,6 +144,21 @@ public class MapSceneTests : GameTest
 	}
 
 	[Fact]
+	public void ALevelStartedFromThePreLevelWithFullLivesStartsTheLifeTimer()
+	{
+		GameServer.Player player = PlayerOnMap(p => { p.Lives = p.LifeSlots; p.LivesTime = _server.State.Now; });
+		Assert.Equal("-", ChronoModel.Instance.lives_time);
+
+		EngineHost.Click("Levels/level#2");
+		EngineHost.Wait(1f);
+		EngineHost.Click("pre_level_puzzle_tablet/Play");
+		for (int i = 0; i < 300 && Application.loadedLevelName != "LevelScene"; i++) EngineHost.Frame();
+		Assert.Equal(player.LifeSlots - 1, PlayerModel.Instance.player.lives);
+		int refill = _server.State.RefillTime;
+		Assert.InRange(ChronoModel.Instance.life_refill_time - ChronoModel.Instance.current_time, refill - 5, refill);
+	}
+
+	[Fact]
 	public void TheSettingsButtonsOpenTheirPagesSwitchTheLanguageAndTheConsole()
 	{
 		PlayerOnMap(p => {});

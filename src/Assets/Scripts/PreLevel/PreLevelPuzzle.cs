@@ -243,12 +243,8 @@ public class PreLevelPuzzle : MonoBehaviour
 	{
 		if(data != null)
 		{
-			Amf3Array life_data = (Amf3Array)Resolver.Resolve(((AMFResponse)data).body.Content, "lives");
-			if(life_data != null)
-			{
-				PlayerModel.Instance.player.lives = (int)Math.Floor(Convert.ToDouble(life_data.AssociativeArray["lives"]));
-				PlayerModel.Instance.Updated();
-			}
+			ApplicationInitCommand.SetLives(data);
+			PlayerModel.Instance.Updated();
 		}
 		
 		Amf3Array used = new Amf3Array();

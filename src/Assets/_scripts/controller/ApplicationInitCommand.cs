@@ -114,6 +114,13 @@ public class ApplicationInitCommand : MonoBehaviour
 		
 		private void OnRemoveLiveSuccess (object data)
 		{
+				SetLives (data);
+				PlayFirstLevel ();
+		}
+		
+		// Sets the lives, the life slots and the refill time from a LiveService.removeLife answer.
+		public static void SetLives (object data)
+		{
 				if(data != null){
 						object response = ((AMFResponse)data).body.Content;
 						Amf3Array life_data = (Amf3Array)Resolver.Resolve (response, "lives");
@@ -135,7 +142,10 @@ public class ApplicationInitCommand : MonoBehaviour
 								}
 						}
 				}
+		}
 		
+		private void PlayFirstLevel ()
+		{
 				LevelModel.Instance.current_level = 1;
 				LevelModel.Instance.level = AppModel.Instance.levels_library [0];
 				LevelModel.Instance.level.InitLevelData ();
