@@ -23,7 +23,7 @@ public class FriendInviteSlot : MonoBehaviour
 		}
 	}
 
-	private void Awake()
+	private void OnEnable()
 	{
 		ClickSender component = base.gameObject.GetComponent<ClickSender>();
 		component.MouseClick += SelectMe;
@@ -47,8 +47,11 @@ public class FriendInviteSlot : MonoBehaviour
 		component.text = user_name;
 		user_id = friend_id;
 		_imageURL = photo_url;
-		ui_texture = NGUITools.AddWidget<UITexture>(base.gameObject);
-		ui_texture.material = new Material(Shader.Find("Unlit/Transparent Colored"));
+		if (ui_texture == null)
+		{
+			ui_texture = NGUITools.AddWidget<UITexture>(base.gameObject);
+			ui_texture.material = new Material(Shader.Find("Unlit/Transparent Colored"));
+		}
 		ui_texture.transform.localPosition = new Vector3(0f, 0f, -1f);
 		ui_texture.transform.localScale = new Vector3(46f, 46f, 0f);
 		StartCoroutine(LoadImage());

@@ -256,7 +256,7 @@ namespace GameServer
 			Amf3Array friends = new Amf3Array();
 			if (p.UserType == "fb") {
 				foreach (Player f in _state.Players.Values) {
-					if (f == p || f.UserType != "fb") continue;
+					if (f.UserType != "fb") continue; // the player's own entry too, as the game's server sends it
 					Amf3Object o = User(f);
 					friends.DenseArray.Add(o);
 				}

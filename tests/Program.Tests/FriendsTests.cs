@@ -54,7 +54,13 @@ public class FriendsTests : GameTest
 		Assert.DoesNotContain(list + "3/Heart [heart]", screen);
 		Assert.Contains(list + "4/Score \"Dan\"", screen);
 
+		// Shown again, the list sends one life a click.
+		NGUITools.SetActive(EngineHost.FindTarget("Pop Ups Controller/completed"), false);
+		GameObject.Find("Pop Ups Controller").GetComponent<PopUpsControllerGame>().ShowPanel("completed");
+		EngineHost.Wait(1f);
+		int dialogs = Prime31.FacebookAndroid.dialogs.Count;
 		EngineHost.Click(list + "1");
+		Assert.Equal(dialogs + 1, Prime31.FacebookAndroid.dialogs.Count);
 		Prime31.FacebookGameRequestContent request = (Prime31.FacebookGameRequestContent)Prime31.FacebookAndroid.dialogs[Prime31.FacebookAndroid.dialogs.Count - 1];
 		Assert.Equal("fb", request.recipients[0]);
 		Assert.Contains("\"gift\": \"life\"", request.data);

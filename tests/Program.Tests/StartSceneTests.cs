@@ -111,6 +111,17 @@ public class StartSceneTests : GameTest
 		StartGame();
 		Assert.Equal("LevelScene", NextScene());
 		Assert.Equal("fb-100", PlayerModel.Instance.player.user_id);
+
+		// Reload from the connection problem, with the texts already loaded, logs him in once.
+		StringWriter log = new StringWriter();
+		_server.Log = log;
+		AppConfig.Instance.popupsController.ShowPanel("connection_problem");
+		EngineHost.Wait(1f);
+		EngineHost.Click("connection_problem/Reload");
+		EngineHost.Frame();
+		EngineHost.LoadedScene = null;
+		Assert.Equal("LevelScene", NextScene());
+		Assert.Single(log.ToString().Split('\n'), l => l.Contains("/init/uid/fb-100/"));
 	}
 
 	[Fact]
@@ -153,5 +164,13 @@ public class StartSceneTests : GameTest
 		NextScene();
 		EngineHost.Wait(6f);
 		Assert.Equal("2", PlayerPrefs.GetString("levels_version"));
+
+		// A cut cache is read again from the server's answer.
+		int count = AppModel.Instance.levels_library.Count;
+		File.WriteAllBytes(levels, new byte[100]);
+		StartGame();
+		EngineHost.Click("GuestButton");
+		Assert.Equal("LevelScene", NextScene());
+		Assert.Equal(count, AppModel.Instance.levels_library.Count);
 	}
 }

@@ -79,6 +79,8 @@ public class FriendSlot : MonoBehaviour
 		_friend = friend;
 		ClickSender component = base.gameObject.GetComponent<ClickSender>();
 		component.is_locked = false;
+		component.MouseClick -= SendLife;
+		component.MouseClick -= InviteFriend;
 		component.MouseClick += InviteFriend;
 		UILabel component2 = up_txt_go.GetComponent<UILabel>();
 		component2.text = TextUtil.Instance.GetText("text_invite");
@@ -97,6 +99,8 @@ public class FriendSlot : MonoBehaviour
 		_friend = friend;
 		ClickSender component = base.gameObject.GetComponent<ClickSender>();
 		component.is_locked = false;
+		component.MouseClick -= InviteFriend;
+		component.MouseClick -= SendLife;
 		component.MouseClick += SendLife;
 		UILabel component2 = up_txt_go.GetComponent<UILabel>();
 		component2.text = friend.FirstName();

@@ -26,9 +26,9 @@ public class RemoteManagerSimple : MonoBehaviour {
         yield return res;
 
         if (res.error != null) {
-            FailHandler(res.error);
+            if (FailHandler != null) FailHandler(res.error);
         } else {
-            SuccesHandler(res.text);
+            if (SuccesHandler != null) SuccesHandler(res.text);
         }
    }
 }

@@ -175,7 +175,6 @@ public class ApplicationInitCommand : MonoBehaviour
 				string newUserInit = "0";
 				if(!PlayerPrefs.HasKey("newUserInited"))
 				{
-						PlayerPrefs.SetInt("newUserInited", 1);
 						newUserInit = "1";
 				}
 
@@ -242,6 +241,7 @@ public class ApplicationInitCommand : MonoBehaviour
 							PlayerPrefs.SetString ("s_t_type" + AppConfig.Instance.app_version, string.Empty);
 							PlayerPrefs.SetString ("s_t_device_id" + AppConfig.Instance.app_version, string.Empty);
 							AppModel.Instance.user_type = "fb";
+							_remote_manager_simple.SuccesHandler -= OnMergeApiCallSuccess;
 							InitApiCall ();
 					} else {
 							Debug.LogWarning ("[ServerController] [OnMergeApiCallSuccess] userData not present in answer or has error");
@@ -253,6 +253,7 @@ public class ApplicationInitCommand : MonoBehaviour
 		private void OnInitApiCallSuccess(string data) {
 				
 			Debug.Log ("[OnInitApiCallSuccess]");
+			PlayerPrefs.SetInt("newUserInited", 1);
 			AppConfig.Instance.loginManager.loaderCapsule.currentScore = 30;
 			
 			if (data != null) {
@@ -555,7 +556,7 @@ public class ApplicationInitCommand : MonoBehaviour
 						}
 				}
 				
-				PlayerModel.Instance.friends.Add(PlayerModel.Instance.player.user_id, PlayerModel.Instance.player);
+				PlayerModel.Instance.friends[PlayerModel.Instance.player.user_id] = PlayerModel.Instance.player;
 			
 				//LIVES -----
 				Amf3Array lives = (Amf3Array)Resolver.Resolve(response, "lives");
@@ -662,9 +663,13 @@ public class ApplicationInitCommand : MonoBehaviour
 				pathToLevels = System.IO.Path.Combine(pathToLevels, "levels.bin");
 				if(maxAreaInFiles>0 && System.IO.File.Exists(pathToLevels))
 				{
+						try{
 						using (System.IO.Stream stream = System.IO.File.Open(pathToLevels, System.IO.FileMode.Open)) {
 								var binaryFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 								AppModel.Instance.levels_library = (List<LevelVO>) binaryFormatter.Deserialize(stream);
+						}
+						}catch(System.Runtime.Serialization.SerializationException e){
+								AppModel.Instance.SendStats_error("app_init","Load levels error! [" + e.Message +"]");
 						}
 				}
 				

@@ -27,7 +27,7 @@ public class PlayerVO : UserVO
 		treasures = (int)data["treasures"];
 		overall_score = (int)data["overallScore"];
 		max_level = (int)data["maxLevel"];
-		hi_scores_stars = (string)data["highScores"];
+		hi_scores_stars = (string)data["highScores"] ?? string.Empty;
 		if(max_level < 1) max_level = 1;
 		if(AppConfig.Instance.LEVEL_BATCHING_MAX > 0 && max_level > AppConfig.Instance.LEVEL_BATCHING_MAX) {
 			max_level = AppConfig.Instance.LEVEL_BATCHING_MAX;

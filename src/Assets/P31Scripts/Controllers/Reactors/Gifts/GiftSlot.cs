@@ -41,6 +41,8 @@ public class GiftSlot : MonoBehaviour {
 	
 	private float avatarSize = 55;
 	
+	private Vector3 arrow_scale = Vector3.zero;
+	
 	void OnEnable() {
 		StartCoroutine(InitIconSize());
 	}
@@ -59,7 +61,8 @@ public class GiftSlot : MonoBehaviour {
 			icon.transform.localScale *= 0.47f;	
 		}
 		
-		arrow.transform.localScale *= 0.5f;
+		if(arrow_scale == Vector3.zero) arrow_scale = arrow.transform.localScale;
+		arrow.transform.localScale = arrow_scale * 0.5f;
 		
 		StartCoroutine(InitAvatar());
 		
@@ -175,11 +178,12 @@ public class GiftSlot : MonoBehaviour {
 				
 				if(loadingImage.error == null) {
 					
-					Debug.LogWarning("loadingImage.texture.width = " + loadingImage.texture.width);
-					if(loadingImage.texture.width > 10 && loadingImage.texture.height > 10) {
+					Texture2D texture = loadingImage.texture;
+					Debug.LogWarning("loadingImage.texture.width = " + texture.width);
+					if(texture.width > 10 && texture.height > 10) {
 						
 						avatar.material = null;
-						avatar.mainTexture = loadingImage.texture;
+						avatar.mainTexture = texture;
 						avatar.shader = Shader.Find("Unlit/Transparent Colored");
 						avatar.mainTexture.wrapMode = TextureWrapMode.Clamp;
 						avatar.transform.localScale = new Vector3(avatarSize,avatarSize,1)*AppConfig.Instance.dialogsMulty;
