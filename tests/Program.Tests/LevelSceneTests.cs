@@ -27,7 +27,7 @@ public class LevelSceneTests : GameTest
 	static void Play()
 	{
 		EngineHost.Click("task_panel/Play");
-		EngineHost.Wait(3f);
+		EngineHost.Wait(4f);
 	}
 
 	static string OpenCard() { return Deck().OpenCardsValues()[0]; }
@@ -103,6 +103,44 @@ public class LevelSceneTests : GameTest
 
 		Draw();
 		Assert.Contains("SeriesCounter/Counter \"0\"", Screen());
+	}
+
+	[Fact]
+	public void TheDealEndsWhenItsLastCardIsInPlace()
+	{
+		StartLevelOne();
+		TableWithCards table = UnityEngine.Object.FindObjectOfType<TableWithCards>();
+		Card last = table._tcc_cs._cards[table._tcc_cs._cards.Length - 1];
+		EngineHost.Click("task_panel/Play");
+		for (int i = 0; i < 150 && !table.Start_animation_finished; i++) EngineHost.Frame();
+		EngineHost.Frame();
+		Assert.Equal(new Vector3(last.iks, last.igrek, 0), last.transform.localPosition);
+	}
+
+	[Fact]
+	public void TheTenfoldPointsLastOnlyWhileTheStreakIsPastItsBorder()
+	{
+		StartLevelOne();
+		Play();
+		AppConfig.Instance.STREAK_MULTIPLIER_BORDER = 2;
+		TableCardsContainer table = UnityEngine.Object.FindObjectOfType<TableCardsContainer>();
+		for (int i = 0; i < 4; i++) PlayOn(Deck().slot_1, Array.Find(table._cards, c => !c.killed && c.activated), 1f);
+		int score = LevelModel.Instance.score;
+		Draw();
+		PlayOn(Deck().slot_1, Array.Find(table._cards, c => !c.killed && c.activated), 1f);
+		Assert.Equal(2 * AppConfig.Instance.POINTS_UNIT, LevelModel.Instance.score - score);
+	}
+
+	[Fact]
+	public void ALevelEndedWithTheDeckCardsItsTaskAsksMeetsTheTask()
+	{
+		StartLevel(6);
+		while (Deck()._selected_card_id > 2) Draw();
+		TableCardsContainer table = UnityEngine.Object.FindObjectOfType<TableCardsContainer>();
+		while (!LevelModel.Instance.is_paused && table.RemainingCards() > 0) PlayOn(Deck().slot_1, Array.Find(table._cards, c => !c.killed && c.activated), 1f);
+		EngineHost.Wait(5f);
+		Assert.True(LevelModel.Instance.tasks_results[1]);
+		Assert.Contains("completed/Task2/Success [task_completed]", Screen());
 	}
 
 	[Fact]

@@ -41,8 +41,11 @@ public class ObstacleTests : GameTest
 
 		_player = StartLevel(6);
 		Assert.Contains(Look(3) + "/Infected [infected]", Screen());
+		UnityEngine.Object.FindObjectOfType<PopUpsControllerGame>().Audio_Source = null;
+		string face = TableCard(8).getFace();
 		Play(TableCard(8));
 		Assert.DoesNotContain(Look(3) + "/Infected", Screen());
+		Assert.Equal(face, Deck().slot_1.OpenCardFace());
 	}
 
 	[Fact]
@@ -82,6 +85,48 @@ public class ObstacleTests : GameTest
 		Deck deck = Deck();
 		EngineHost.Click(EngineHost.Path(deck._cards[deck._selected_card_id].gameObject));
 		Assert.Contains(Look(0) + "/Wood [wood_2]", Screen());
+	}
+
+	[Fact]
+	public void ACobwebCardPlayedWithTheDeckOutAndOneOpenCardIsUndone()
+	{
+		_player = StartLevel(7);
+		Deck deck = Deck();
+		LevelModel.Instance.level.i_b_strength = new int[] { 2, deck._selected_card_id + 1 };
+		deck.IBAddRemoveCards(Vector3.zero, false);
+		EngineHost.Wait(2f);
+		Assert.Equal(-1, deck._selected_card_id);
+		Play(TableCard(5));
+		EngineHost.Click("HUD/Elf");
+		EngineHost.Click(Look(6));
+		EngineHost.Wait(2f);
+		Card cobweb = TableCard(1);
+		Play(cobweb);
+		Assert.False(cobweb.killed);
+		Assert.DoesNotContain(Look(1) + "/Cobweb", Screen());
+		EngineHost.Click("Game/Undo");
+		EngineHost.Wait(1f);
+		Assert.Contains(Look(1) + "/Cobweb [cobweb]", Screen());
+		Assert.True(TableCard(5).killed);
+	}
+
+	[Fact]
+	public void UndoPutsACollectedWildCardBackOnTheTable()
+	{
+		_player = StartLevel(7);
+		Play(TableCard(4));
+		Card wild = TableCard(5);
+		Vector3 place = wild.transform.localPosition;
+		Play(wild);
+		Assert.True(TableCard(0).activated);
+		Assert.Contains("HUD/WildCards/card(Clone)", Screen());
+		EngineHost.Click("Game/Undo");
+		EngineHost.Wait(1f);
+		Assert.False(wild.killed);
+		Assert.Equal(place, wild.transform.localPosition);
+		Assert.True(Shown(Look(5)));
+		Assert.False(TableCard(0).activated);
+		Assert.DoesNotContain("HUD/WildCards/card(Clone)", Screen());
 	}
 
 	[Fact]

@@ -389,10 +389,14 @@ public class Deck: MonoBehaviour
             _killed_colors_history.Add(slot_1.OpenCard().getColor());
             slot_1.DoublePlayCard();
         }
-        else
+        else if (_selected_card_id > -1)
         {
             Card card_cs = _cards[_selected_card_id];
             NextCard(card_cs, false);
+        }
+        else
+        {
+            _moves_history.Add("cobweb_0"); // no card to play off: an entry for the undo of this move
         }
     }
     #endregion
@@ -571,7 +575,7 @@ public class Deck: MonoBehaviour
     {
         if (tween != null)
         {
-            tween.onFinished -= new UITweener.OnFinished(AddCards);
+            tween.onFinished -= new UITweener.OnFinished(RemoveCards);
             NGUITools.SetActive(tween.gameObject, false);
             Destroy(tween.gameObject);
 

@@ -462,7 +462,7 @@ public class Game : MonoBehaviour
             FriendHelperVO fh = AppConfig.Instance.FRIEND_HELPER[LevelModel.Instance.current_level];
             int random_number = UnityEngine.Random.Range(0, 100);
 
-            if (_deck_cs.NumberOfRemainingCards() + 5 == fh.card_threshold && random_number <= fh.chance)
+            if (_deck_cs.NumberOfRemainingCards() + 5 == fh.card_threshold && random_number < fh.chance)
             {
                 ferry_friend_go = NGUITools.AddChild(this.gameObject, ferry_friend_helper_pf);
                 Vector3 temp_pos = new Vector3(-280f, -600f, -15f);
@@ -1380,6 +1380,7 @@ public class Game : MonoBehaviour
             this._undo_btn.GrayMe(false);
 
             this._streak_history.Add(this._series_counter_cs.streak);
+            this._cards_killed.Add(c);
 
             this._collected_wild_cards.Add(c.getFace());
 
@@ -1496,7 +1497,10 @@ public class Game : MonoBehaviour
                         _table_with_cards_cs.CureInfected(c);
                         c.TurnInfectedCure(false);
 
-                        _pop_ups_controller_cs.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("moss-cure"));
+                        if (_pop_ups_controller_cs.Audio_Source != null)
+                        {
+                            _pop_ups_controller_cs.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("moss-cure"));
+                        }
                     }
 
                     if (c.Sand_cure())
@@ -1680,7 +1684,7 @@ public class Game : MonoBehaviour
 
     private void AllTasksCompleted()
     {
-        if (LevelModel.Instance.score > LevelModel.Instance.level.stars[0])
+        if (LevelModel.Instance.score >= LevelModel.Instance.level.stars[0])
         {
             GameOver();
         }
@@ -1872,7 +1876,7 @@ public class Game : MonoBehaviour
                 temp_event_args.panel_id = "end_booster";
                 temp_event_args.type = AppConfig.END_BOOST_EXTRA_CARDS;
                 temp_event_args.resume = false;
-                temp_event_args.game_succes = false;
+                temp_event_args.game_succes = succes;
                 _pop_ups_controller_cs.ShowPanel(temp_event_args);
             }
             RemoveAllTutorialViews();
@@ -1970,7 +1974,7 @@ public class Game : MonoBehaviour
             LevelModel.Instance.goal_cards_collected = true;
         }
 
-        LevelModel.Instance.deck_remaining_cards = _deck_cs.NumberOfRemainingCards();
+        LevelModel.Instance.deck_remaining_cards = _deck_cs.NumberOfRemainingCards() + 1;
         LevelModel.Instance.table_remaining_cards = _table_with_cards_cs.RemainingCards();
         LevelModel.Instance.joker_used = _deck_cs.joker_used;
         LevelModel.Instance.max_streak = _series_counter_cs.max_streak;
@@ -2179,7 +2183,7 @@ public class Game : MonoBehaviour
         double pointsWithBonus = 0;
         if (e.points_type == "table")
         {
-            if(_series_counter_cs.max_streak > AppConfig.Instance.STREAK_MULTIPLIER_BORDER)
+            if(_series_counter_cs.streak > AppConfig.Instance.STREAK_MULTIPLIER_BORDER)
             {
                 pointsWithBonus = e.points_to_add * _points_multiplier * 10;
             }
@@ -2388,6 +2392,23 @@ public class Game : MonoBehaviour
 
                 _table_with_cards_cs.AddWood();
             }
+        }
+        else if (m_h == "wild_card")
+        {
+            Card temp_card = _cards_killed[_cards_killed.Count - 1];
+            temp_card.killed = false;
+            temp_card.transform.localPosition = new Vector3(temp_card.iks, temp_card.igrek, 0);
+            NGUITools.SetActive(temp_card.gameObject, true);
+
+            for (int i = 0; i < temp_card.childs_ids.Count; i++)
+            {
+                _table_with_cards_cs.AddCoveringCard(temp_card.childs_ids[i]);
+            }
+
+            _cards_killed.RemoveAt(_cards_killed.Count - 1);
+            _collected_wild_cards.Remove(temp_card.getFace());
+            AppModel.Instance.items_library[AppConfig.WILD_CARDS[cardOperations.IntForFace(temp_card.getFace()) - 1]].quantity = 0;
+            hudGame.wild_cards_cubby.UpdatePositions();
         }
 
         _table_with_cards_cs.CheckGameOver();

@@ -7,7 +7,7 @@ public class PointsMultiplier : MonoBehaviour {
   private UILabel _l0_txt;
 	private void Start() {
 		_l0_txt = l0_txt.GetComponent<UILabel>();
-		_l0_txt.text = string.Empty + LevelModel.Instance.current_level;
+		_l0_txt.text = "x1";
 	}
 	
 	private void Update() {

@@ -30,7 +30,7 @@ public class TimeLine : MonoBehaviour {
   public void BuildMe(int a, float top_y) {
     _number_of_timelines = LevelModel.Instance.level.timelines;
     _line_counter = 1;
-    _y_step = (a / (_number_of_timelines + 1)) * AppConfig.Instance.ROW_DISTANCE * AppConfig.Instance.dialogsMulty;
+    _y_step = ((float)a / (_number_of_timelines + 1)) * AppConfig.Instance.ROW_DISTANCE * AppConfig.Instance.dialogsMulty;
     Vector3 new_pos = gameObject.transform.localPosition;
     new_pos.y = _y_step + top_y;
     new_pos.x = 0;

@@ -105,8 +105,7 @@ public class Result : MonoBehaviour
 				photo.enabled = true;
 			}
 			string score_str = LevelModel.Instance.score.ToString();
-			if(score_str.Length > 3) {
-				int dif = score_str.Length - 3;
+			for(int dif = score_str.Length - 3; dif > 0; dif -= 3) {
 				score_str = score_str.Substring(0, dif) + "," + score_str.Substring(dif);
 			}
 			score_value.text = score_str;
@@ -140,8 +139,7 @@ public class Result : MonoBehaviour
 			coins_value.text = "0";
 
 			string score_str = LevelModel.Instance.score.ToString();
-			if(score_str.Length > 3) {
-				int dif = score_str.Length - 3;
+			for(int dif = score_str.Length - 3; dif > 0; dif -= 3) {
 				score_str = score_str.Substring(0, dif) + "," + score_str.Substring(dif);
 			}
 			score_value.text = score_str;
@@ -178,7 +176,7 @@ public class Result : MonoBehaviour
 						tasks[i].Fail(TextUtil.Instance.GetText("task_" + LevelModel.Instance.level.tasks[i], s_args));
 						if(!failTaskSent) {
 							failTaskSent = true;
-							AppModel.Instance.SendStats_post_level_fail(lost_reasons[i], LevelModel.Instance.current_level);
+							AppModel.Instance.SendStats_post_level_fail(lost_reasons[LevelModel.Instance.level.tasks[i]], LevelModel.Instance.current_level);
 						}
 					}
 					

@@ -259,6 +259,9 @@ public class EndBoosterPopUp : MonoBehaviour
 				
 			cs						= exit_btn_go.GetComponent<ClickSender>() as ClickSender;
 			cs.MouseClick			-= OnEndClickHandler;
+			
+			cs						= close_btn_go.GetComponent<ClickSender>() as ClickSender;
+			cs.MouseClick			-= OnResumeClickHandler;
 		}
 		else if(_type == AppConfig.END_BOOST_EXTRA_CARDS)
 		{

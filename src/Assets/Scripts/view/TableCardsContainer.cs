@@ -606,7 +606,7 @@ public class TableCardsContainer : MonoBehaviour
     for (c = 0; c < _lines_borders.Count; c++)
     {
       Vector2 v = _lines_borders[c];
-      for (cl = Mathf.FloorToInt(v.x); cl < Mathf.FloorToInt(v.y); cl++)
+      for (cl = Mathf.FloorToInt(v.x); cl <= Mathf.FloorToInt(v.y); cl++)
       {
         if (!_cards[cl].killed)
         {
@@ -620,7 +620,7 @@ public class TableCardsContainer : MonoBehaviour
     int orl = line_id;
     if (line_id == -1)
     {
-      orl = Mathf.FloorToInt(UnityEngine.Random.Range(0, real_lines.Count - 1));
+      orl = Mathf.FloorToInt(UnityEngine.Random.Range(0, real_lines.Count));
     }
     Vector2 v1 = real_lines[orl];
     for (c = Mathf.FloorToInt(v1.x); c < Mathf.FloorToInt(v1.y + 1F); c++)

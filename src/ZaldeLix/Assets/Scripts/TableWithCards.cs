@@ -116,7 +116,7 @@ public class TableWithCards : MonoBehaviour {
 			for(int i = 0; i < _cards_quantity; ++i){
 				if(i == _cards_quantity - 1){
 					_tcc_cs.GetCard(i).StartAnimation(anim_time_one * i, true);
-					invoke_delay += anim_time_one;
+					invoke_delay += anim_time_one * i;
 				}else{
 					_tcc_cs.GetCard(i).StartAnimation(anim_time_one * i, false);
 					if(i % 3 == 0){
@@ -668,7 +668,7 @@ public class TableWithCards : MonoBehaviour {
 			}
 		}
 		for(int i = 0; i < quantity; ++i){
-			if(i < visible_cards.Count){
+			if(visible_cards.Count > 0){
 				int random_index = Mathf.FloorToInt(UnityEngine.Random.Range(0, visible_cards.Count));
 				Card c = visible_cards[random_index] as Card;
 				GameObject anim_cont = NGUITools.AddChild(this.gameObject, show_cards_pf);

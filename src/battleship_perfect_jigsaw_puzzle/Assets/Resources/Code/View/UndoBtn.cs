@@ -32,6 +32,7 @@ public class UndoBtn : MonoBehaviour {
     }
 
     public void BuyMode() {  
+        _buy_mode = true;
         buy_icon_go.enabled = true;
         buy_icon_go.MakePixelPerfect ();      
         ItemVO undo_vo = AppModel.Instance.items_library[AppConfig.BOOST_UNDO];
