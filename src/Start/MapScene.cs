@@ -320,6 +320,7 @@ public static class MapScene
 		GameObject go = SceneBuilder.AddInactive(pop_ups, name);
 		go.AddComponent<SimpleMessage>();
 		UIButtonMessage close = SceneBuilder.Add<UIButtonMessage>(go, "Close");
+		close.gameObject.AddComponent<BoxCollider>();
 		close.target = go;
 		close.functionName = "OnClickClose";
 	}
@@ -363,7 +364,8 @@ public static class MapScene
 		tutorial.tutorialCircle.panelManager = tutorial;
 		tutorial.tutorial1Boxes = SceneBuilder.AddInactive(tutorial_go, "Boxes").AddComponent<TutorialBoxesManager>();
 		tutorial.tutorial1Boxes.gameObject.AddComponent<BoxCollider>();
-		tutorial.tutorial1Boxes.box1 = SceneBuilder.Add<Renderer>(tutorial.tutorial1Boxes.gameObject, "Box");
+		tutorial.tutorial1Boxes.box1 = SceneBuilder.Add<MeshRenderer>(tutorial.tutorial1Boxes.gameObject, "Box");
+		tutorial.tutorial1Boxes.box2 = SceneBuilder.Add<MeshRenderer>(tutorial.tutorial1Boxes.gameObject, "Box2");
 		tutorial.tutorial1Boxes.panelManager = tutorial;
 		pre_level.tutorial = tutorial;
 

@@ -31,6 +31,7 @@ public static class PromoScene
 		promotion.titleText = SceneBuilder.Add<TextMesh>(container.gameObject, "TitleText");
 		// the close button calls the panel's OnClickClose, as NGUI's button message does
 		UIButtonMessage close = SceneBuilder.Add<UIButtonMessage>(container.gameObject, "Close");
+		close.gameObject.AddComponent<BoxCollider>();
 		close.target = promotion.gameObject;
 		close.functionName = "OnClickClose";
 		promotion.closeButton = close.gameObject;
@@ -44,6 +45,7 @@ public static class PromoScene
 		GameObject item_pf = SceneBuilder.Prefab(prefabs, "game");
 		GamePromotionView item = item_pf.AddComponent<GamePromotionView>();
 		item.nameLabel = SceneBuilder.Label(item_pf, "Name", "");
+		item_pf.AddComponent<BoxCollider>();
 		item_pf.AddComponent<UIDragPanelContents>();
 		promotion.itemView = item;
 

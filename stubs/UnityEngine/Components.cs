@@ -1,4 +1,4 @@
-// Stand-in for Unity's built-in components AudioSource, TextMesh, Collider, BoxCollider, Renderer, Camera (Unity engine):
+// Stand-in for Unity's built-in components AudioSource, TextMesh, Collider, BoxCollider, Renderer, MeshRenderer, Camera (Unity engine):
 // they keep their state; nothing is played or drawn.
 namespace UnityEngine
 {
@@ -38,6 +38,8 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 	}
+
+	public class MeshRenderer : Renderer {}
 
 	public class Camera : Behaviour
 	{

@@ -60,6 +60,13 @@ public class ClickSenderTests
 		// A short press afterwards is a click again.
 		Assert.True(EngineHost.Click("Panel/Booster"));
 		Assert.Equal(1, clicks);
+
+		// So is a short press after a long one let go off the object, which sends no click.
+		button.SendMessage("OnPress", true);
+		EngineHost.Wait(0.7f);
+		button.SendMessage("OnPress", false);
+		Assert.True(EngineHost.Click("Panel/Booster"));
+		Assert.Equal(2, clicks);
 		Assert.Empty(EngineHost.Errors);
 	}
 }

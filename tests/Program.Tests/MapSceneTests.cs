@@ -60,6 +60,8 @@ public class MapSceneTests : GameTest
 		Assert.Equal(coins + 100 + 50 + 100, player.Coins);
 
 		EngineHost.Click("bonus_daily/Collect");
+		// Close, clicked while the coins fly, collects nothing more
+		EngineHost.Click("bonus_daily/Close");
 		EngineHost.Wait(4f);
 		Assert.False(Shown("Pop ups panel/bonus_daily"));
 		Assert.Contains("HUD/Coins \"" + player.Coins + "\"", Screen());
@@ -68,6 +70,24 @@ public class MapSceneTests : GameTest
 		PlayerOnMap(p => {});
 		EngineHost.Click("DoubleBonus/Buy");
 		Assert.Contains("permanent_booster/Name \"Double Bonus\"", Screen());
+	}
+
+	[Fact]
+	public void TheHudHiddenAndShownAgainStillFollowsTheCoinsCashAndLives()
+	{
+		PlayerOnMap(p => {});
+		GameObject hud = GameObject.Find("HUD");
+		hud.SetActive(false);
+		hud.SetActive(true);
+
+		PlayerModel.Instance.player.coins += 10;
+		PlayerModel.Instance.player.cash += 1;
+		PlayerModel.Instance.player.lives -= 1;
+		PlayerModel.Instance.Updated();
+		string screen = Screen();
+		Assert.Contains("HUD/Coins \"" + PlayerModel.Instance.player.coins + "\"", screen);
+		Assert.Contains("HUD/Cash/Label \"" + PlayerModel.Instance.player.cash + "\"", screen);
+		Assert.Contains("HUD/Lives \"" + PlayerModel.Instance.player.lives + "\"", screen);
 	}
 
 	[Fact]

@@ -4,7 +4,7 @@ public class CashIcon : MonoBehaviour {
 
 	public UILabel label;
 	
-	void Start () {
+	void OnEnable () {
 		PlayerModel.Instance.DataUpdate += UpdateCash;
 		UpdateCash ();
 	}

@@ -120,6 +120,11 @@ public class ClickSender : MonoBehaviour //Send event when gameobject is clicked
 	void OnPress(bool isDown)
 	{
 		_is_down = isDown;
+		if (isDown)
+		{
+			_pressed_time = 0;
+			_hold_sent = false;
+		}
 		click_sender_event.bool_var = isDown;
 		if (Press != null) 
 		{

@@ -142,7 +142,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 		tutorialCircle.actionStep = "none";
 		yield return new WaitForSeconds(0.2f);
 		{
-			iTween tw = tutorial1Boxes.gameObject.GetComponent<iTween>();
+			iTween tw = tutorialCircle.gameObject.GetComponent<iTween>();
 			if(tw!=null)
 			{
 				Destroy(tw);
@@ -224,7 +224,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 		tutorialCircle.actionStep = "none";
 		yield return new WaitForSeconds(0.2f);
 		{
-			iTween tw = tutorial1Boxes.gameObject.GetComponent<iTween>();
+			iTween tw = tutorialCircle.gameObject.GetComponent<iTween>();
 			if(tw!=null)
 			{
 				Destroy(tw);
@@ -306,7 +306,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 		tutorialCircle.actionStep = "none";
 		yield return new WaitForSeconds(0.2f);
 		{
-			iTween tw = tutorial1Boxes.gameObject.GetComponent<iTween>();
+			iTween tw = tutorialCircle.gameObject.GetComponent<iTween>();
 			if(tw!=null)
 			{
 				Destroy(tw);
@@ -388,7 +388,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 		tutorialCircle.actionStep = "none";
 		yield return new WaitForSeconds(0.2f);
 		{
-			iTween tw = tutorial1Boxes.gameObject.GetComponent<iTween>();
+			iTween tw = tutorialCircle.gameObject.GetComponent<iTween>();
 			if(tw!=null)
 			{
 				Destroy(tw);

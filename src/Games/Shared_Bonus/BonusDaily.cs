@@ -169,6 +169,7 @@ public class BonusDaily : MonoBehaviour {
 		
 		ClickSender _collect_btn_cs = collect_btn_go.GetComponent<ClickSender>();
 		_collect_btn_cs.is_locked = true;
+		close_btn_go.GetComponent<ClickSender>().is_locked = true;
 		
 		Vector3 _from = collect_btn_go.transform.localPosition;
 		_from.z = -50;

@@ -83,6 +83,7 @@ public class BuyLife : MonoBehaviour
 		{
 			int tmp_id = _product_start_index + i;
 			string sku = AppConfig.Instance.PRODUCT_ID + tmp_id;						
+			price = string.Empty;
 			
 			if(!AppModel.isKindle)
 			{
@@ -133,6 +134,7 @@ public class BuyLife : MonoBehaviour
 			ClickSender clms		= _slots[i].GetComponent<ClickSender>() as ClickSender;
 			clms.click_sender_event	= new ClickSenderEvent();
 			clms.click_sender_event.id = string.Empty + i;
+			clms.MouseClick 		-= SlotSelected;
 			clms.MouseClick 		+= SlotSelected;
 		}		
 		

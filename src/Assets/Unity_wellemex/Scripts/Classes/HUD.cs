@@ -8,7 +8,7 @@ public class HUD : MonoBehaviour
 	public UILabel lives_label;
 	public UILabel lives_time_label;
 
-	void Start()
+	void OnEnable()
 	{
 		PlayerModel.Instance.DataUpdate += UpdateHud;
 		ChronoModel.Instance.Tick += UpdateTimer;

@@ -283,14 +283,17 @@ public class Intro : MonoBehaviour
                     {
                         if (_map_backgrounds.ContainsKey(a))
                         {
-                            if (a > 2)
+                            if (a > 2 && _map_backgrounds[a] != null)
                             {
                                 /* To save memory */
                                 UITexture tx = _map_backgrounds[a];
                                 Destroy(tx.material.mainTexture);
                             }
 
-                            Destroy(_map_backgrounds[a].gameObject);
+                            if (_map_backgrounds[a] != null)
+                            {
+                                Destroy(_map_backgrounds[a].gameObject);
+                            }
                             _map_backgrounds.Remove(a);
                             textureCreated = true;
                         }
@@ -651,7 +654,7 @@ public class Intro : MonoBehaviour
 				areaNum++;
 			}
 
-            if (num == PlayerModel.Instance.player.max_level - 1)
+            if (num == PlayerModel.Instance.player.max_level - 1 && _levels.ContainsKey(num))
             {
                 _levels[num].LookNormal();
                 continue;

@@ -98,8 +98,6 @@ public class StoryImg : MonoBehaviour {
 						
 						SaveOnDevice();
 
-						OnImgCompleted();
-
 					}
 				}
 				loadingImage.Dispose();
