@@ -120,7 +120,7 @@ public class Carousel : MonoBehaviour
 
 	private void OnCardPress(ClickSenderEvent cse)
 	{
-		if (cse.bool_var)
+		if (cse.is_down)
 		{
 			_drag_me = true;
 			_start_x = UICamera.lastTouchPosition.x;

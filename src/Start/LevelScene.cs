@@ -142,9 +142,9 @@ public static class LevelScene
 		game.series_counter = series_go;
 
 		LevelTime level_time = SceneBuilder.Add<LevelTime>(game_go, "LevelTime");
-		level_time.l2_txt = SceneBuilder.Label(level_time.gameObject, "Minutes", "").gameObject;
-		level_time.l1_txt = SceneBuilder.Label(level_time.gameObject, "TenSeconds", "").gameObject;
-		level_time.l0_txt = SceneBuilder.Label(level_time.gameObject, "Seconds", "").gameObject;
+		level_time.minutes_txt = SceneBuilder.Label(level_time.gameObject, "Minutes", "").gameObject;
+		level_time.ten_seconds_txt = SceneBuilder.Label(level_time.gameObject, "TenSeconds", "").gameObject;
+		level_time.seconds_txt = SceneBuilder.Label(level_time.gameObject, "Seconds", "").gameObject;
 		level_time.background = SceneBuilder.Sprite(level_time.gameObject, "Background", "time_bg");
 		game.level_time = level_time.gameObject;
 

@@ -266,12 +266,12 @@ public static class MapScene
 		PermanentBoosterPanel booster = booster_go.AddComponent<PermanentBoosterPanel>();
 		booster.pop_ups_controller = pop_ups;
 		booster.label_txt = SceneBuilder.Label(booster_go, "Title", "").gameObject;
-		booster.name = SceneBuilder.Label(booster_go, "Name", "").gameObject;
+		booster.name_txt = SceneBuilder.Label(booster_go, "Name", "").gameObject;
 		booster.description = SceneBuilder.Label(booster_go, "Description", "").gameObject;
 		booster.price = SceneBuilder.Label(booster_go, "Price", "").gameObject;
 		booster.booster_icon = SceneBuilder.Sprite(booster_go, "Icon", "");
 		booster.close_btn = SceneBuilder.Button(booster_go, "Close").gameObject;
-		booster.play_btn = SceneBuilder.Button(booster_go, "Buy").gameObject;
+		booster.buy_btn = SceneBuilder.Button(booster_go, "Buy").gameObject;
 
 		GameObject life_go = SceneBuilder.AddInactive(pop_ups, "life");
 		life_go.AddComponent<RemoteManagerSimple>();
@@ -362,11 +362,11 @@ public static class MapScene
 		tutorial.tutorialCircle.gameObject.AddComponent<BoxCollider>();
 		tutorial.tutorialCircle.gameObject.AddComponent<UISprite>().spriteName = "tutorial_circle";
 		tutorial.tutorialCircle.panelManager = tutorial;
-		tutorial.tutorial1Boxes = SceneBuilder.AddInactive(tutorial_go, "Boxes").AddComponent<TutorialBoxesManager>();
-		tutorial.tutorial1Boxes.gameObject.AddComponent<BoxCollider>();
-		tutorial.tutorial1Boxes.box1 = SceneBuilder.Add<MeshRenderer>(tutorial.tutorial1Boxes.gameObject, "Box");
-		tutorial.tutorial1Boxes.box2 = SceneBuilder.Add<MeshRenderer>(tutorial.tutorial1Boxes.gameObject, "Box2");
-		tutorial.tutorial1Boxes.panelManager = tutorial;
+		tutorial.tutorialBoxes = SceneBuilder.AddInactive(tutorial_go, "Boxes").AddComponent<TutorialBoxesManager>();
+		tutorial.tutorialBoxes.gameObject.AddComponent<BoxCollider>();
+		tutorial.tutorialBoxes.box1 = SceneBuilder.Add<MeshRenderer>(tutorial.tutorialBoxes.gameObject, "Box");
+		tutorial.tutorialBoxes.box2 = SceneBuilder.Add<MeshRenderer>(tutorial.tutorialBoxes.gameObject, "Box2");
+		tutorial.tutorialBoxes.panelManager = tutorial;
 		pre_level.tutorial = tutorial;
 
 		SceneBuilder.FriendsList(go);

@@ -27,7 +27,7 @@ public class ClickSenderTests
 
 		Assert.Equal(1, clicks);
 		Assert.Same(button, got.clicked_game_object);
-		Assert.False(got.bool_var);
+		Assert.False(got.is_down);
 	}
 
 	[Fact]

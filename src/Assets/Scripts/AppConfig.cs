@@ -206,10 +206,10 @@ public class AppConfig : MonoBehaviour
 		{
 			return;
 		}
-		global::Console cs = go.GetComponent<global::Console>();
-		if (cs != null)
+		global::Console console = go.GetComponent<global::Console>();
+		if (console != null)
 		{
-			cs.enabled = PlayerPrefs.GetInt("console") == 1;
+			console.enabled = PlayerPrefs.GetInt("console") == 1;
 		}
 	}
 

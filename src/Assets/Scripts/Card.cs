@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 // A card on the table, in the deck, in a slot or in the jokers (LevelScene, prefab "card_cont_pf").
 // Its face and colour are shown by its child sprites; each mode (goal, wild, key, obstacles and their cures) is a child sprite
-// made active or inactive. A click fires MouseOver when the card can be played (collider on, no obstacle left).
+// made active or inactive. A click fires MouseClick when the card can be played (collider on, no obstacle left).
 public class Card : MonoBehaviour {
 
 	public delegate void SendClick(Card c);
-	public event SendClick MouseOver;
+	public event SendClick MouseClick;
 
 	public const string BACK_SPRITE = "card_back";
 	public static string[] COLOR_SPRITES = {"color_piki", "color_karo", "color_trefy", "color_chervy"};
@@ -85,8 +85,8 @@ public class Card : MonoBehaviour {
 		if(Blocked()){
 			return;
 		}
-		if(MouseOver != null){
-			MouseOver(this);
+		if(MouseClick != null){
+			MouseClick(this);
 		}
 	}
 

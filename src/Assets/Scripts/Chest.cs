@@ -29,7 +29,7 @@ public class Chest : MonoBehaviour {
 		sprite.MakePixelPerfect();
 	}
 	
-	public void Descripion(int treasure_stars)
+	public void Description(int treasure_stars)
 	{
 		if (PlayerModel.Instance.player.overall_stars < treasure_stars) 
 		{

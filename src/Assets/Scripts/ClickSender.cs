@@ -125,7 +125,7 @@ public class ClickSender : MonoBehaviour //Send event when gameobject is clicked
 			_pressed_time = 0;
 			_hold_sent = false;
 		}
-		click_sender_event.bool_var = isDown;
+		click_sender_event.is_down = isDown;
 		if (Press != null) 
 		{
 			Press(click_sender_event);

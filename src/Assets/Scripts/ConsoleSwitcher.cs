@@ -14,13 +14,13 @@ public class ConsoleSwitcher : MonoBehaviour {
 	
 	void OnDoubleClick() {
 		GameObject go = GameObject.Find("UI Root (2D)");
-		Console cs = go.GetComponent<Console>();
+		Console console = go.GetComponent<Console>();
 		if (PlayerPrefs.HasKey("console") && PlayerPrefs.GetInt("console") == 1){
-			cs.enabled = false;
+			console.enabled = false;
 			PlayerPrefs.SetInt("console", 0);
 		}
 		else{
-			cs.enabled = true;
+			console.enabled = true;
 			PlayerPrefs.SetInt("console", 1);
 			AppConfig.Instance.timeConsoleEnabled = true;
 		}

@@ -108,7 +108,7 @@ public class Deck: MonoBehaviour
         for (int i = 0; i < _cards_quantity; i++)
         {
             card_cs = _cards[i];
-            card_cs.MouseOver += new Card.SendClick(NextCardClick);
+            card_cs.MouseClick += NextCardClick;
 
         }
         TurnHighlight(false);
@@ -155,7 +155,7 @@ public class Deck: MonoBehaviour
         _joker_container_cs.min_depth = deck_cards_container_cs.max_depth;
 
         _joker_container_cs.InitMe();
-        _joker_container_cs.JokerSelected += new JokerContainer.SendClick(NextCardJoker);
+        _joker_container_cs.JokerSelected += NextCardJoker;
         max_depth = slot_1.max_depth;
     }
 
@@ -348,10 +348,10 @@ public class Deck: MonoBehaviour
         //check task
         for (int i = 0; i < LevelModel.Instance.level.tasks.Count; i++)
         {
-            int s = LevelModel.Instance.level.tasks[i];
+            int task_id = LevelModel.Instance.level.tasks[i];
 
            
-            if (s == 5 && joker_used)
+            if (task_id == 5 && joker_used)
             {
                 task_info.TaskFailed(5);
 				
@@ -366,8 +366,7 @@ public class Deck: MonoBehaviour
     {
         _moves_history.Add("wild_card");
         Vector3 center_screen = new Vector3(0, Screen.height * .5f * AppConfig.Instance.pixelSize, 0);
-        Slot slot_cs = slot_1.GetComponent<Slot>();
-        slot_cs.AddCardAndMove(wild_card.getFace(), wild_card.getColor(), center_screen);
+        slot_1.AddCardAndMove(wild_card.getFace(), wild_card.getColor(), center_screen);
 
         NextCardEventArgs event_data = new NextCardEventArgs();
         event_data.card_value = wild_card.getFace();
@@ -507,7 +506,7 @@ public class Deck: MonoBehaviour
         for (int i = 0; i < cards.Length; i++)
         {
             card_cs = _cards[i];
-            card_cs.MouseOver += new Card.SendClick(NextCardClick);
+            card_cs.MouseClick += NextCardClick;
 
         }
         if (_selected_card_id < 0)
@@ -537,20 +536,20 @@ public class Deck: MonoBehaviour
         }
 
 
-        Vector3 vec3_x = new Vector3(-40 * AppConfig.Instance.dialogsMulty, 0, -10);
+        Vector3 target_position = new Vector3(-40 * AppConfig.Instance.dialogsMulty, 0, -10);
         GameObject fly_points_go = NGUITools.AddChild(gameObject, flying_points_pf);
         fly_points_go.transform.localPosition = start_position;
         FlyingPoints fly_cs = fly_points_go.GetComponent<FlyingPoints>();
         fly_cs.DressMe(prefix);
 
-        TweenPosition tp = TweenPosition.Begin(fly_points_go, 1f, vec3_x);
+        TweenPosition tp = TweenPosition.Begin(fly_points_go, 1f, target_position);
         if (positive)
         {
-            tp.onFinished += new UITweener.OnFinished(AddCards);
+            tp.onFinished += AddCards;
         }
         else
         {
-            tp.onFinished += new UITweener.OnFinished(RemoveCards);
+            tp.onFinished += RemoveCards;
         }
     }
 
@@ -558,7 +557,7 @@ public class Deck: MonoBehaviour
     {
         if (tween != null)
         {
-            tween.onFinished -= new UITweener.OnFinished(AddCards);
+            tween.onFinished -= AddCards;
             NGUITools.SetActive(tween.gameObject, false);
             Destroy(tween.gameObject);
 
@@ -575,7 +574,7 @@ public class Deck: MonoBehaviour
     {
         if (tween != null)
         {
-            tween.onFinished -= new UITweener.OnFinished(RemoveCards);
+            tween.onFinished -= RemoveCards;
             NGUITools.SetActive(tween.gameObject, false);
             Destroy(tween.gameObject);
 
@@ -668,7 +667,7 @@ public class Deck: MonoBehaviour
         joker_finish_go.transform.localPosition = new Vector3(0, 0, 0);
         Card card_cs = joker_finish_go.GetComponent<Card>();
         card_cs.killed = false;
-        card_cs.AddCardFace("JO");
+        card_cs.AddCardFace(CardOperations.JOKER);
         card_cs.ApplyColor(3);
         card_cs.ShowFace(true, false);
         card_cs.GrayMe(false);
@@ -739,9 +738,9 @@ public class Deck: MonoBehaviour
 			//check task
 	        for (int i = 0; i < LevelModel.Instance.level.tasks.Count; i++)
 	        {
-	            int s = LevelModel.Instance.level.tasks[i];
+	            int task_id = LevelModel.Instance.level.tasks[i];
 	
-	            if (s == 5 && !joker_used)
+	            if (task_id == 5 && !joker_used)
 	            {
 					task_info.ResetTask(5);
 					break;
@@ -834,7 +833,7 @@ public class Deck: MonoBehaviour
 
     public void StartWithJoker()
     {
-        slot_1.ChangeOpenCard("JO");
+        slot_1.ChangeOpenCard(CardOperations.JOKER);
     }
 
     public void SetDepth(int my_depth)

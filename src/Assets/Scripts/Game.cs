@@ -88,7 +88,7 @@ public class Game : MonoBehaviour
 
     private HUDGame hudGame;
     private RemoteManager _remote_manager;
-    private Dictionary<string, bool> level13TutorialCounter;
+    private Dictionary<string, bool> blitzTutorialShown;
 
     private void Start()
     {
@@ -149,7 +149,7 @@ public class Game : MonoBehaviour
         _highlight_deck = false;
         _ib_card = null;
 
-        level13TutorialCounter = new Dictionary<string, bool>();
+        blitzTutorialShown = new Dictionary<string, bool>();
 
         _undo_moves = 1;
         elf_booster = false;
@@ -176,7 +176,7 @@ public class Game : MonoBehaviour
         string[] table_faces = new string[number_of_table_cards];
         Array.Copy(cards_faces, 0, deck_faces, 0, number_of_deck_cards);
         Array.Copy(cards_faces, number_of_deck_cards, table_faces, 0, number_of_table_cards);
-        _deck_cs = deck.gameObject.GetComponent<Deck>();
+        _deck_cs = deck.GetComponent<Deck>();
         _deck_cs.pop_ups_controller_game = _pop_ups_controller_cs;
         _deck_cs.min_depth = 0;
 
@@ -197,7 +197,7 @@ public class Game : MonoBehaviour
             _deck_cs.WildCardCollected += Handle_deck_csWildCardCollected;
         }
 
-        _table_with_cards_cs = table_with_cards.gameObject.GetComponent<TableWithCards>();
+        _table_with_cards_cs = table_with_cards.GetComponent<TableWithCards>();
         _table_with_cards_cs.min_depth = _deck_cs.max_depth;
 
         if (LevelModel.Instance.level.mode == "blitz")
@@ -359,12 +359,12 @@ public class Game : MonoBehaviour
             this.boosters_top_decor.enabled = false;
             this.boosters_left_decor.transform.localPosition = this.boosters_left_decor.transform.localPosition + new Vector3(188f, 0, 0) * AppConfig.Instance.dialogsMulty ;
 
-            Vector3 positi = this.bottom_boosters_ui.transform.localPosition;
-            Vector3 scaler = this.bottom_boosters_ui.transform.localScale;
-            positi.x = positi.x + (94f * AppConfig.Instance.dialogsMulty);
-            scaler.x = scaler.x - (188f * AppConfig.Instance.dialogsMulty);
-            this.bottom_boosters_ui.transform.localPosition = positi;
-            this.bottom_boosters_ui.transform.localScale = scaler;
+            Vector3 boostersPos = this.bottom_boosters_ui.transform.localPosition;
+            Vector3 boostersScl = this.bottom_boosters_ui.transform.localScale;
+            boostersPos.x = boostersPos.x + (94f * AppConfig.Instance.dialogsMulty);
+            boostersScl.x = boostersScl.x - (188f * AppConfig.Instance.dialogsMulty);
+            this.bottom_boosters_ui.transform.localPosition = boostersPos;
+            this.bottom_boosters_ui.transform.localScale = boostersScl;
 
             level_time.transform.localPosition = level_time.transform.localPosition + new Vector3(50, -72.5f, 0) * AppConfig.Instance.dialogsMulty;
 
@@ -372,7 +372,7 @@ public class Game : MonoBehaviour
             this.sand_decor_blitz.enabled = true;
         }
 
-        hudGame = table_with_cards.GetComponent<TableWithCards>().hud_game.GetComponent<HUDGame>();
+        hudGame = _table_with_cards_cs.hud_game.GetComponent<HUDGame>();
 
         yield return new WaitForSeconds(1f);
         AppModel.Instance.SendStats_post_level_attempts(LevelModel.Instance.level.number);
@@ -441,12 +441,12 @@ public class Game : MonoBehaviour
         else if (gea.type == AppConfig.BOOST_ANTI_GOBLIN)
         {
             Card temp_card = this._table_with_cards_cs.i_b_controller_go.GetComponent<IncidentalBoosterController>().I_b_card;
-            int n = 2;
+            int cards_to_hide = 2;
             if (LevelModel.Instance.level.i_b_strength != null && LevelModel.Instance.level.i_b_strength.Length > 1)
             {
-                n = LevelModel.Instance.level.i_b_strength[1];
+                cards_to_hide = LevelModel.Instance.level.i_b_strength[1];
             }
-            _table_with_cards_cs.HideXCards(n, temp_card.transform.localPosition);
+            _table_with_cards_cs.HideXCards(cards_to_hide, temp_card.transform.localPosition);
 
             if (_pop_ups_controller_cs.Audio_Source != null)
             {
@@ -467,8 +467,8 @@ public class Game : MonoBehaviour
                 ferry_friend_go = NGUITools.AddChild(this.gameObject, ferry_friend_helper_pf);
                 Vector3 temp_pos = new Vector3(-280f, -600f, -15f);
                 ferry_friend_go.transform.localPosition = temp_pos;
-                FerryFriendHelper ffhcs = ferry_friend_go.GetComponent<FerryFriendHelper>();
-                ffhcs.deck = this._deck_cs;
+                FerryFriendHelper ferry_friend_cs = ferry_friend_go.GetComponent<FerryFriendHelper>();
+                ferry_friend_cs.deck = this._deck_cs;
             }
         }
     }
@@ -509,13 +509,13 @@ public class Game : MonoBehaviour
 
         if (this._highlight_matched)
         {
-            string o_c = _deck_cs.OpenCardsValues()[0];
-            _table_with_cards_cs.HighlightMatchingCards(o_c);
+            string open_face = _deck_cs.OpenCardsValues()[0];
+            _table_with_cards_cs.HighlightMatchingCards(open_face);
         }
         if (this._highlight_deck)
         {
-            bool m_p = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
-            this._deck_cs.TurnHighlight(!m_p);
+            bool movePossibility = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
+            this._deck_cs.TurnHighlight(!movePossibility);
         }
     }
 
@@ -538,11 +538,11 @@ public class Game : MonoBehaviour
                 AddBoosters(list);
             }
 
-            StartCoroutine(UnpauseIn2Secs());
+            StartCoroutine(UnpauseAfterDelay());
         }
     }
 
-    private System.Collections.IEnumerator UnpauseIn2Secs()
+    private System.Collections.IEnumerator UnpauseAfterDelay()
     {
         yield return new WaitForSeconds(1.5f);
 
@@ -633,7 +633,7 @@ public class Game : MonoBehaviour
             }
             else if (boosters[i] == AppConfig.BOOST_ADD_JOKERS)
             {
-                string[] temp_jokers_arr = { "JO", "JO" };
+                string[] temp_jokers_arr = { CardOperations.JOKER, CardOperations.JOKER };
                 int[] jokers_colors = { 0, 0 };
                 _deck_cs.ExtraCards(temp_jokers_arr, jokers_colors);
             }
@@ -641,7 +641,7 @@ public class Game : MonoBehaviour
             {
                 AddCardsToDeck(2);
 
-                string[] temp_jokers_arr = { "JO" };
+                string[] temp_jokers_arr = { CardOperations.JOKER };
                 int[] jokers_colors = { 0 };
                 _deck_cs.ExtraCards(temp_jokers_arr, jokers_colors);
             }
@@ -662,17 +662,17 @@ public class Game : MonoBehaviour
         }
 
         NGUITools.SetActive(c.gameObject, false);
-        AddPointsEventArgs aepes = new AddPointsEventArgs();
-        aepes.points_to_add = AppConfig.Instance.POINTS_UNIT;
+        AddPointsEventArgs points_args = new AddPointsEventArgs();
+        points_args.points_to_add = AppConfig.Instance.POINTS_UNIT;
 
         if (LevelModel.Instance.level.mode == "blitz")
         {
-            aepes.points_to_add = AppConfig.Instance.POINTS_UNIT * 1.5f;
+            points_args.points_to_add = AppConfig.Instance.POINTS_UNIT * 1.5f;
         }
 
-        aepes.selected_card = c;
-        aepes.points_type = "table";
-        AddPoints(aepes);
+        points_args.selected_card = c;
+        points_args.points_type = "table";
+        AddPoints(points_args);
 
         _game_over = _table_with_cards_cs.CheckGameOver();
 
@@ -739,29 +739,29 @@ public class Game : MonoBehaviour
         {
             if (_table_with_cards_cs._tcc_cs.wood_cards.Count > 0)
             {
-                int temp_index = -1;
+                int wood_index = -1;
 
                 for (int i = 0; i < this._table_with_cards_cs._tcc_cs.wood_cards.Count; i++)
                 {
                     if (c.id == _table_with_cards_cs._tcc_cs.wood_cards[i])
                     {
-                        temp_index = i;
+                        wood_index = i;
                         break;
                     }
                 }
-                Debug.Log("wood found card = "+ temp_index);
-                if (temp_index > -1)
+                Debug.Log("wood found card = "+ wood_index);
+                if (wood_index > -1)
                 {
-                    _table_with_cards_cs._tcc_cs.wood_cards.RemoveAt(temp_index);
+                    _table_with_cards_cs._tcc_cs.wood_cards.RemoveAt(wood_index);
                 }
             }            
         }
 
-        AddPointsEventArgs aepes = new AddPointsEventArgs();
-        aepes.points_to_add = AppConfig.Instance.POINTS_UNIT;
-        aepes.selected_card = c;
-        aepes.points_type = "table";
-        AddPoints(aepes);
+        AddPointsEventArgs points_args = new AddPointsEventArgs();
+        points_args.points_to_add = AppConfig.Instance.POINTS_UNIT;
+        points_args.selected_card = c;
+        points_args.points_type = "table";
+        AddPoints(points_args);
 
         _game_over = _table_with_cards_cs.CheckGameOver();
 
@@ -800,8 +800,8 @@ public class Game : MonoBehaviour
     {
          if (this._highlight_matched)
         {
-            string o_c = this._deck_cs.OpenCardsValues()[0];
-            this._table_with_cards_cs.HighlightMatchingCards(o_c);
+            string open_face = this._deck_cs.OpenCardsValues()[0];
+            this._table_with_cards_cs.HighlightMatchingCards(open_face);
         }
     }
 
@@ -847,8 +847,8 @@ public class Game : MonoBehaviour
 
                     if (this._highlight_deck)
                     {
-                        bool m_p = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
-                        this._deck_cs.TurnHighlight(!m_p);
+                        bool movePossibility = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
+                        this._deck_cs.TurnHighlight(!movePossibility);
                     }
                 }
                 else
@@ -890,7 +890,7 @@ public class Game : MonoBehaviour
         TutorialView tempTV;
         string temp_text;
 
-        if (!level13TutorialCounter.ContainsKey("matched_card"))
+        if (!blitzTutorialShown.ContainsKey("matched_card"))
         {
             List<Card> matched_cards_list = this._table_with_cards_cs.MatchingCards(this._deck_cs.OpenCardsValues()[0]);
 
@@ -903,12 +903,12 @@ public class Game : MonoBehaviour
                 temp_text = TextUtil.Instance.GetText("arrow_tut_10_A");
 
                 tempTV.DressMe(temp_text, 22, matched_cards_list[0].gameObject);
-                level13TutorialCounter["matched_card"] = true;
+                blitzTutorialShown["matched_card"] = true;
                 return;
             }
         }
 
-        if (!level13TutorialCounter.ContainsKey("deck"))
+        if (!blitzTutorialShown.ContainsKey("deck"))
         {
             bool movePossibility = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
 
@@ -921,12 +921,12 @@ public class Game : MonoBehaviour
                 temp_text = TextUtil.Instance.GetText("arrow_tut_10_B");
 
                 tempTV.DressMe(temp_text, 23, this.deck);
-                level13TutorialCounter["deck"] = true;
+                blitzTutorialShown["deck"] = true;
                 return;
             }
         }
 
-        if (!level13TutorialCounter.ContainsKey("key_card"))
+        if (!blitzTutorialShown.ContainsKey("key_card"))
         {
             RemoveAllTutorialViews();
             TableCardsContainer temp_tccs = _table_with_cards_cs.table_cards_container.GetComponent<TableCardsContainer>();
@@ -950,12 +950,12 @@ public class Game : MonoBehaviour
                 temp_text = TextUtil.Instance.GetText("arrow_tut_10_D");
 
                 tempTV.DressMe(temp_text, 21, keyCard.gameObject);
-                level13TutorialCounter["key_card"] = true;
+                blitzTutorialShown["key_card"] = true;
                 return;
             }
         }
 
-        if (!level13TutorialCounter.ContainsKey("time_line"))
+        if (!blitzTutorialShown.ContainsKey("time_line"))
         {
             RemoveAllTutorialViews();
             TableCardsContainer temp_tccs = _table_with_cards_cs.table_cards_container.GetComponent<TableCardsContainer>();
@@ -965,21 +965,20 @@ public class Game : MonoBehaviour
             temp_text = TextUtil.Instance.GetText("arrow_tut_10_C");
 
             tempTV.DressMe(temp_text, 20, temp_tccs.GetBlitzCardForTutorial().gameObject, temp_tccs.time_line.gameObject);
-            level13TutorialCounter["time_line"] = true;
+            blitzTutorialShown["time_line"] = true;
             return;
         }
 
-        if (!level13TutorialCounter.ContainsKey("time_counter"))
+        if (!blitzTutorialShown.ContainsKey("time_counter"))
         {
             RemoveAllTutorialViews();
-            TableCardsContainer temp_tccs = _table_with_cards_cs.table_cards_container.GetComponent<TableCardsContainer>();
             tempGO = NGUITools.AddChild(this.gameObject, tutorial_view_pf);
             _tutorials_views.Add(tempGO);
             tempTV = tempGO.GetComponent<TutorialView>();
             temp_text = TextUtil.Instance.GetText("arrow_tut_10_E");
 
             tempTV.DressMe(temp_text, 24, this.deck);
-            level13TutorialCounter["time_counter"] = true;
+            blitzTutorialShown["time_counter"] = true;
             return;
         }
     }
@@ -1143,7 +1142,7 @@ public class Game : MonoBehaviour
             _cards_in_a_row = 0;
             LevelModel.Instance.streak = _cards_in_a_row;
 
-            _series_counter_cs.UpdateS(_cards_in_a_row);
+            _series_counter_cs.UpdateStreak(_cards_in_a_row);
         }
         if (_highlight_matched)
         {
@@ -1181,18 +1180,18 @@ public class Game : MonoBehaviour
             this.Tut_Blitz();
             if (this._highlight_deck)
             {
-                bool m_p = this._table_with_cards_cs.CheckMovePossibility(ev_data.cards_values);
-                this._deck_cs.TurnHighlight(!m_p);
+                bool movePossibility = this._table_with_cards_cs.CheckMovePossibility(ev_data.cards_values);
+                this._deck_cs.TurnHighlight(!movePossibility);
             }
         }
         else
         {
             if (this._highlight_deck)
             {
-                List<string> l = new List<string>();
-                l.Add(ev_data.card_value);
-                bool m_p = this._table_with_cards_cs.CheckMovePossibility(l);
-                this._deck_cs.TurnHighlight(!m_p);
+                List<string> open_faces = new List<string>();
+                open_faces.Add(ev_data.card_value);
+                bool movePossibility = this._table_with_cards_cs.CheckMovePossibility(open_faces);
+                this._deck_cs.TurnHighlight(!movePossibility);
             }
         }
 
@@ -1256,8 +1255,8 @@ public class Game : MonoBehaviour
         }
         if (this._highlight_deck)
         {
-            bool m_p = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
-            this._deck_cs.TurnHighlight(!m_p);
+            bool movePossibility = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
+            this._deck_cs.TurnHighlight(!movePossibility);
         }
 
         Tut_2_6();
@@ -1267,8 +1266,8 @@ public class Game : MonoBehaviour
     {
         RemoveAllTutorialViews();
 
-        int compara = this._deck_cs.CheckComparedCards(c);
-        if (compara != 0)
+        int slot_id = this._deck_cs.CheckComparedCards(c);
+        if (slot_id != 0)
         {
             if (_pop_ups_controller_cs.Audio_Source != null)
             {
@@ -1286,7 +1285,7 @@ public class Game : MonoBehaviour
 
             int temp_depth = _table_with_cards_cs.max_depth + 100;
 
-            _deck_cs.AddAndMoveCardToSlot(c, final_pos_deck, compara, temp_depth);
+            _deck_cs.AddAndMoveCardToSlot(c, final_pos_deck, slot_id, temp_depth);
             if (c.Key)
             {
                 if (_deck_cs.NumberOfRemainingCards() > 0)
@@ -1295,17 +1294,17 @@ public class Game : MonoBehaviour
                 }
             }
             NGUITools.SetActive(c.gameObject, false);
-            AddPointsEventArgs aepes = new AddPointsEventArgs();
-            aepes.points_to_add = AppConfig.Instance.POINTS_UNIT;
+            AddPointsEventArgs points_args = new AddPointsEventArgs();
+            points_args.points_to_add = AppConfig.Instance.POINTS_UNIT;
 
             if (LevelModel.Instance.level.mode == "blitz")
             {
-                aepes.points_to_add = AppConfig.Instance.POINTS_UNIT * 1.5f;
+                points_args.points_to_add = AppConfig.Instance.POINTS_UNIT * 1.5f;
             }
 
-            aepes.selected_card = c;
-            aepes.points_type = "table";
-            AddPoints(aepes);
+            points_args.selected_card = c;
+            points_args.points_type = "table";
+            AddPoints(points_args);
 
             if (_table_with_cards_cs.CheckTimeLine())
             {
@@ -1319,12 +1318,12 @@ public class Game : MonoBehaviour
             }
         }
 
-        this._series_counter_cs.UpdateS(_cards_in_a_row);
-        bool m_p = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
+        this._series_counter_cs.UpdateStreak(_cards_in_a_row);
+        bool movePossibility = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
 
         if (this._highlight_deck)
         {
-            this._deck_cs.TurnHighlight(!m_p);
+            this._deck_cs.TurnHighlight(!movePossibility);
         }
 
         this.Tut_Blitz();
@@ -1342,13 +1341,13 @@ public class Game : MonoBehaviour
     {
         if (this._highlight_matched)
         {
-            string o_c = this._deck_cs.OpenCardsValues()[0];
-            this._table_with_cards_cs.HighlightMatchingCards(o_c);
+            string open_face = this._deck_cs.OpenCardsValues()[0];
+            this._table_with_cards_cs.HighlightMatchingCards(open_face);
         }
-        bool m_p = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
+        bool movePossibility = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
         if (this._highlight_deck)
         {
-            this._deck_cs.TurnHighlight(!m_p);
+            this._deck_cs.TurnHighlight(!movePossibility);
         }
     }
 
@@ -1356,7 +1355,7 @@ public class Game : MonoBehaviour
     {
         RemoveAllTutorialViews();
 
-        int compara = this._deck_cs.CheckComparedCards(c);
+        int slot_id = this._deck_cs.CheckComparedCards(c);
 
         this._game_over = false;
 
@@ -1367,7 +1366,6 @@ public class Game : MonoBehaviour
                 _pop_ups_controller_cs.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("wildcard"));
             }
             
-            int temp_depth = _table_with_cards_cs.max_depth + 100;
 
             GameObject temp_go = NGUITools.AddChild(this.gameObject, tutorial_view_pf);
             _tutorials_views.Add(temp_go);
@@ -1406,8 +1404,8 @@ public class Game : MonoBehaviour
             this._table_with_cards_cs.ViewfindersMode(false);
             c.ViewfinderMode(true);
 
-            OnDemandBooster elf_temp_cs = this.hudGame.elf.GetComponent<OnDemandBooster>();
-            elf_temp_cs.ShowAction();
+            OnDemandBooster elf_cs = this.hudGame.elf.GetComponent<OnDemandBooster>();
+            elf_cs.ShowAction();
             this.elf_booster = false;
 
             if (_pop_ups_controller_cs.Audio_Source != null)
@@ -1430,7 +1428,7 @@ public class Game : MonoBehaviour
         }
         else
         {
-            if (compara != 0)
+            if (slot_id != 0)
             {
                 if (_pop_ups_controller_cs.Audio_Source != null)
                 {
@@ -1522,17 +1520,17 @@ public class Game : MonoBehaviour
                         _table_with_cards_cs.CureWood();
                         LevelModel.Instance.actual_wood_pieces--;
                     }
-                    AddPointsEventArgs aepes = new AddPointsEventArgs();
-                    aepes.points_to_add = AppConfig.Instance.POINTS_UNIT;
+                    AddPointsEventArgs points_args = new AddPointsEventArgs();
+                    points_args.points_to_add = AppConfig.Instance.POINTS_UNIT;
 
                     if (LevelModel.Instance.level.mode == "blitz")
                     {
-                        aepes.points_to_add = AppConfig.Instance.POINTS_UNIT * 1.5f;
+                        points_args.points_to_add = AppConfig.Instance.POINTS_UNIT * 1.5f;
                     }
 
-                    aepes.selected_card = c;
-                    aepes.points_type = "table";
-                    AddPoints(aepes);
+                    points_args.selected_card = c;
+                    points_args.points_type = "table";
+                    AddPoints(points_args);
 
                     c.CardMatchAnim();
 
@@ -1581,21 +1579,21 @@ public class Game : MonoBehaviour
                 {
                     if (_table_with_cards_cs._tcc_cs.wood_cards.Count > 0)
                     {
-                        int temp_index = -1;
+                        int wood_index = -1;
 
                         for (int i = 0; i < this._table_with_cards_cs._tcc_cs.wood_cards.Count; i++)
                         {
                             if (c.id == _table_with_cards_cs._tcc_cs.wood_cards[i])
                             {
-                                temp_index = i;
+                                wood_index = i;
                                 break;
                             }
                         }
                         
-                        Debug.Log("wood found card = "+ temp_index);
-                        if (temp_index > - 1)
+                        Debug.Log("wood found card = "+ wood_index);
+                        if (wood_index > - 1)
                         {
-                            _table_with_cards_cs._tcc_cs.wood_cards.RemoveAt(temp_index);
+                            _table_with_cards_cs._tcc_cs.wood_cards.RemoveAt(wood_index);
                         }
                     }
                 }
@@ -1610,7 +1608,7 @@ public class Game : MonoBehaviour
                 }
             }
 
-            this._series_counter_cs.UpdateS(_cards_in_a_row);
+            this._series_counter_cs.UpdateStreak(_cards_in_a_row);
 
             Tut_2_6();
 
@@ -1629,16 +1627,16 @@ public class Game : MonoBehaviour
 
         if (this._highlight_matched && !_game_over)
         {
-            string o_c = this._deck_cs.OpenCardsValues()[0];
-            this._table_with_cards_cs.HighlightMatchingCards(o_c);
+            string open_face = this._deck_cs.OpenCardsValues()[0];
+            this._table_with_cards_cs.HighlightMatchingCards(open_face);
         }
-        bool m_p = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
+        bool movePossibility = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
         if (this._highlight_deck && !_game_over)
         {
-            this._deck_cs.TurnHighlight(!m_p);
+            this._deck_cs.TurnHighlight(!movePossibility);
         }
 
-        StartCoroutine(CheckDeckFinished(m_p));
+        StartCoroutine(CheckDeckFinished(movePossibility));
     }
 
     private System.Collections.IEnumerator CheckDeckFinished(bool movePossibility)
@@ -1749,11 +1747,6 @@ public class Game : MonoBehaviour
         if (!LevelModel.Instance.is_paused)
         {
             LevelModel.Instance.PauseLevel(true);
-            ClickSender cs = this.end_level_btn_go.GetComponent<ClickSender>();
-            if (LevelModel.Instance.level.mode == "puzzle")
-            {
-                cs = this.buy_cards_btn_go.GetComponent<ClickSender>();
-            }
 
             LevelModel.Instance.time_finished = false;
 
@@ -1866,7 +1859,7 @@ public class Game : MonoBehaviour
             if (!movePossibility && this._deck_cs.AvailableJokers() < 1)
             {
                 RemoveAllTutorialViews();
-                int final_score = LevelSummary();
+                LevelSummary();
 
                 bool succes = CheckRealization();
                 
@@ -1919,8 +1912,8 @@ public class Game : MonoBehaviour
         {
             LevelModel.Instance.won = true;
 
-            SaveUserProgressCommand sguc = new SaveUserProgressCommand();
-            sguc.levelSuccess = succes;
+            SaveUserProgressCommand save_command = new SaveUserProgressCommand();
+            save_command.levelSuccess = succes;
 
             if (this._remote_manager == null)
             {
@@ -1929,8 +1922,8 @@ public class Game : MonoBehaviour
                 this._remote_manager.AddHeader("Accept-Encoding", "gzip,deflate,sdch");
                 this._remote_manager.url = AppConfig.Instance.GATEWAY_URL;
             }
-            sguc.OnResponse += FinPanelCore;
-            sguc.Execute(this._remote_manager);
+            save_command.OnResponse += FinPanelCore;
+            save_command.Execute(this._remote_manager);
         }
         else
         {
@@ -2104,7 +2097,7 @@ public class Game : MonoBehaviour
             }
             if (succes)
             {
-                SaveCollectedWilCards();
+                SaveCollectedWildCards();
             }
             else
             {
@@ -2141,14 +2134,14 @@ public class Game : MonoBehaviour
         return succes;
     }
 
-    private void SaveCollectedWilCards()
+    private void SaveCollectedWildCards()
     {
         LevelModel.Instance.wc_to_save = new List<string>();
         for (int i = 0; i < _collected_wild_cards.Count; i++)
         {
             string temp_face = _collected_wild_cards[i];
-            int temp_wc_int = cardOperations.IntForFace(temp_face) - 1;
-            ItemVO io = AppModel.Instance.items_library[AppConfig.WILD_CARDS[temp_wc_int]];
+            int wild_index = cardOperations.IntForFace(temp_face) - 1;
+            ItemVO io = AppModel.Instance.items_library[AppConfig.WILD_CARDS[wild_index]];
             LevelModel.Instance.wc_to_save.Add(io.name);
         }
     }
@@ -2158,8 +2151,8 @@ public class Game : MonoBehaviour
         for (int i = 0; i < _collected_wild_cards.Count; i++)
         {
             string temp_face = _collected_wild_cards[i];
-            int temp_wc_int = cardOperations.IntForFace(temp_face) - 1;
-            ItemVO io = AppModel.Instance.items_library[AppConfig.WILD_CARDS[temp_wc_int]];
+            int wild_index = cardOperations.IntForFace(temp_face) - 1;
+            ItemVO io = AppModel.Instance.items_library[AppConfig.WILD_CARDS[wild_index]];
             io.quantity = 0;
         }
     }
@@ -2171,8 +2164,8 @@ public class Game : MonoBehaviour
             for (int i = 0; i < _collected_wild_cards.Count; i++)
             {
                 string temp_face = _collected_wild_cards[i];
-                int temp_wc_int = cardOperations.IntForFace(temp_face) - 1;
-                ItemVO io = AppModel.Instance.items_library[AppConfig.WILD_CARDS[temp_wc_int]];
+                int wild_index = cardOperations.IntForFace(temp_face) - 1;
+                ItemVO io = AppModel.Instance.items_library[AppConfig.WILD_CARDS[wild_index]];
                 io.quantity = 1;
             }
         }
@@ -2198,7 +2191,7 @@ public class Game : MonoBehaviour
 
             if(e.selected_card != null)
             {
-                _table_with_cards_cs.PointsAnim(e.selected_card, (double)pointsWithBonus);
+                _table_with_cards_cs.PointsAnim(e.selected_card, pointsWithBonus);
             }
         }
         int temp_final_points = (int)pointsWithBonus;
@@ -2228,19 +2221,19 @@ public class Game : MonoBehaviour
         label = TextUtil.Instance.GetText("booster_undo_move");
         description = TextUtil.Instance.GetText("info_undo_move");
 
-        GameObject goTTPrefab = this.tooltip_pf;
+        GameObject tooltip_prefab = this.tooltip_pf;
 
         if (UnityEngine.Screen.height < 768)
         {
-            goTTPrefab = this.tooltip_phones_pf;
+            tooltip_prefab = this.tooltip_phones_pf;
         }
 
-        GameObject ttgo = NGUITools.AddChild(cse.clicked_game_object.transform.parent.gameObject, goTTPrefab);
-        TooltipManager tm = ttgo.GetComponent<TooltipManager>();
+        GameObject tooltip_go = NGUITools.AddChild(cse.clicked_game_object.transform.parent.gameObject, tooltip_prefab);
+        TooltipManager tooltip = tooltip_go.GetComponent<TooltipManager>();
 
-        tm.Init(cse.clicked_game_object.transform, label, icon, price, description, lockLevel, anchorY);
+        tooltip.Init(cse.clicked_game_object.transform, label, icon, price, description, lockLevel, anchorY);
 
-        openedTooltips.Add(ttgo);
+        openedTooltips.Add(tooltip_go);
     }
     private void RemoveAllTooltips()
     {
@@ -2304,13 +2297,13 @@ public class Game : MonoBehaviour
 
         if (this._highlight_matched)
         {
-            string o_c = this._deck_cs.OpenCardsValues()[0];
-            this._table_with_cards_cs.HighlightMatchingCards(o_c);
+            string open_face = this._deck_cs.OpenCardsValues()[0];
+            this._table_with_cards_cs.HighlightMatchingCards(open_face);
         }
         if (this._highlight_deck)
         {
-            bool m_p = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
-            this._deck_cs.TurnHighlight(!m_p);
+            bool movePossibility = this._table_with_cards_cs.CheckMovePossibility(this._deck_cs.OpenCardsValues());
+            this._deck_cs.TurnHighlight(!movePossibility);
         }
 
         Tut_2_6();
@@ -2337,21 +2330,21 @@ public class Game : MonoBehaviour
         }
         _undo_moves--;
 
-        this._series_counter_cs.UpdateS(_streak_history[_streak_history.Count - 1], true);
+        this._series_counter_cs.UpdateStreak(_streak_history[_streak_history.Count - 1], true);
         this._streak_history.RemoveAt(_streak_history.Count - 1);
         this._cards_in_a_row = this._series_counter_cs.streak;
 
         LevelModel.Instance.streak = -this._series_counter_cs.streak;
 
-        string m_h = _moves_history[_moves_history.Count - 1];
+        string last_move = _moves_history[_moves_history.Count - 1];
 
         _moves_history.RemoveAt(_moves_history.Count - 1);
 
-        if (m_h == "deck")
+        if (last_move == "deck")
         {
             _deck_cs.UndoMove();
         }
-        else if (m_h == "deck wood")
+        else if (last_move == "deck wood")
         {
             _deck_cs.UndoMove();
             if (LevelModel.Instance.actual_wood_pieces > 0)
@@ -2360,14 +2353,14 @@ public class Game : MonoBehaviour
                 LevelModel.Instance.actual_wood_pieces--;
             }
         }
-        else if (m_h == "table double")
+        else if (last_move == "table double")
         {
             _deck_cs.UndoMove();
             _cards_killed[_cards_killed.Count - 1].TurnCobweb(true);
             _cards_killed.RemoveAt(_cards_killed.Count - 1);
             _table_with_cards_cs.Active_cobweb_cards_quantity += 1;
         }
-        else if (m_h == "table killed" || m_h == "table wood")
+        else if (last_move == "table killed" || last_move == "table wood")
         {
 
             _deck_cs.UndoMove();
@@ -2386,14 +2379,14 @@ public class Game : MonoBehaviour
 
             _cards_killed.RemoveAt(_cards_killed.Count - 1);
 
-            if (m_h == "table wood" && !LevelModel.Instance.wood_cured && LevelModel.Instance.actual_wood_pieces < LevelModel.Instance.level.quantity_of_wood_pieces)
+            if (last_move == "table wood" && !LevelModel.Instance.wood_cured && LevelModel.Instance.actual_wood_pieces < LevelModel.Instance.level.quantity_of_wood_pieces)
             {
                 LevelModel.Instance.actual_wood_pieces++;
 
                 _table_with_cards_cs.AddWood();
             }
         }
-        else if (m_h == "wild_card")
+        else if (last_move == "wild_card")
         {
             Card temp_card = _cards_killed[_cards_killed.Count - 1];
             temp_card.killed = false;

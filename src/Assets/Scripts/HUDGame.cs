@@ -74,7 +74,7 @@ public class HUDGame : MonoBehaviour
 		TableWithCards table = game.table_with_cards.GetComponent<TableWithCards>();
 		string best_face = AppConfig.Instance.CardValue(0);
 		int best_matches = -1;
-		for (int i = 0; i < 13; i++)
+		for (int i = 0; i < CardOperations.RANKS; i++)
 		{
 			string face = AppConfig.Instance.CardValue(i);
 			int matches = table.MatchingCards(face).Count;

@@ -3,9 +3,9 @@ using System.Collections;
 
 // This class is added onto the time prefabs, and handles it's behaviour
 public class LevelTime : MonoBehaviour {
-  public GameObject l0_txt;
-  public GameObject l1_txt;
-  public GameObject l2_txt;
+  public GameObject seconds_txt;
+  public GameObject ten_seconds_txt;
+  public GameObject minutes_txt;
   public GameObject l3_txt;
   public UISprite background;
   public delegate void SendInfo();
@@ -14,25 +14,25 @@ public class LevelTime : MonoBehaviour {
   public event SendTaskInfo TaskTimeCompletedEv;  // Can rotate cards
 	[HideInInspector] public float totalTimeLeft;				// Used for scoring
   
-  private UILabel _l0_txt,_l1_txt,_l2_txt,_l3_txt;
-  private float _c_float;
+  private UILabel _seconds_txt,_ten_seconds_txt,_minutes_txt,_l3_txt;
+  private float _time_left;
   private int _level_time;											// Time for when the level starts
-  private int _c;							              // Seconds left
-  private int _c_last_draw;
+  private int _seconds_left;							              // Seconds left
+  private int _seconds_drawn;
   private bool _update_timer;
   private int showAdditionalAnimation;
   
 	private void Start() {              // Just init the time GUI
-		_l0_txt = l0_txt.GetComponent<UILabel>();
-		_l0_txt.text = "0";
-		_l1_txt = l1_txt.GetComponent<UILabel>();
-		_l1_txt.text = "0";
-		_l2_txt = l2_txt.GetComponent<UILabel>();
-		_l2_txt.text = "0";
+		_seconds_txt = seconds_txt.GetComponent<UILabel>();
+		_seconds_txt.text = "0";
+		_ten_seconds_txt = ten_seconds_txt.GetComponent<UILabel>();
+		_ten_seconds_txt.text = "0";
+		_minutes_txt = minutes_txt.GetComponent<UILabel>();
+		_minutes_txt.text = "0";
 
-    _l0_txt.MakePixelPerfect();
-    _l1_txt.MakePixelPerfect();
-    _l2_txt.MakePixelPerfect();
+    _seconds_txt.MakePixelPerfect();
+    _ten_seconds_txt.MakePixelPerfect();
+    _minutes_txt.MakePixelPerfect();
     
 
 		StartCoroutine(InitBackground());
@@ -47,42 +47,42 @@ public class LevelTime : MonoBehaviour {
   private void Update() {					// Main function responsible for time countdawn
     if (_update_timer) {
       totalTimeLeft += Time.deltaTime;
-      _c_float -= Time.deltaTime;
-      _c = Mathf.FloorToInt(_c_float);					// Main updater
-      if (_c_last_draw != _c) {
-   			_c_last_draw = _c;
-        DrawTime(_c);
+      _time_left -= Time.deltaTime;
+      _seconds_left = Mathf.FloorToInt(_time_left);					// Main updater
+      if (_seconds_drawn != _seconds_left) {
+   			_seconds_drawn = _seconds_left;
+        DrawTime(_seconds_left);
       }
-      if (_c < 1) {Finished();}
+      if (_seconds_left < 1) {Finished();}
     }
   }
-  private void DrawTime(int c) {
-    int m = Mathf.FloorToInt(c / 60);
-    int rS = c - (m * 60);
-    int dS = Mathf.FloorToInt(rS / 10);
-    int rdS = rS - (dS * 10);
-    _l0_txt.text = string.Empty + rdS;
-    _l1_txt.text = string.Empty + dS;
-    _l2_txt.text = string.Empty + m;
+  private void DrawTime(int seconds_left) {
+    int minutes = Mathf.FloorToInt(seconds_left / 60);
+    int seconds = seconds_left - (minutes * 60);
+    int tens = Mathf.FloorToInt(seconds / 10);
+    int units = seconds - (tens * 10);
+    _seconds_txt.text = string.Empty + units;
+    _ten_seconds_txt.text = string.Empty + tens;
+    _minutes_txt.text = string.Empty + minutes;
   }
 	public void Begin(int t) {					// Set time and start countdown
     Start();							// Just in case...
-    _c_float = t;     // Set the timer value to the tasks time
-    int m = Mathf.FloorToInt(t / 60);
-    int rS = t - (m * 60);
-    int dS = Mathf.FloorToInt(rS / 10);
-    int rdS = rS - (dS * 10);
-    _l0_txt.text = string.Empty + rdS;
-    _l1_txt.text = string.Empty + dS;
-    _l2_txt.text = string.Empty + m;
+    _time_left = t;     // Set the timer value to the tasks time
+    int minutes = Mathf.FloorToInt(t / 60);
+    int seconds = t - (minutes * 60);
+    int tens = Mathf.FloorToInt(seconds / 10);
+    int units = seconds - (tens * 10);
+    _seconds_txt.text = string.Empty + units;
+    _ten_seconds_txt.text = string.Empty + tens;
+    _minutes_txt.text = string.Empty + minutes;
 	  _level_time = t;							//Remembers maximum time for bonus calculations
-	  _c = t;
+	  _seconds_left = t;
 	  _update_timer = true;
 	}
 	private void Finished() {						// Called, when time is less then 1
-    _l0_txt.text = "0";
-    _l1_txt.text = "0";
-    _l2_txt.text = "0";
+    _seconds_txt.text = "0";
+    _ten_seconds_txt.text = "0";
+    _minutes_txt.text = "0";
     _update_timer = false;
 		if (TimeFinishedEv != null) {TimeFinishedEv();}
 	}
@@ -90,9 +90,9 @@ public class LevelTime : MonoBehaviour {
 	
 	public void AddTime(int t, int showAdditionalAnimation = 0) {				//Used, when player closes 7 cards, and time is added
 	  this.showAdditionalAnimation = showAdditionalAnimation;
-	  _c_float += t;
-	  _c += t;
-	  if (_c > _level_time) {_level_time = _c;}						//Remembers maximum time for bonus calculations
+	  _time_left += t;
+	  _seconds_left += t;
+	  if (_seconds_left > _level_time) {_level_time = _seconds_left;}						//Remembers maximum time for bonus calculations
 	  if (TaskTimeCompletedEv != null) {TaskTimeCompletedEv();}		//task to have more then one rotation closed gets complate
 	}
 	
@@ -115,8 +115,8 @@ public class LevelTime : MonoBehaviour {
 	}
 	
   private IEnumerator ShowAddtitionalTime() {
-    int end = _c;
-    int start = _c - showAdditionalAnimation;
+    int end = _seconds_left;
+    int start = _seconds_left - showAdditionalAnimation;
     showAdditionalAnimation = 0;
 
     DrawTime(start);

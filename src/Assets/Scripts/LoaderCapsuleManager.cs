@@ -4,24 +4,24 @@ public class LoaderCapsuleManager : MonoBehaviour
 {
 	public UISprite bar;
 
-	private int _current_score = 0;
+	private int _progress = 0;
 
 	// The loading progress, 0 to 100: the bar is filled as far.
-	public int currentScore
+	public int progress
 	{
-		get { return _current_score; }
+		get { return _progress; }
 		set
 		{
-			_current_score = value;
+			_progress = value;
 			if (bar != null)
 			{
-				bar.fillAmount = _current_score / 100f;
+				bar.fillAmount = _progress / 100f;
 			}
 		}
 	}
 
 	public void Reset()
 	{
-		currentScore = 0;
+		progress = 0;
 	}
 }

@@ -33,14 +33,14 @@ public class Login : MonoBehaviour
 		AppConfig.Instance.mapFirstLoad = true;
 		AppConfig.Instance.UnSetNotifications();
 		
-		string susStr = PlayerPrefs.GetString("s_t_sound" + AppConfig.Instance.app_version);
-		string musStr = PlayerPrefs.GetString("s_t_music" + AppConfig.Instance.app_version);
+		string soundStr = PlayerPrefs.GetString("s_t_sound" + AppConfig.Instance.app_version);
+		string musicStr = PlayerPrefs.GetString("s_t_music" + AppConfig.Instance.app_version);
 		
 		
 		AppModel.Instance.Sound = true;
 		AppModel.Instance.Music = true;
-		if(susStr == "off") AppModel.Instance.Sound=false;
-		if(musStr == "off") AppModel.Instance.Music=false;
+		if(soundStr == "off") AppModel.Instance.Sound=false;
+		if(musicStr == "off") AppModel.Instance.Music=false;
 		
 		if(AppModel.Instance.Music){
 			music.Play();
@@ -222,7 +222,7 @@ public class Login : MonoBehaviour
 		{
 			case "iPhone@2x":
 				background.mainTexture = iPhone45;
-				mult = (float)AppConfig.Instance.screenHeight / (float)background.mainTexture.height;
+				mult = (float)AppConfig.Instance.screenHeight / background.mainTexture.height;
 				mult *= AppConfig.Instance.pixelSize;
 				background.transform.localScale = new Vector3(background.mainTexture.width * mult, background.mainTexture.height * mult, 1.0f);	
 				break;
@@ -238,17 +238,17 @@ public class Login : MonoBehaviour
 
 			case "android640"://HVGA
 				background.mainTexture = android640;
-				mult = (float)AppConfig.Instance.screenHeight / (float)background.mainTexture.height;
+				mult = (float)AppConfig.Instance.screenHeight / background.mainTexture.height;
 				background.transform.localScale = new Vector3(background.mainTexture.width * mult, background.mainTexture.height * mult, 1.0f);	
 				break;
 			case "android800":
 				background.mainTexture = android800;
-				mult = (float)AppConfig.Instance.screenHeight / (float)background.mainTexture.height;
+				mult = (float)AppConfig.Instance.screenHeight / background.mainTexture.height;
 				background.transform.localScale = new Vector3(background.mainTexture.width * mult, background.mainTexture.height * mult, 1.0f);
 				break;
 			case "android1200":	
 				background.mainTexture = android1200;
-				mult = (float)AppConfig.Instance.screenHeight / (float)background.mainTexture.height;
+				mult = (float)AppConfig.Instance.screenHeight / background.mainTexture.height;
 				background.transform.localScale = new Vector3(background.mainTexture.width * mult, background.mainTexture.height * mult, 1.0f);
 				if(AppConfig.Instance.pixelSize > 0)
 					background.transform.localScale *= AppConfig.Instance.pixelSize;
@@ -257,8 +257,8 @@ public class Login : MonoBehaviour
 				float scale = 1.0f;
 				if(Screen.height >= 1080)
 					scale = 0.5f;
-				float width = background.mainTexture.width * ((float)Screen.height / (float)background.mainTexture.height);
-				background.transform.localScale = new Vector3(width, (float)Screen.height, 1.0f) * scale;
+				float width = background.mainTexture.width * ((float)Screen.height / background.mainTexture.height);
+				background.transform.localScale = new Vector3(width, Screen.height, 1.0f) * scale;
 				break;
 		}
 	}

@@ -55,7 +55,7 @@ public class PauseGame: MonoBehaviour
 	
 	private void CloseMe(ClickSenderEvent cse = null)
 	{
-		if(!!_pop_ups_controller.Audio_Source)
+		if(_pop_ups_controller.Audio_Source)
 		{
 			_pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click"));
 		}

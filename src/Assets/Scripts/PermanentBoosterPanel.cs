@@ -9,8 +9,8 @@ public class PermanentBoosterPanel : MonoBehaviour
 	public GameObject pop_ups_controller;
 	public GameObject label_txt;
 	public GameObject close_btn;
-	public GameObject play_btn;
-	public GameObject name;
+	public GameObject buy_btn;
+	public GameObject name_txt;
 	public GameObject description;
 	public GameObject price;
 	public UISprite booster_icon;
@@ -53,17 +53,17 @@ public class PermanentBoosterPanel : MonoBehaviour
 		
 		if(_selected_booster.quantity > 0)
 		{
-			NGUITools.SetActive(play_btn, false);
+			NGUITools.SetActive(buy_btn, false);
 		}
 		else
 		{
-			NGUITools.SetActive(play_btn, true);
-			click_sender = play_btn.GetComponent<ClickSender>();
+			NGUITools.SetActive(buy_btn, true);
+			click_sender = buy_btn.GetComponent<ClickSender>();
 			click_sender.SetLabel(TextUtil.Instance.GetText("btn_buyNow"), "");	
 			click_sender.MouseClick += Buy;
 		}
 		
-		UILabel label_name = name.GetComponent<UILabel>();
+		UILabel label_name = name_txt.GetComponent<UILabel>();
 		label_name.text = TextUtil.Instance.GetText("powerup_" + booster_name);
 		
 		UILabel label_desc = description.GetComponent<UILabel>();
@@ -75,7 +75,7 @@ public class PermanentBoosterPanel : MonoBehaviour
 	
 	private void CloseMe(ClickSenderEvent cse)
 	{
-		if(!!_pop_ups_controller.Audio_Source)
+		if(_pop_ups_controller.Audio_Source)
 		{
 			_pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click"));
 		}
@@ -85,8 +85,8 @@ public class PermanentBoosterPanel : MonoBehaviour
 		ClickSender click_sender = close_btn.GetComponent<ClickSender>();
 		click_sender.MouseClick -= CloseMe;
 		
-		ClickSender click_sender2 = play_btn.GetComponent<ClickSender>();
-		click_sender2.MouseClick -= Buy;
+		ClickSender buy_click_sender = buy_btn.GetComponent<ClickSender>();
+		buy_click_sender.MouseClick -= Buy;
 	}
 	
 	
@@ -119,7 +119,7 @@ public class PermanentBoosterPanel : MonoBehaviour
 		{
 			_pop_ups_controller.ShowAdditionalPanel("cash");
 			
-			if(!!_pop_ups_controller.Audio_Source)
+			if(_pop_ups_controller.Audio_Source)
 			{
 				_pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click"));
 			}
@@ -128,7 +128,7 @@ public class PermanentBoosterPanel : MonoBehaviour
 	
 	private void OnSuccess(object data)
 	{
-		if(!!_pop_ups_controller.Audio_Source)
+		if(_pop_ups_controller.Audio_Source)
 		{
 			_pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("buy"));
 		}
@@ -148,8 +148,8 @@ public class PermanentBoosterPanel : MonoBehaviour
 		ClickSender click_sender = close_btn.GetComponent<ClickSender>();
 		click_sender.MouseClick -= CloseMe;
 		
-		ClickSender click_sender2 = play_btn.GetComponent<ClickSender>();
-		click_sender2.MouseClick -= Buy;
+		ClickSender buy_click_sender = buy_btn.GetComponent<ClickSender>();
+		buy_click_sender.MouseClick -= Buy;
 	}
 	
 	private void OnFail(object data)
@@ -159,8 +159,8 @@ public class PermanentBoosterPanel : MonoBehaviour
 		ClickSender click_sender = close_btn.GetComponent<ClickSender>();
 		click_sender.MouseClick -= CloseMe;
 		
-		ClickSender click_sender2 = play_btn.GetComponent<ClickSender>();
-		click_sender2.MouseClick -= Buy;
+		ClickSender buy_click_sender = buy_btn.GetComponent<ClickSender>();
+		buy_click_sender.MouseClick -= Buy;
 		
 		AppConfig.Instance.popupsController.ShowPanel("connection_problem");
 	}

@@ -9,8 +9,8 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 	public TutorialTextPanelManager textPanel;
 	public UISprite background;
 	public TutorialCircleManager tutorialCircle;
-	public TutorialBoxesManager tutorial1Boxes;
-	Vector3 tutorial1BoxesSize;
+	public TutorialBoxesManager tutorialBoxes;
+	Vector3 scaleBeforePunch;
 	void Start()
 	{
 		transform.localPosition = new Vector3(0f,0f,-48f);
@@ -34,7 +34,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 			Tutorial5Step1HelpBox();
 			break;
 		default:
-			Debug.LogWarning("[TutorialPanelManager] [OnClick] action parse error! this.OnClickAction = "+OnClickAction);
+			Debug.LogWarning("[PreLevelTutorialPanelManager] [OnClick] action parse error! this.OnClickAction = "+OnClickAction);
 			break;
 		}
 	}
@@ -69,7 +69,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 			Tutorial54Step2Action();
 			break;
 		default:
-			Debug.LogWarning("[TutorialPanelManager] [BoxClicked] action parse error! actionName = "+actionName);
+			Debug.LogWarning("[PreLevelTutorialPanelManager] [BoxClicked] action parse error! actionName = "+actionName);
 			break;
 		}
 	}
@@ -112,9 +112,9 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 		if(tw!=null)
 		{
 			Destroy(tw);
-			tutorialCircle.transform.localScale = tutorial1BoxesSize;
+			tutorialCircle.transform.localScale = scaleBeforePunch;
 		}
-		tutorial1BoxesSize = tutorialCircle.transform.localScale;
+		scaleBeforePunch = tutorialCircle.transform.localScale;
 		Hashtable hash = new Hashtable();
 		hash.Add("amount",tutorialCircle.transform.localScale*0.5f);
 		hash.Add("islocal",true);
@@ -123,18 +123,18 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 	}
 	void Tutorial5Step1HelpBox()
 	{
-		iTween tw = tutorial1Boxes.gameObject.GetComponent<iTween>();
+		iTween tw = tutorialBoxes.gameObject.GetComponent<iTween>();
 		if(tw!=null)
 		{
 			Destroy(tw);
-			tutorial1Boxes.transform.localScale = tutorial1BoxesSize;
+			tutorialBoxes.transform.localScale = scaleBeforePunch;
 		}
-		tutorial1BoxesSize = tutorial1Boxes.transform.localScale;
+		scaleBeforePunch = tutorialBoxes.transform.localScale;
 		Hashtable hash = new Hashtable();
-		hash.Add("amount",tutorial1Boxes.transform.localScale*0.5f);
+		hash.Add("amount",tutorialBoxes.transform.localScale*0.5f);
 		hash.Add("islocal",true);
 		hash.Add("time",0.5f);
-		iTween.PunchScale(tutorial1Boxes.gameObject,hash);
+		iTween.PunchScale(tutorialBoxes.gameObject,hash);
 	}
 	IEnumerator Tutorial5Step1Action()
 	{
@@ -157,26 +157,26 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 		Vector3 _pos = preLevelPanel.play_btn.transform.localPosition;
 		_pos.y += 190f*AppConfig.Instance.dialogsMulty;
 		_pos.z = -10f;
-		tutorial1Boxes.transform.localPosition = _pos;
-		tutorial1Boxes.transform.localScale = new Vector3(0.85f,0.7f,1f)*AppConfig.Instance.dialogsMulty;
-		tutorial1Boxes.gameObject.GetComponent<BoxCollider> ().size = new Vector3(420f,160f,1f)*AppConfig.Instance.dialogsMulty;
-		NGUITools.SetActive(tutorial1Boxes.gameObject,true);
+		tutorialBoxes.transform.localPosition = _pos;
+		tutorialBoxes.transform.localScale = new Vector3(0.85f,0.7f,1f)*AppConfig.Instance.dialogsMulty;
+		tutorialBoxes.gameObject.GetComponent<BoxCollider> ().size = new Vector3(420f,160f,1f)*AppConfig.Instance.dialogsMulty;
+		NGUITools.SetActive(tutorialBoxes.gameObject,true);
 		if(preLevelPanel.tablet_mode){
 			_pos = preLevelPanel.play_btn.transform.localPosition;
 			_pos.z = -10f;
-			tutorial1Boxes.transform.localPosition = _pos;
+			tutorialBoxes.transform.localPosition = _pos;
 		}else{
 			_pos.y -= 20f*AppConfig.Instance.dialogsMulty;
-			tutorial1Boxes.transform.localPosition = _pos;
-			tutorial1Boxes.transform.localScale = new Vector3(1.05f,0.8f,1f)*AppConfig.Instance.dialogsMulty;
+			tutorialBoxes.transform.localPosition = _pos;
+			tutorialBoxes.transform.localScale = new Vector3(1.05f,0.8f,1f)*AppConfig.Instance.dialogsMulty;
 		}
 		NGUITools.SetActive(arrow.gameObject,false);
 		arrow.localPosition = new Vector3(_pos.x,_pos.y+90f*AppConfig.Instance.dialogsMulty,-10f);
 		NGUITools.SetActive(arrow.gameObject,true);
 		NGUITools.SetActive(textPanel.gameObject,false);
 		yield return new WaitForSeconds(0.3f);
-		tutorial1Boxes.targetField = -1;
-		tutorial1Boxes.actionStep = "Tutorial5Step2Action";
+		tutorialBoxes.targetField = -1;
+		tutorialBoxes.actionStep = "Tutorial5Step2Action";
 		OnClickAction = "Tutorial5Step1HelpBox";
 	}
 	void Tutorial5Step2Action()
@@ -239,26 +239,26 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 		Vector3 _pos = preLevelPanel.play_btn.transform.localPosition;
 		_pos.y += 190f*AppConfig.Instance.dialogsMulty;
 		_pos.z = -10f;
-		tutorial1Boxes.transform.localPosition = _pos;
-		tutorial1Boxes.transform.localScale = new Vector3(0.85f,0.7f,1f)*AppConfig.Instance.dialogsMulty;
-		tutorial1Boxes.gameObject.GetComponent<BoxCollider> ().size = new Vector3(420f,160f,1f)*AppConfig.Instance.dialogsMulty;
-		NGUITools.SetActive(tutorial1Boxes.gameObject,true);
+		tutorialBoxes.transform.localPosition = _pos;
+		tutorialBoxes.transform.localScale = new Vector3(0.85f,0.7f,1f)*AppConfig.Instance.dialogsMulty;
+		tutorialBoxes.gameObject.GetComponent<BoxCollider> ().size = new Vector3(420f,160f,1f)*AppConfig.Instance.dialogsMulty;
+		NGUITools.SetActive(tutorialBoxes.gameObject,true);
 		if(preLevelPanel.tablet_mode){
 			_pos = preLevelPanel.play_btn.transform.localPosition;
 			_pos.z = -10f;
-			tutorial1Boxes.transform.localPosition = _pos;
+			tutorialBoxes.transform.localPosition = _pos;
 		}else{
 			_pos.y -= 20f*AppConfig.Instance.dialogsMulty;
-			tutorial1Boxes.transform.localPosition = _pos;
-			tutorial1Boxes.transform.localScale = new Vector3(1.05f,0.8f,1f)*AppConfig.Instance.dialogsMulty;
+			tutorialBoxes.transform.localPosition = _pos;
+			tutorialBoxes.transform.localScale = new Vector3(1.05f,0.8f,1f)*AppConfig.Instance.dialogsMulty;
 		}
 		NGUITools.SetActive(arrow.gameObject,false);
 		arrow.localPosition = new Vector3(_pos.x,_pos.y+90f*AppConfig.Instance.dialogsMulty,-10f);
 		NGUITools.SetActive(arrow.gameObject,true);
 		NGUITools.SetActive(textPanel.gameObject,false);
 		yield return new WaitForSeconds(0.3f);
-		tutorial1Boxes.targetField = -1;
-		tutorial1Boxes.actionStep = "Tutorial10Step2Action";
+		tutorialBoxes.targetField = -1;
+		tutorialBoxes.actionStep = "Tutorial10Step2Action";
 		OnClickAction = "Tutorial5Step1HelpBox";
 	}
 	void Tutorial10Step2Action()
@@ -321,26 +321,26 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 		Vector3 _pos = preLevelPanel.play_btn.transform.localPosition;
 		_pos.y += 190f*AppConfig.Instance.dialogsMulty;
 		_pos.z = -10f;
-		tutorial1Boxes.transform.localPosition = _pos;
-		tutorial1Boxes.transform.localScale = new Vector3(0.85f,0.7f,1f)*AppConfig.Instance.dialogsMulty;
-		tutorial1Boxes.gameObject.GetComponent<BoxCollider> ().size = new Vector3(420f,160f,1f)*AppConfig.Instance.dialogsMulty;
-		NGUITools.SetActive(tutorial1Boxes.gameObject,true);
+		tutorialBoxes.transform.localPosition = _pos;
+		tutorialBoxes.transform.localScale = new Vector3(0.85f,0.7f,1f)*AppConfig.Instance.dialogsMulty;
+		tutorialBoxes.gameObject.GetComponent<BoxCollider> ().size = new Vector3(420f,160f,1f)*AppConfig.Instance.dialogsMulty;
+		NGUITools.SetActive(tutorialBoxes.gameObject,true);
 		if(preLevelPanel.tablet_mode){
 			_pos = preLevelPanel.play_btn.transform.localPosition;
 			_pos.z = -10f;
-			tutorial1Boxes.transform.localPosition = _pos;
+			tutorialBoxes.transform.localPosition = _pos;
 		}else{
 			_pos.y -= 20f*AppConfig.Instance.dialogsMulty;
-			tutorial1Boxes.transform.localPosition = _pos;
-			tutorial1Boxes.transform.localScale = new Vector3(1.05f,0.8f,1f)*AppConfig.Instance.dialogsMulty;
+			tutorialBoxes.transform.localPosition = _pos;
+			tutorialBoxes.transform.localScale = new Vector3(1.05f,0.8f,1f)*AppConfig.Instance.dialogsMulty;
 		}
 		NGUITools.SetActive(arrow.gameObject,false);
 		arrow.localPosition = new Vector3(_pos.x,_pos.y+90f*AppConfig.Instance.dialogsMulty,-10f);
 		NGUITools.SetActive(arrow.gameObject,true);
 		NGUITools.SetActive(textPanel.gameObject,false);
 		yield return new WaitForSeconds(0.3f);
-		tutorial1Boxes.targetField = -1;
-		tutorial1Boxes.actionStep = "Tutorial20Step2Action";
+		tutorialBoxes.targetField = -1;
+		tutorialBoxes.actionStep = "Tutorial20Step2Action";
 		OnClickAction = "Tutorial5Step1HelpBox";
 	}
 	void Tutorial20Step2Action()
@@ -403,26 +403,26 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 		Vector3 _pos = preLevelPanel.play_btn.transform.localPosition;
 		_pos.y += 190f*AppConfig.Instance.dialogsMulty;
 		_pos.z = -10f;
-		tutorial1Boxes.transform.localPosition = _pos;
-		tutorial1Boxes.transform.localScale = new Vector3(0.85f,0.7f,1f)*AppConfig.Instance.dialogsMulty;
-		tutorial1Boxes.gameObject.GetComponent<BoxCollider> ().size = new Vector3(420f,160f,1f)*AppConfig.Instance.dialogsMulty;
-		NGUITools.SetActive(tutorial1Boxes.gameObject,true);
+		tutorialBoxes.transform.localPosition = _pos;
+		tutorialBoxes.transform.localScale = new Vector3(0.85f,0.7f,1f)*AppConfig.Instance.dialogsMulty;
+		tutorialBoxes.gameObject.GetComponent<BoxCollider> ().size = new Vector3(420f,160f,1f)*AppConfig.Instance.dialogsMulty;
+		NGUITools.SetActive(tutorialBoxes.gameObject,true);
 		if(preLevelPanel.tablet_mode){
 			_pos = preLevelPanel.play_btn.transform.localPosition;
 			_pos.z = -10f;
-			tutorial1Boxes.transform.localPosition = _pos;
+			tutorialBoxes.transform.localPosition = _pos;
 		}else{
 			_pos.y -= 20f*AppConfig.Instance.dialogsMulty;
-			tutorial1Boxes.transform.localPosition = _pos;
-			tutorial1Boxes.transform.localScale = new Vector3(1.05f,0.8f,1f)*AppConfig.Instance.dialogsMulty;
+			tutorialBoxes.transform.localPosition = _pos;
+			tutorialBoxes.transform.localScale = new Vector3(1.05f,0.8f,1f)*AppConfig.Instance.dialogsMulty;
 		}
 		NGUITools.SetActive(arrow.gameObject,false);
 		arrow.localPosition = new Vector3(_pos.x,_pos.y+90f*AppConfig.Instance.dialogsMulty,-10f);
 		NGUITools.SetActive(arrow.gameObject,true);
 		NGUITools.SetActive(textPanel.gameObject,false);
 		yield return new WaitForSeconds(0.3f);
-		tutorial1Boxes.targetField = -1;
-		tutorial1Boxes.actionStep = "Tutorial54Step2Action";
+		tutorialBoxes.targetField = -1;
+		tutorialBoxes.actionStep = "Tutorial54Step2Action";
 		OnClickAction = "Tutorial5Step1HelpBox";
 	}
 	void Tutorial54Step2Action()

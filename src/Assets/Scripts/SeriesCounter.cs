@@ -34,7 +34,7 @@ public class SeriesCounter : MonoBehaviour {
     _counter_txt.text = "0";
   }
   
-  public void UpdateS(int s, bool undo_mode = false) {
+  public void UpdateStreak(int s, bool undo_mode = false) {
     if (s <= 0) {
       s = 0;
       strike_animation.enabled = false;
@@ -66,7 +66,7 @@ public class SeriesCounter : MonoBehaviour {
       max_streak = s;
       if (task_value != -1 && max_streak >= task_value) {StreakCompleted(); task_value = -1;}
     }
-    _bar.sliderValue = (float)streak/_max_bar;
+    _bar.sliderValue = streak/_max_bar;
     if (streak > _max_bar) {
       _bar.sliderValue = 1;
     }
@@ -75,7 +75,7 @@ public class SeriesCounter : MonoBehaviour {
         _bonus_received = false;
       }
       if (streak >= AppConfig.Instance.STREAK_BONUS_COUNT && !_bonus_received) {
-        GameObject st = NGUITools.AddChild(gameObject.transform.parent.gameObject, streakText);
+        GameObject streak_text_go = NGUITools.AddChild(gameObject.transform.parent.gameObject, streakText);
         _bonus_received = true;
         if (!undo_mode) {
           _coins = new List<GameObject>();
@@ -102,8 +102,7 @@ public class SeriesCounter : MonoBehaviour {
 	  coin.transform.localScale = new Vector3(0.5f, 0.5f, 0);
 	  Vector3 pos = new Vector3(UnityEngine.Random.Range(-150, 0), 20, 0) * AppConfig.Instance.dialogsMulty;
 	  coin.transform.localPosition = new Vector3(pos.x, UnityEngine.Random.Range(pos.y+90 * AppConfig.Instance.dialogsMulty , pos.y+170 * AppConfig.Instance.dialogsMulty), 0);
-	  Vector3 new_pos = pos;
-	  TweenPosition tween = TweenPosition.Begin(coin, 0.3f, new_pos);
+	  TweenPosition tween = TweenPosition.Begin(coin, 0.3f, pos);
 	  tween.delay = UnityEngine.Random.Range(0, 20) * 0.02f;
 	  tween.onFinished += OnThrowCoinFinished;
     _execute_invoke = true;
@@ -154,8 +153,7 @@ public class SeriesCounter : MonoBehaviour {
 	}
 
   private void RemoveGO(UITweener ui_tween) {
-    GameObject go = ui_tween.gameObject;
-    Destroy(go);
+    Destroy(ui_tween.gameObject);
   }
 	
 	
@@ -171,10 +169,10 @@ public class SeriesCounter : MonoBehaviour {
 		request_data.DenseArray.Add(0); //chips id
 		request_data.DenseArray.Add(quantity);
 
-		AMFRequest r = new AMFRequest(AppConfig.Instance.STORE_SERVICE, AppConfig.Instance.ADD_CASH_COINS_METHOD, request_data);
-		r.successHandler += OnAddCoinsSuccess;
-		r.failHandler += OnAddCoinsFail;
-		_remote_manager.Call(r);
+		AMFRequest request = new AMFRequest(AppConfig.Instance.STORE_SERVICE, AppConfig.Instance.ADD_CASH_COINS_METHOD, request_data);
+		request.successHandler += OnAddCoinsSuccess;
+		request.failHandler += OnAddCoinsFail;
+		_remote_manager.Call(request);
 	}
 	
 	private void OnAddCoinsSuccess(object data) {

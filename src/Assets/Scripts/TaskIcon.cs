@@ -21,8 +21,8 @@ public class TaskIcon : MonoBehaviour {
   public void HideIcon() {              // Hides icon when it's not used actually
     NGUITools.SetActive(task_symbol, false);
     if (label_txt != null) {
-      UILabel tph = label_txt.GetComponent<UILabel>();
-      tph.text = string.Empty;
+      UILabel label = label_txt.GetComponent<UILabel>();
+      label.text = string.Empty;
     }
     
   }
@@ -30,8 +30,8 @@ public class TaskIcon : MonoBehaviour {
   public void ShowIcon() {            // Used when task is used actually
     NGUITools.SetActive(task_symbol, true);
     if (label_txt != null) {
-      UILabel tph = label_txt.GetComponent<UILabel>();
-      tph.text = _label;
+      UILabel label = label_txt.GetComponent<UILabel>();
+      label.text = _label;
     }
   }
     
@@ -50,8 +50,8 @@ public class TaskIcon : MonoBehaviour {
   public void LabelValue(string s) {            // Transfer parameters to label
 
     if (label_txt != null) {
-      UILabel tph = label_txt.GetComponent<UILabel>();
-      tph.text = s;
+      UILabel label = label_txt.GetComponent<UILabel>();
+      label.text = s;
       _label = s;
     }
     

@@ -99,7 +99,7 @@ public class TaskInfo : MonoBehaviour {
   
   
   public void ShowIcons() {		//Used, when level starts to show up the active tasks icons
-    TaskIcon ti = _task_icons[0].GetComponent<TaskIcon>();
+    TaskIcon ti;
     for (int i = 0; i < LevelModel.Instance.level.tasks.Count; i++) {
       int id = LevelModel.Instance.level.tasks[i];
       ti = _task_icons[id].GetComponent<TaskIcon>();
@@ -119,8 +119,8 @@ public class TaskInfo : MonoBehaviour {
         th.UntweenMe();
       }
     }
-    TaskHint th1 = _task_hints[cse.id_int].GetComponent<TaskHint>();
-    th1.TweenMe();
+    TaskHint task_hint = _task_hints[cse.id_int].GetComponent<TaskHint>();
+    task_hint.TweenMe();
   }
   
   
@@ -129,13 +129,12 @@ public class TaskInfo : MonoBehaviour {
   
   public bool TaskCompleted(int task_id) {				// Make this task icon green, check if all tasks are completed, if yes => closes the deck
     if (task_progress[task_id] != 0) {
-    	int i = task_id;
-		  TaskIcon ti = _task_icons[i].GetComponent<TaskIcon>();
+		  TaskIcon ti = _task_icons[task_id].GetComponent<TaskIcon>();
 		  ti.Completed();
-		  GameObject ppc_go = GameObject.Find("Pop Ups Controller");
-		  PopUpsControllerGame ppc_sc = ppc_go.GetComponent<PopUpsControllerGame>();
-		  if (ppc_sc.Audio_Source) {
-			  ppc_sc.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("task-complete"));
+		  GameObject pop_ups_controller_go = GameObject.Find("Pop Ups Controller");
+		  PopUpsControllerGame pop_ups_controller = pop_ups_controller_go.GetComponent<PopUpsControllerGame>();
+		  if (pop_ups_controller.Audio_Source) {
+			  pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("task-complete"));
 		  }
     }
     task_progress[task_id] = 0;
@@ -154,8 +153,7 @@ public class TaskInfo : MonoBehaviour {
   
   public void TaskFailed(int task_id) {			// Make task icon red
     if (task_progress[task_id] != 2) {
-      int i = task_id;
-      TaskIcon ti = _task_icons[i].GetComponent<TaskIcon>();
+      TaskIcon ti = _task_icons[task_id].GetComponent<TaskIcon>();
       ti.Failed();
     }
     task_progress[task_id] = 2;
@@ -163,15 +161,13 @@ public class TaskInfo : MonoBehaviour {
   }
   public void ResetTask(int task_id) {			// Used, when we need to reset o task (for example, to count cards added to deck, not cards single cards collected)
     if (task_progress[task_id] != 1) {
-      int i = task_id;
-      TaskIcon ti = _task_icons[i].GetComponent<TaskIcon>();
+      TaskIcon ti = _task_icons[task_id].GetComponent<TaskIcon>();
       ti.Normal();
     }
     task_progress[task_id] = 1;
   }
   public void UpdateDescription(int task_id, string description) {   // Update the labels
-    int i = task_id;
-    TaskIcon ti = _task_icons[i].GetComponent<TaskIcon>();
+    TaskIcon ti = _task_icons[task_id].GetComponent<TaskIcon>();
     ti.LabelValue(description);
   }
 }

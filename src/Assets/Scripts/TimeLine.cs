@@ -27,10 +27,10 @@ public class TimeLine : MonoBehaviour {
   private int _number_of_timelines;
 	private int _line_counter;
   private float _y_step;
-  public void BuildMe(int a, float top_y) {
+  public void BuildMe(int max_line_cards, float top_y) {
     _number_of_timelines = LevelModel.Instance.level.timelines;
     _line_counter = 1;
-    _y_step = ((float)a / (_number_of_timelines + 1)) * AppConfig.Instance.ROW_DISTANCE * AppConfig.Instance.dialogsMulty;
+    _y_step = ((float)max_line_cards / (_number_of_timelines + 1)) * AppConfig.Instance.ROW_DISTANCE * AppConfig.Instance.dialogsMulty;
     Vector3 new_pos = gameObject.transform.localPosition;
     new_pos.y = _y_step + top_y;
     new_pos.x = 0;

@@ -7,6 +7,6 @@ public class ClickSenderEvent
   public int id_int;
   public GameObject clicked_game_object;
   public string panel_id;
-  public bool bool_var;
+  public bool is_down;
   public Card card;
 }

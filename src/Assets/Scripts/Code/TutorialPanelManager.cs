@@ -13,8 +13,8 @@ public class TutorialPanelManager : MonoBehaviour
     public TutorialTextPanelManager textPanel;
     public UISprite background;
     public TutorialCircleManagerInLevel tutorialCircle;
-    public TutorialBoxesManager tutorial1Boxes;
-    private Vector3 tutorial1BoxesSize;
+    public TutorialBoxesManager tutorialBoxes;
+    private Vector3 scaleBeforePunch;
     private string OnClickAction;
 
     void Start()
@@ -121,18 +121,18 @@ public class TutorialPanelManager : MonoBehaviour
 
     private void Tutorial7Step1Help()
     {
-        iTween comp = tutorialCircle.gameObject.GetComponent<iTween>();
-        if (comp != null)
+        iTween punch = tutorialCircle.gameObject.GetComponent<iTween>();
+        if (punch != null)
         {
-            Destroy(comp);
-            tutorialCircle.transform.localScale = tutorial1BoxesSize;
+            Destroy(punch);
+            tutorialCircle.transform.localScale = scaleBeforePunch;
         }
-        tutorial1BoxesSize = tutorialCircle.transform.localScale;
-        Hashtable tHashTable = new Hashtable();
-        tHashTable.Add("amount", tutorialCircle.transform.localScale * 0.5f);
-        tHashTable.Add("islocal", true);
-        tHashTable.Add("time", 0.5f);
-        iTween.PunchScale(tutorialCircle.gameObject, tHashTable);
+        scaleBeforePunch = tutorialCircle.transform.localScale;
+        Hashtable settings = new Hashtable();
+        settings.Add("amount", tutorialCircle.transform.localScale * 0.5f);
+        settings.Add("islocal", true);
+        settings.Add("time", 0.5f);
+        iTween.PunchScale(tutorialCircle.gameObject, settings);
     }
 
     private void Tutorial7Step1Action()
@@ -558,11 +558,11 @@ public class TutorialPanelManager : MonoBehaviour
         position = new Vector3(0, 49, 0) * AppConfig.Instance.dialogsMulty + game._level_time_cs.transform.localPosition;
         position.y -= Screen.height * 0.5f * AppConfig.Instance.pixelSize;
         position.z = -10;
-        GameObject cir2 = (GameObject)GameObject.Instantiate(tutorialCircle.gameObject);
-        cir2.transform.parent = transform;
-        cir2.transform.localPosition = position;
-        cir2.transform.localScale = new Vector3(0.65f, 0.35f, 1) * AppConfig.Instance.dialogsMulty;
-        cir2.gameObject.GetComponent<BoxCollider>().enabled = false;
+        GameObject timeCircle = (GameObject)GameObject.Instantiate(tutorialCircle.gameObject);
+        timeCircle.transform.parent = transform;
+        timeCircle.transform.localPosition = position;
+        timeCircle.transform.localScale = new Vector3(0.65f, 0.35f, 1) * AppConfig.Instance.dialogsMulty;
+        timeCircle.GetComponent<BoxCollider>().enabled = false;
         yield return new WaitForSeconds(1.1f);
         game._level_time_cs.Pause();
     }

@@ -68,42 +68,42 @@ public class EndBoosterPopUp : MonoBehaviour
 		if(_available)
 		{
 			_dressed = true;
-			_pop_ups_controller	= pop_ups_controller_go.GetComponent<PopUpsControllerGame>() as PopUpsControllerGame;
+			_pop_ups_controller	= pop_ups_controller_go.GetComponent<PopUpsControllerGame>();
 			
 			ItemVO vo			= AppModel.Instance.items_library[type];
 			
-			ClickSender cs		= close_btn_go.GetComponent<ClickSender>() as ClickSender;
+			ClickSender cs		= close_btn_go.GetComponent<ClickSender>();
 			cs.MouseClick		+= OnResumeClickHandler;
 			
 			if(type == AppConfig.END_BOOST_EXTRA_TIME)
 			{
-				UILabel label_txt	= label_txt_go.GetComponent<UILabel>() as UILabel;
+				UILabel label_txt	= label_txt_go.GetComponent<UILabel>();
 				label_txt.text		= TextUtil.Instance.GetText("label_extra_time");
 				
-				label_txt			= description_txt_go.GetComponent<UILabel>() as UILabel;
+				label_txt			= description_txt_go.GetComponent<UILabel>();
 				label_txt.text		= TextUtil.Instance.GetText("info_extra_time_panel", AppConfig.END_EXTRA_TIME_VALUE.ToString());
 					
-				cs					= buy_btn_go.GetComponent<ClickSender>() as ClickSender;
+				cs					= buy_btn_go.GetComponent<ClickSender>();
 				cs.SetLabel(_buy_label, vo.price.ToString());
 				cs.MouseClick		+= OnBuyClickHandler;
 				
-				cs					= exit_btn_go.GetComponent<ClickSender>() as ClickSender;
+				cs					= exit_btn_go.GetComponent<ClickSender>();
 				cs.SetLabel(TextUtil.Instance.GetText("btn_end_level"));
 				cs.MouseClick		+= OnEndClickHandler;
 			}
 			else if(type == AppConfig.END_BOOST_EXTRA_CARDS)
 			{
-				UILabel label_txt	= label_txt_go.GetComponent<UILabel>() as UILabel;
+				UILabel label_txt	= label_txt_go.GetComponent<UILabel>();
 				label_txt.text		= TextUtil.Instance.GetText("label_extra_cards");
 				
-				label_txt			= description_txt_go.GetComponent<UILabel>() as UILabel;
+				label_txt			= description_txt_go.GetComponent<UILabel>();
 				label_txt.text		= TextUtil.Instance.GetText("info_extra_cards_panel", AppConfig.END_EXTRA_CARDS_VALUE.ToString());
 					
-				cs					= buy_btn_go.GetComponent<ClickSender>() as ClickSender;
+				cs					= buy_btn_go.GetComponent<ClickSender>();
 				cs.MouseClick		+= OnBuyClickHandler;
 				cs.SetLabel(_buy_label, vo.price.ToString());
 				
-				cs					= exit_btn_go.GetComponent<ClickSender>() as ClickSender;
+				cs					= exit_btn_go.GetComponent<ClickSender>();
 				if(resume)
 				{
 					cs.SetLabel(TextUtil.Instance.GetText("btn_resume"));
@@ -254,21 +254,21 @@ public class EndBoosterPopUp : MonoBehaviour
 		ClickSender cs;
 		if(_type == AppConfig.END_BOOST_EXTRA_TIME)
 		{
-			cs						= buy_btn_go.GetComponent<ClickSender>() as ClickSender;
+			cs						= buy_btn_go.GetComponent<ClickSender>();
 			cs.MouseClick			-= OnBuyClickHandler;
 				
-			cs						= exit_btn_go.GetComponent<ClickSender>() as ClickSender;
+			cs						= exit_btn_go.GetComponent<ClickSender>();
 			cs.MouseClick			-= OnEndClickHandler;
 			
-			cs						= close_btn_go.GetComponent<ClickSender>() as ClickSender;
+			cs						= close_btn_go.GetComponent<ClickSender>();
 			cs.MouseClick			-= OnResumeClickHandler;
 		}
 		else if(_type == AppConfig.END_BOOST_EXTRA_CARDS)
 		{
-			cs						= buy_btn_go.GetComponent<ClickSender>() as ClickSender;
+			cs						= buy_btn_go.GetComponent<ClickSender>();
 			cs.MouseClick			-= OnBuyClickHandler;	
 			
-			cs						= exit_btn_go.GetComponent<ClickSender>() as ClickSender;
+			cs						= exit_btn_go.GetComponent<ClickSender>();
 			if(_resume)
 			{
 				cs.MouseClick			-= OnResumeClickHandler;
@@ -278,7 +278,7 @@ public class EndBoosterPopUp : MonoBehaviour
 				cs.MouseClick			-= OnEndClickHandler;
 			}
 			
-			cs						= close_btn_go.GetComponent<ClickSender>() as ClickSender;
+			cs						= close_btn_go.GetComponent<ClickSender>();
 			cs.MouseClick			-= OnResumeClickHandler;
 		}		
 	}

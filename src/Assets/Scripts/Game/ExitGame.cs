@@ -16,22 +16,22 @@ public class ExitGame : MonoBehaviour
 	
 	void Start()
 	{
-		_pop_ups_controller	= pop_ups_controller_go.GetComponent<PopUpsControllerGame>() as PopUpsControllerGame;
+		_pop_ups_controller	= pop_ups_controller_go.GetComponent<PopUpsControllerGame>();
 		
-		UILabel _label_txt 	= label_txt.GetComponent<UILabel>() as UILabel;
-		_label_txt.text 	= TextUtil.Instance.GetText("label_exit");
+		UILabel label 	= label_txt.GetComponent<UILabel>();
+		label.text 	= TextUtil.Instance.GetText("label_exit");
 		
-		_label_txt 			= description_txt_go.GetComponent<UILabel>() as UILabel;
-		_label_txt.text 	= TextUtil.Instance.GetText("info_exit");
+		label 			= description_txt_go.GetComponent<UILabel>();
+		label.text 	= TextUtil.Instance.GetText("info_exit");
 		
-		ClickSender cs				= close_btn.GetComponent<ClickSender>() as ClickSender;
+		ClickSender cs				= close_btn.GetComponent<ClickSender>();
 		cs.MouseClick 				+= CloseMe;
 		
-		cs							= resume_btn.GetComponent<ClickSender>() as ClickSender;
+		cs							= resume_btn.GetComponent<ClickSender>();
 		cs.SetLabel(TextUtil.Instance.GetText("btn_resume"));
 		cs.MouseClick 				+= CloseMe;
 
-		cs							= exit_btn.GetComponent<ClickSender>() as ClickSender;
+		cs							= exit_btn.GetComponent<ClickSender>();
 		cs.SetLabel(TextUtil.Instance.GetText("btn_exitNow"));
 		cs.MouseClick 				+= EndGame;
 	}
@@ -67,8 +67,8 @@ public class ExitGame : MonoBehaviour
 			{
 				game_go = GameObject.Find("Game");
 			}
-			Game g = game_go.GetComponent<Game>() as Game;
-			g.RemoveCollectedWildCards();
+			Game game = game_go.GetComponent<Game>();
+			game.RemoveCollectedWildCards();
 		}
 			
 		_pop_ups_controller.GoToMap();

@@ -31,9 +31,8 @@ public class TableWithCardsBlitz : MonoBehaviour
 		for(int i = 0; i < _cards_quantity; i++)
 		{
 			card = _tcc_cs.GetCard(i);
-			card.MouseOver += new Card.SendClick(SelectedCard);
+			card.MouseClick += new Card.SendClick(SelectedCard);
 		}
-		HUDGameBlitz hud_cs = hud_game.GetComponent<HUDGameBlitz>();
 		max_depth = _tcc_cs.max_depth;
 	}
 	
@@ -47,7 +46,6 @@ public class TableWithCardsBlitz : MonoBehaviour
 				(AppConfig.Instance.Start_table_animation_duration - 
 				AppConfig.Instance.Start_single_card_animation_duration) / 
 				_tcc_cs.CardsQuantity();
-			int d = _tcc_cs.CardsQuantity();
 			for (int i = 0; i < _cards_quantity; i++)
 			{
 				if(i == _cards_quantity - 1)
@@ -83,8 +81,7 @@ public class TableWithCardsBlitz : MonoBehaviour
 	
 	public bool CheckMissedMove(string card_face)
 	{
-		bool b = false;
-		return b;
+		return false;
 	}
 	
 	public bool CheckMovePossibility(List<string> open_cards_values)
@@ -92,7 +89,7 @@ public class TableWithCardsBlitz : MonoBehaviour
 		
 		string open_value;
 		bool card_value_to_another;
-		CardOperations co = new CardOperations();
+		CardOperations card_operations = new CardOperations();
 		List<Card> visible_cards = _tcc_cs.VisibleCards();
 		for(int i = 0; i < open_cards_values.Count; i++)
 		{
@@ -101,7 +98,7 @@ public class TableWithCardsBlitz : MonoBehaviour
 			{
 				if(visible_cards[j].activated)
 				{
-					card_value_to_another = co.CompareCards(open_value, visible_cards[j].getFace());
+					card_value_to_another = card_operations.CompareCards(open_value, visible_cards[j].getFace());
 					if(card_value_to_another == true)
 						return true;
 				}

@@ -21,8 +21,8 @@ public class Gate : MonoBehaviour {
 			yield return new WaitForEndOfFrame();
 			createdArrow = NGUITools.AddChild(gameObject, arrow_go);
 			createdArrow.transform.localPosition= new Vector3(0, 100 * AppConfig.Instance.dialogsMulty, 0);
-			TutorialView tutManager = createdArrow.GetComponent<TutorialView>();
-			tutManager.DressMe(TextUtil.Instance.GetText("Tutorial.Text.Touch"), -1, gameObject,gameObject);
+			TutorialView tutorialView = createdArrow.GetComponent<TutorialView>();
+			tutorialView.DressMe(TextUtil.Instance.GetText("Tutorial.Text.Touch"), -1, gameObject,gameObject);
 			NGUITools.SetActive(createdArrow, true);
 			yield return new WaitForEndOfFrame();
 			createdArrow.transform.localPosition += new Vector3(10, 20, 0) * AppConfig.Instance.dialogsMulty;

@@ -83,7 +83,7 @@ public class ChronoModel : MonoBehaviour
 		} else if (life_refill_time > 0) {
 			life_refill_time = -1;
 			GameObject mapPanel = GameObject.Find ("Map panel");
-			if (mapPanel != (GameObject)null) {
+			if (mapPanel != null) {
 				Intro introComponent = mapPanel.GetComponent <Intro> ();
 				introComponent.UpdateLivesFromServer ();
 			}
@@ -104,7 +104,7 @@ public class ChronoModel : MonoBehaviour
 		} else if (unlimited_lifes_time > 0) {
 			unlimited_lifes_time = -1;
 			GameObject mapPanel = GameObject.Find("Map panel");
-			if (mapPanel != (GameObject) null) {
+			if (mapPanel != null) {
 				Intro introComponent = mapPanel.GetComponent<Intro>();
 				introComponent.UpdateLivesFromServer();
 			}

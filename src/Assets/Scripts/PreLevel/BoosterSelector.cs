@@ -60,23 +60,23 @@ public class BoosterSelector : MonoBehaviour
 			}
 		}
 		
-		if(item_name == "extra_cards")
+		if(item_name == AppConfig.BOOST_EXTRA_CARDS)
 		{
 			booster_icon.spriteName = "pre_level_add_5_cards";
 		}
-		if(item_name == "save_card")
+		if(item_name == AppConfig.BOOST_SAVE_CARD)
 		{
 			booster_icon.spriteName = "pre_level_save_card";
 		}
-		if(item_name == "extra_joker")
+		if(item_name == AppConfig.BOOST_EXTRA_JOKER)
 		{
 			booster_icon.spriteName = "pre_level_joker";
 		}
-		if(item_name == "wild_card")
+		if(item_name == AppConfig.BOOST_WILD_CARD)
 		{
 			booster_icon.spriteName = "pre_level_wild";
 		}
-		if(item_name == "extra_time")
+		if(item_name == AppConfig.BOOST_EXTRA_TIME)
 		{
 			booster_icon.spriteName = "pre_level_time_15";
 		}
@@ -85,23 +85,23 @@ public class BoosterSelector : MonoBehaviour
 			booster_plus_2.enabled = false;
 		}
 		
-		if(item_name == "start_with_joker")
+		if(item_name == AppConfig.BOOST_START_WITH_JOKER)
 		{
 			booster_icon.spriteName = "pre_level_joker";
 		}
 		
-		if(item_name == "unlock_all_slotes")
+		if(item_name == AppConfig.BOOST_UNLOCK_ALL_SLOTES)
 		{
 			booster_icon.spriteName = "pre_level_unlock_slotes";
 		}
 		
-		if(item_name == "add_jokers")
+		if(item_name == AppConfig.BOOST_ADD_JOKERS)
 		{
 			booster_icon.spriteName = "pre_level_joker";
 			booster_plus_2.enabled = true;
 		}
 		
-		if(item_name == "add_cards_and_joker")
+		if(item_name == AppConfig.BOOST_ADD_CARDS_AND_JOKERS)
 		{
 			booster_icon.spriteName = "pre_level_add_5_cards";
 		}
@@ -131,15 +131,15 @@ public class BoosterSelector : MonoBehaviour
 		{
 			_tip_go = NGUITools.AddChild(this.gameObject, tip_pf);
 			
-			TipPrice tip_cs = _tip_go.GetComponent<TipPrice>();
+			TipPrice tip = _tip_go.GetComponent<TipPrice>();
 			ItemVO item = AppModel.Instance.items_library[item_name];
 		
 			string title = TextUtil.Instance.GetText("booster_" + item.name);
-			string txt_number = string.Empty + item.price;
+			string price_txt = string.Empty + item.price;
 			string description = TextUtil.Instance.GetText("info_" + item.name);
 
-			tip_cs.DressMe(title, txt_number, description, new Vector3(0, 70, 0));
-			tip_cs.ShowIcon("coin");
+			tip.DressMe(title, price_txt, description, new Vector3(0, 70, 0));
+			tip.ShowIcon("coin");
 			
 		}
 		else if(cse.action == "up") 
@@ -160,12 +160,12 @@ public class BoosterSelector : MonoBehaviour
 		quantity_label.text = "x" + qty;
 	}
 	
-	public void GrayBoosterSprites(bool b)
+	public void GrayBoosterSprites(bool gray)
 	{
 		if(tablet_mode)
 		{
 			float alpha = 1.0f;
-			if(b){alpha = 0.5f;}
+			if(gray){alpha = 0.5f;}
 			
 			if(bg != null)
 			{
@@ -189,9 +189,9 @@ public class BoosterSelector : MonoBehaviour
 		}
 	}
 	
-	public void GrayMe(bool b)
+	public void GrayMe(bool gray)
 	{
-		if(b)
+		if(gray)
 		{
 			if(selected_bg != null)
 			{

@@ -45,22 +45,22 @@ public class BoosterSlot : MonoBehaviour
 		{
 			booster_part = booster_part + "time_15";
 		}
-		if(booster_name == "start_with_joker")
+		if(booster_name == AppConfig.BOOST_START_WITH_JOKER)
 		{
 			booster_part = booster_part + "joker";
 		}
 		
-		if(booster_name == "unlock_all_slotes")
+		if(booster_name == AppConfig.BOOST_UNLOCK_ALL_SLOTES)
 		{
 			booster_part = booster_part + "unlock_slotes";
 		}
 		
-		if(booster_name == "add_jokers")
+		if(booster_name == AppConfig.BOOST_ADD_JOKERS)
 		{
 			booster_part = booster_part + "joker";
 		}
 		
-		if(booster_name == "add_cards_and_joker")
+		if(booster_name == AppConfig.BOOST_ADD_CARDS_AND_JOKERS)
 		{
 			booster_part = booster_part + "add_5_cards";
 		}

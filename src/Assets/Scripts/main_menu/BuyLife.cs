@@ -27,10 +27,10 @@ public class BuyLife : MonoBehaviour
 	{
 		_label_txt 		= label_txt.GetComponent<UILabel>();
 		
-		ClickSender cs	= close_btn.GetComponent<ClickSender>() as ClickSender;		
+		ClickSender cs	= close_btn.GetComponent<ClickSender>();		
 		cs.MouseClick 	+= CloseMe;	
 
-		cs				= buy_btn.GetComponent<ClickSender>() as ClickSender;		
+		cs				= buy_btn.GetComponent<ClickSender>();		
 		cs.MouseClick 	+= Buy;
 		
 		_label_txt.text = TextUtil.Instance.GetText("label_addLives");
@@ -44,7 +44,7 @@ public class BuyLife : MonoBehaviour
 		
 		if(_pop_ups_controller == null)
 		{
-			_pop_ups_controller = pop_ups_controller.GetComponent<PopUpsControllerBase>() as PopUpsControllerBase;
+			_pop_ups_controller = pop_ups_controller.GetComponent<PopUpsControllerBase>();
 		}
 		StartCoroutine(ShowIE());
 		isBuyer = false;
@@ -96,18 +96,18 @@ public class BuyLife : MonoBehaviour
 				}
 			}
 			
-			BuyLifeSlot bls = _slots[i].GetComponent<BuyLifeSlot>() as BuyLifeSlot;
-			bls.DressMe(lives_info[i], price);
+			BuyLifeSlot slot = _slots[i].GetComponent<BuyLifeSlot>();
+			slot.DressMe(lives_info[i], price);
 			
 			if(i == 2 && PlayerModel.Instance.player.life_slots >= 8)
 			{
-				bls.Disable();
+				slot.Disable();
 				_selected_slot_id = "3";
 			}
 			
 			if(i == 3 && PlayerModel.Instance.player.life_slots == PlayerModel.Instance.player.lives)
 			{
-				bls.Disable();
+				slot.Disable();
 
 				bool check_2 = _slots[2].GetComponent<BuyLifeSlot>().isEnabled;
 				bool check_1 = _slots[1].GetComponent<BuyLifeSlot>().isEnabled;
@@ -131,11 +131,11 @@ public class BuyLife : MonoBehaviour
 				}
 			}
 			
-			ClickSender clms		= _slots[i].GetComponent<ClickSender>() as ClickSender;
-			clms.click_sender_event	= new ClickSenderEvent();
-			clms.click_sender_event.id = string.Empty + i;
-			clms.MouseClick 		-= SlotSelected;
-			clms.MouseClick 		+= SlotSelected;
+			ClickSender slot_click_sender		= _slots[i].GetComponent<ClickSender>();
+			slot_click_sender.click_sender_event	= new ClickSenderEvent();
+			slot_click_sender.click_sender_event.id = string.Empty + i;
+			slot_click_sender.MouseClick 		-= SlotSelected;
+			slot_click_sender.MouseClick 		+= SlotSelected;
 		}		
 		
 		if(_selected_slot_id != string.Empty)

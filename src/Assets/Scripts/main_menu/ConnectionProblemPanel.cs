@@ -18,18 +18,18 @@ public class ConnectionProblemPanel : MonoBehaviour
 			title.text 					= TextUtil.Instance.GetText("connection_problem_title");
 			description.text			= TextUtil.Instance.GetText("connection_problem_description");
 
-			ClickSender _cs				= reload_btn.GetComponent<ClickSender>() as ClickSender;
+			ClickSender _cs				= reload_btn.GetComponent<ClickSender>();
 			_cs.SetLabel(TextUtil.Instance.GetText("btn_reload"));
 			_cs.MouseClick 				+= Reload;	
 		} else {
 			title.text 					= "Connection Problem";
 			description.text			= "There was a problem connecting.";
 
-			ClickSender _cs				= reload_btn.GetComponent<ClickSender>() as ClickSender;
+			ClickSender _cs				= reload_btn.GetComponent<ClickSender>();
 			_cs.SetLabel("Reload");
 			_cs.MouseClick 				+= Reload;	
 		}
-		(close_btn.GetComponent<ClickSender>() as ClickSender).MouseClick += CloseMe;
+		close_btn.GetComponent<ClickSender>().MouseClick += CloseMe;
 				
 	}
 	
@@ -37,7 +37,7 @@ public class ConnectionProblemPanel : MonoBehaviour
 	{
 		if(_pop_ups_controller == null)
 		{
-			_pop_ups_controller = pop_ups_controller.GetComponent<PopUpsControllerBase>() as PopUpsControllerBase;
+			_pop_ups_controller = pop_ups_controller.GetComponent<PopUpsControllerBase>();
 		}
 		StartCoroutine(ShowIE());
 	}

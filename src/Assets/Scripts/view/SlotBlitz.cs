@@ -7,7 +7,7 @@ public class SlotBlitz : MonoBehaviour
   public int max_depth;
 
   GameObject _card_cont_pf;
-  GameObject _c1;
+  GameObject _card_go;
 
   List<Card> _cards;
 
@@ -25,8 +25,8 @@ public class SlotBlitz : MonoBehaviour
   //---------------------------------
   public void AddCard(string face, int color)
   {
-    _c1 = NGUITools.AddChild(gameObject, _card_cont_pf);
-    Card c = _c1.GetComponent<Card>();
+    _card_go = NGUITools.AddChild(gameObject, _card_cont_pf);
+    Card c = _card_go.GetComponent<Card>();
     c.AddCardFace(face);
     c.ShowFace(true, false);
     c.ApplyColor(color);
@@ -42,8 +42,8 @@ public class SlotBlitz : MonoBehaviour
   //---------------------------------
   public void AddCardAndMove(string face, int color, Vector3 start_position, int card_depth = 0)
   {
-    _c1 = NGUITools.AddChild(gameObject, _card_cont_pf);
-    Card c = _c1.GetComponent<Card>();
+    _card_go = NGUITools.AddChild(gameObject, _card_cont_pf);
+    Card c = _card_go.GetComponent<Card>();
     c.AddCardFace(face);
     c.ShowFace(true, false);
     c.ApplyColor(color);
@@ -62,15 +62,15 @@ public class SlotBlitz : MonoBehaviour
 
     _cards.Add(c);
 
-    TweenPosition to1 = c.gameObject.GetComponent<TweenPosition>();
-    if (to1 != null)
+    TweenPosition tp = c.gameObject.GetComponent<TweenPosition>();
+    if (tp != null)
     {
-      to1.duration = 0.3f;
-      to1.from = start_position;
-      to1.to = new Vector3(0, 0, 0);
-      to1.onFinished += OnFinishedTransitionIn;
-      to1.Reset();
-      to1.enabled = true;
+      tp.duration = 0.3f;
+      tp.from = start_position;
+      tp.to = new Vector3(0, 0, 0);
+      tp.onFinished += OnFinishedTransitionIn;
+      tp.Reset();
+      tp.enabled = true;
     }
     else
     {
@@ -84,8 +84,8 @@ public class SlotBlitz : MonoBehaviour
     {
       tween.onFinished -= OnFinishedTransitionIn;
 
-      Card c1 = tween.gameObject.GetComponent<Card>();
-      c1.SetDepth(c1.min_depth);
+      Card card = tween.gameObject.GetComponent<Card>();
+      card.SetDepth(card.min_depth);
     }
   }
 
@@ -94,10 +94,7 @@ public class SlotBlitz : MonoBehaviour
   //---------------------------------
   public string OpenCardFace()
   {
-    string ret;
-    Card c1 = _cards[_cards.Count - 1];
-    ret = c1.getFace();
-    return ret;
+    return _cards[_cards.Count - 1].getFace();
   }
 
   //---------------------------------
@@ -105,8 +102,7 @@ public class SlotBlitz : MonoBehaviour
   //---------------------------------
   public Card OpenCard()
   {
-    Card c1 = _cards[_cards.Count - 1];
-    return c1;
+    return _cards[_cards.Count - 1];
   }
 
   //---------------------------------
@@ -122,8 +118,8 @@ public class SlotBlitz : MonoBehaviour
   //---------------------------------
   public void ChangeOpenCard(string face)
   {
-    Card c1 = _cards[_cards.Count - 1];
-    c1.ApplyFace(face);
+    Card card = _cards[_cards.Count - 1];
+    card.ApplyFace(face);
   }
 
   //---------------------------------

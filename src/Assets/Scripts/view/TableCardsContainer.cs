@@ -16,7 +16,7 @@ public class TableCardsContainer : MonoBehaviour
   public TimeLine             time_line;
 
   GameObject                  _card_cont_pf;
-  GameObject                  _c1;
+  GameObject                  _card_go;
   int                         _cards_quantity;
   [HideInInspector]
   public Card[]                _cards;
@@ -28,7 +28,7 @@ public class TableCardsContainer : MonoBehaviour
   [HideInInspector]
   public List<Card>            key_cards;
 
-  List<int>                   _vertival_explsives_lines;
+  List<int>                   _vertical_explosives_lines;
   List<int>                   _cards_in_line;
   List<Vector2>               _lines_borders;
   float                       _top_y_card;
@@ -46,7 +46,7 @@ public class TableCardsContainer : MonoBehaviour
   public Card[] AddCardsBlitz(string[] cards_values, GameObject card_cont_pf)
   {
     _card_cont_pf = card_cont_pf;
-    _vertival_explsives_lines = new List<int>();
+    _vertical_explosives_lines = new List<int>();
     _cards_in_line = new List<int>();
     _lines_borders = new List<Vector2>();
     _cards = new Card[cards_values.Length];
@@ -57,15 +57,15 @@ public class TableCardsContainer : MonoBehaviour
     // определяем сколько рядов карт выложить на стол
     // определяем сколько карт в каждом ряду ограничивая максимум
     int c, lb;
-    Vector2 v1;
+    Vector2 line_border;
     List<int> lines_quantities;
-    int r, r1;
+    int r, max_cards_in_line;
     int lk;
-    int cc = 0;
-    int cac = -1;
-    int dp = 0;
-    Card from = null;
-    Vector3 v3;
+    int card_index = 0;
+    int prev_card_index = -1;
+    int depth_step = 0;
+    Card card = null;
+    Vector3 card_position;
     Vector3 start_position = new Vector3(0, -Screen.height * 0.5f * AppConfig.Instance.pixelSize - 100f * AppConfig.Instance.dialogsMulty, 0);
     float top_y = Screen.height * 0.38f * AppConfig.Instance.pixelSize;
     float lines_factor = AppConfig.Instance.BLITZ_LINES_FACTOR;
@@ -78,34 +78,34 @@ public class TableCardsContainer : MonoBehaviour
     }
 
     lines_quantities = new List<int>();
-    r1 = 0;
+    max_cards_in_line = 0;
     for (c = 0; c < LevelModel.Instance.level.lines-1; c++)
     {
-      _vertival_explsives_lines.Add(c);
+      _vertical_explosives_lines.Add(c);
       //Random cards count in line
       r = Mathf.RoundToInt(cards_in_line + UnityEngine.Random.Range(0f, lines_factor * cards_in_line));
       lines_quantities.Add(r);
-      if (r > r1)
+      if (r > max_cards_in_line)
       {
-        r1 = r;
+        max_cards_in_line = r;
       }
-      cc += r;
+      card_index += r;
       lines_factor = -1f * lines_factor;
     }
-    _vertival_explsives_lines.Add(LevelModel.Instance.level.lines - 1);
-    r = cards_values.Length - cc;
+    _vertical_explosives_lines.Add(LevelModel.Instance.level.lines - 1);
+    r = cards_values.Length - card_index;
     lines_quantities.Add(r);
-    if (r > r1)
+    if (r > max_cards_in_line)
     {
-      r1 = r;
+      max_cards_in_line = r;
     }
-    time_line.BuildMe(r1, top_y);
+    time_line.BuildMe(max_cards_in_line, top_y);
 
     float row_distance = AppConfig.Instance.ROW_DISTANCE * AppConfig.Instance.dialogsMulty;
 
     // добавляем карты в сцену, одновременно вычисляя первую upper карту
     c = 0;
-    cc = 0;
+    card_index = 0;
     for (; c < LevelModel.Instance.level.lines - 1; c++)
     {
       // вытаскиваем случайное кол-во карт на линии из списка доступных
@@ -114,115 +114,115 @@ public class TableCardsContainer : MonoBehaviour
       lines_quantities.RemoveAt(r);
 
       r = _cards_in_line[c];
-      v1 = new Vector2(cc, cc);
+      line_border = new Vector2(card_index, card_index);
       for (lb = 0; lb < r; lb++)
       {
-        _c1 = NGUITools.AddChild(gameObject, _card_cont_pf);
-        _c1.transform.localPosition = start_position;
-        from = _c1.GetComponent<Card>();
-        from.killed = false;
-        from.iks = _left_margin * AppConfig.Instance.dialogsMulty + _card_x_shift * (c - LevelModel.Instance.level.lines * 0.5f) * AppConfig.Instance.dialogsMulty;
-        from.igrek = top_y - row_distance * ((r - lb) * AppConfig.Instance.dialogsMulty);
-        from.rot = 0;
-        from.AddCardFace(cards_values[cc]);
+        _card_go = NGUITools.AddChild(gameObject, _card_cont_pf);
+        _card_go.transform.localPosition = start_position;
+        card = _card_go.GetComponent<Card>();
+        card.killed = false;
+        card.iks = _left_margin * AppConfig.Instance.dialogsMulty + _card_x_shift * (c - LevelModel.Instance.level.lines * 0.5f) * AppConfig.Instance.dialogsMulty;
+        card.igrek = top_y - row_distance * ((r - lb) * AppConfig.Instance.dialogsMulty);
+        card.rot = 0;
+        card.AddCardFace(cards_values[card_index]);
 
         // top card check
         if (lb == r - 1)
         {
-          from.ShowFace(true, true);
-          from.Activate();
-          activated_card = from;
+          card.ShowFace(true, true);
+          card.Activate();
+          activated_card = card;
         }
         else
         {
-          from.ShowFace(false, true);
-          from.Deactivate();
+          card.ShowFace(false, true);
+          card.Deactivate();
         }
 
         if (lb > 0)
         {
           List<int> child_list = new List<int>();
-          child_list.Add(cac);
-          from.childs_ids = child_list;
+          child_list.Add(prev_card_index);
+          card.childs_ids = child_list;
         }
         else
         {
-          from.childs_ids = new List<int>();
+          card.childs_ids = new List<int>();
         }
 
         // define upper card
-        v3 = _c1.transform.localPosition;
-        if (v3.y < _top_y_card)
+        card_position = _card_go.transform.localPosition;
+        if (card_position.y < _top_y_card)
         {
-          _top_y_card = v3.y;
+          _top_y_card = card_position.y;
         }
 
-        from.SetDepth(cc * dp + min_depth);
-        dp = from.delta_depth;
+        card.SetDepth(card_index * depth_step + min_depth);
+        depth_step = card.delta_depth;
 
-        _cards[cc] = from;
-        cac = cc;
-        cc++;
+        _cards[card_index] = card;
+        prev_card_index = card_index;
+        card_index++;
       }
-      v1.y = cc - 1;
-      _lines_borders.Add(v1);
+      line_border.y = card_index - 1;
+      _lines_borders.Add(line_border);
     }
 
     _cards_in_line.Add(lines_quantities[0]);
     lines_quantities.RemoveAt(0);
     r = _cards_in_line[_cards_in_line.Count - 1];
-    v1 = new Vector2(cc, cc);
+    line_border = new Vector2(card_index, card_index);
     for (c = 0; c < r; c++)
     {
-      _c1 = NGUITools.AddChild(gameObject, _card_cont_pf);
-      _c1.transform.localPosition = start_position;
-      from = _c1.GetComponent<Card>();
-      from.AddCardFace(cards_values[cc]);
-      from.killed = false;
-      from.iks = _left_margin * AppConfig.Instance.dialogsMulty + _card_x_shift * (LevelModel.Instance.level.lines * 0.5f - 1) * AppConfig.Instance.dialogsMulty;
-      from.igrek = top_y - row_distance * (r - c) * AppConfig.Instance.dialogsMulty;
-      from.rot = 0;
+      _card_go = NGUITools.AddChild(gameObject, _card_cont_pf);
+      _card_go.transform.localPosition = start_position;
+      card = _card_go.GetComponent<Card>();
+      card.AddCardFace(cards_values[card_index]);
+      card.killed = false;
+      card.iks = _left_margin * AppConfig.Instance.dialogsMulty + _card_x_shift * (LevelModel.Instance.level.lines * 0.5f - 1) * AppConfig.Instance.dialogsMulty;
+      card.igrek = top_y - row_distance * (r - c) * AppConfig.Instance.dialogsMulty;
+      card.rot = 0;
 
       if (c == r - 1)
       {
-        from.ShowFace(true, false);
-        from.Activate();
-        activated_card = from;
+        card.ShowFace(true, false);
+        card.Activate();
+        activated_card = card;
       }
       else
       {
-        from.ShowFace(false, true);
-        from.Deactivate();
+        card.ShowFace(false, true);
+        card.Deactivate();
       }
 
       if (c > 0)
       {
         List<int> child_list = new List<int>();
-        child_list.Add(cac);
-        from.childs_ids = child_list;
+        child_list.Add(prev_card_index);
+        card.childs_ids = child_list;
       }
       else
       {
-        from.childs_ids = new List<int>();
+        card.childs_ids = new List<int>();
       }
 
       // define upper card
-      v3 = _c1.transform.localPosition;
-      if (v3.y < _top_y_card)
+      card_position = _card_go.transform.localPosition;
+      if (card_position.y < _top_y_card)
       {
-        _top_y_card = v3.y;
+        _top_y_card = card_position.y;
       }
 
-      from.SetDepth(cc * dp + min_depth);
+      card.SetDepth(card_index * depth_step + min_depth);
 
-      _cards[cc] = from;
-      cac = cc;
-      cc++;
+      _cards[card_index] = card;
+      prev_card_index = card_index;
+      card_index++;
     }
-    v1.y = cc - 1;
-    _lines_borders.Add(v1);
+    line_border.y = card_index - 1;
+    _lines_borders.Add(line_border);
 
-    max_depth = from.max_depth;
+    max_depth = card.max_depth;
 
     //-----------------------
     // RANDOM KEY CARDS
@@ -234,7 +234,7 @@ public class TableCardsContainer : MonoBehaviour
       lines_quantities.Add(lb);
     }
 
-    cc = 0;
+    card_index = 0;
     c = Mathf.FloorToInt(UnityEngine.Random.Range(0, lines_quantities.Count));
     lk = c;
     c = lines_quantities[c];
@@ -242,15 +242,15 @@ public class TableCardsContainer : MonoBehaviour
 
     for (lk = 0; lk < c; lk++)
     {
-      cc += _cards_in_line[lk];
+      card_index += _cards_in_line[lk];
     }
 
-    cc += (_cards_in_line[c] - LevelModel.Instance.level.key_card_1);
+    card_index += (_cards_in_line[c] - LevelModel.Instance.level.key_card_1);
 
-    _cards[cc].KeyMode(true);
-    key_cards.Add(_cards[cc]);
+    _cards[card_index].KeyMode(true);
+    key_cards.Add(_cards[card_index]);
 
-    cc = 0;
+    card_index = 0;
     c = Mathf.FloorToInt(UnityEngine.Random.Range(0, lines_quantities.Count));
     lk = c;
     c = lines_quantities[c];
@@ -258,13 +258,13 @@ public class TableCardsContainer : MonoBehaviour
 
     for (lk = 0; lk < c; lk++)
     {
-      cc += _cards_in_line[lk];
+      card_index += _cards_in_line[lk];
     }
 
-    cc += (_cards_in_line[c] - LevelModel.Instance.level.key_card_2);
+    card_index += (_cards_in_line[c] - LevelModel.Instance.level.key_card_2);
 
-    _cards[cc].KeyMode(true);
-    key_cards.Add(_cards[cc]);
+    _cards[card_index].KeyMode(true);
+    key_cards.Add(_cards[card_index]);
     
     //-----------------------
     return _cards;
@@ -296,111 +296,111 @@ public class TableCardsContainer : MonoBehaviour
     _cards_quantity = cards.Count;
     _cards = new Card[_cards_quantity];
 
-    FreeWildaCards();
+    FreeWildCards();
 
     float _x = 0;
     float _y = -AppConfig.Instance.screenHeight * AppConfig.Instance.pixelSize * 0.6f; // вне видимости вниз
-    Card from = null;  
+    Card card = null;  
     for (int c1 = 0; c1 < _cards_quantity; c1++)
     {
       bool put_value = true;
-      CardProperties c2 = cards[c1];
+      CardProperties card_props = cards[c1];
 
       //---------------------------------------
       // CARD 
-      _c1 = NGUITools.AddChild(gameObject, _card_cont_pf);
-      _c1.transform.localPosition = new Vector3(_x, _y, 0);
-      _c1.transform.localRotation = Quaternion.Euler(0, 0, -c2.rot);
-      from = _c1.GetComponent<Card>();
-      from.killed = false;
-      from.iks = 20*AppConfig.Instance.dialogsMulty + Mathf.Round(c2.iks * AppConfig.Instance.fb_to_mobile_pixel_factor);
-      from.igrek = -20 * AppConfig.Instance.dialogsMulty + Mathf.Round(c2.igrek * AppConfig.Instance.fb_to_mobile_pixel_factor * 0.93f);
+      _card_go = NGUITools.AddChild(gameObject, _card_cont_pf);
+      _card_go.transform.localPosition = new Vector3(_x, _y, 0);
+      _card_go.transform.localRotation = Quaternion.Euler(0, 0, -card_props.rot);
+      card = _card_go.GetComponent<Card>();
+      card.killed = false;
+      card.iks = 20*AppConfig.Instance.dialogsMulty + Mathf.Round(card_props.iks * AppConfig.Instance.fb_to_mobile_pixel_factor);
+      card.igrek = -20 * AppConfig.Instance.dialogsMulty + Mathf.Round(card_props.igrek * AppConfig.Instance.fb_to_mobile_pixel_factor * 0.93f);
       if (LevelModel.Instance.level.number == 324)
-        from.iks *= 1.05f;
-      from.rot = -c2.rot;
-      from.depth = c2.depth;
-      from.AddCardFace(cards_values[c1]);
-      from.ShowFace(c2.face_up, true);
-      from.childs_ids = c2.childs_ids;
-      if (c2.activated)
+        card.iks *= 1.05f;
+      card.rot = -card_props.rot;
+      card.depth = card_props.depth;
+      card.AddCardFace(cards_values[c1]);
+      card.ShowFace(card_props.face_up, true);
+      card.childs_ids = card_props.childs_ids;
+      if (card_props.activated)
       {
-        from.Activate();
+        card.Activate();
       }
       else
       {
-        from.Deactivate();
+        card.Deactivate();
       }
       //---------------------------------------
       
-      if (c2.goal)
+      if (card_props.goal)
       {
         LevelModel.Instance.active_goal_cards++;
-        from.turnGoal(true);
+        card.turnGoal(true);
         put_value = false;
       }
-      if (c2.wax_cure)
+      if (card_props.wax_cure)
       {
-        from.TurnWaxCure(true);
+        card.TurnWaxCure(true);
         put_value = false;
       }
-      if (c2.wax_mode)
+      if (card_props.wax_mode)
       {
-        from.TurnWax(true);
+        card.TurnWax(true);
         wax_cards.Add(c1);
         put_value = false;
       }
       
       
-      if (c2.infected_cure)
+      if (card_props.infected_cure)
       {
-        from.TurnInfectedCure(true);
+        card.TurnInfectedCure(true);
         put_value = false;
       }
-      if (c2.infected_mode)
+      if (card_props.infected_mode)
       {
-        from.TurnInfected(true);
+        card.TurnInfected(true);
         infected_cards.Add(c1);
         put_value = false;
       }
-      if (c2.sand_cure)
+      if (card_props.sand_cure)
       {
-        from.TurnSandCure(true);
+        card.TurnSandCure(true);
         put_value = false;
       }
-      if (c2.sand_mode)
+      if (card_props.sand_mode)
       {
-        from.TurnSand(true);
+        card.TurnSand(true);
         sand_cards.Add(c1);
         put_value = false;
       }
-      if (c2.ice_cure)
+      if (card_props.ice_cure)
       {
-        from.TurnIceCure(true);
+        card.TurnIceCure(true);
         put_value = false;
       }
-      if (c2.ice_mode)
+      if (card_props.ice_mode)
       {
-        from.TurnIce(true);
+        card.TurnIce(true);
         ice_cards.Add(c1);
         put_value = false;
       }
-      if (c2.wood_mode)
+      if (card_props.wood_mode)
       {
-        from.TurnWood(LevelModel.Instance.level.quantity_of_wood_pieces, true);
+        card.TurnWood(LevelModel.Instance.level.quantity_of_wood_pieces, true);
         wood_cards.Add(c1);
         put_value = false;
       }
-      if (c2.cobweb_mode)
+      if (card_props.cobweb_mode)
       {
-        from.TurnCobweb(true);
+        card.TurnCobweb(true);
         cobweb_cards.Add(c1);
         put_value = false;
       }
-      if (c2.wild_card)
+      if (card_props.wild_card)
       {
         if (wild_cards_on)
         {
-          SetWildCardValue(from);
+          SetWildCardValue(card);
           put_value = false;
         }
       }
@@ -409,16 +409,16 @@ public class TableCardsContainer : MonoBehaviour
         _not_wild_cards.Add(c1);
       }
 
-      from.SetDepth(c1 * 5 + min_depth);
-      from.id = c1;
+      card.SetDepth(c1 * 5 + min_depth);
+      card.id = c1;
 
-      _cards[c1] = from;
+      _cards[c1] = card;
 
-      if (!_c1.activeInHierarchy)
-        NGUITools.SetActive(_c1, true);
+      if (!_card_go.activeInHierarchy)
+        NGUITools.SetActive(_card_go, true);
     }
 
-    max_depth = from.max_depth;
+    max_depth = card.max_depth;
     LevelModel.Instance.actual_wood_pieces = 0;
     if (wood_cards.Count > 0)
     {
@@ -442,10 +442,10 @@ public class TableCardsContainer : MonoBehaviour
     //---------------------------------------
     for (int c1 = 0; c1 < _cards_quantity; c1++)
     {
-      from = _cards[c1];
-      for (int c2 = 0; c2 < from.childs_ids.Count; c2++)
+      card = _cards[c1];
+      for (int c2 = 0; c2 < card.childs_ids.Count; c2++)
       {
-        Card c = _cards[from.childs_ids[c2]];
+        Card c = _cards[card.childs_ids[c2]];
         c.AddCoveringCard();
       }
     }
@@ -454,7 +454,7 @@ public class TableCardsContainer : MonoBehaviour
     return _cards;
   }
 
-  private void FreeWildaCards()
+  private void FreeWildCards()
   {
     for (int c1 = 0; c1 < AppConfig.WILD_CARDS.Count; c1++)
     {
@@ -483,11 +483,11 @@ public class TableCardsContainer : MonoBehaviour
   public bool CheckGameOver()
   {
     bool ret = true;
-    Card bc;
+    Card card;
     for (int c = 0; c < _cards.Length; c++)
     {
-      bc = _cards[c];
-      if (!bc.killed)
+      card = _cards[c];
+      if (!card.killed)
       {
         ret = false;
       }
@@ -536,11 +536,11 @@ public class TableCardsContainer : MonoBehaviour
   public int RemainingCards()
   {
     int ret = 0;
-    Card bc;
+    Card card;
     for (int c = 0; c < _cards.Length; c++)
     {
-      bc = _cards[c];
-      if (!bc.killed)
+      card = _cards[c];
+      if (!card.killed)
       {
         ret++;
       }
@@ -552,13 +552,13 @@ public class TableCardsContainer : MonoBehaviour
   public List<Card> VisibleCards()
   {
     List<Card> ret = new List<Card>();
-    Card bc;
+    Card card;
     for (int c = 0; c < _cards.Length; c++)
     {
-      bc = _cards[c];
-      if (bc.face_visible && !bc.killed)
+      card = _cards[c];
+      if (card.face_visible && !card.killed)
       {
-        ret.Add(bc);
+        ret.Add(card);
       }
     }
     return ret;
@@ -567,13 +567,13 @@ public class TableCardsContainer : MonoBehaviour
   public List<Card> HiddenCards()
   {
     List<Card> ret = new List<Card>();
-    Card bc;
+    Card card;
     for (int c = 0; c < _cards.Length; c++)
     {
-      bc = _cards[c];
-      if (!bc.face_visible && !bc.killed)
+      card = _cards[c];
+      if (!card.face_visible && !card.killed)
       {
-        ret.Add(bc);
+        ret.Add(card);
       }
     }
     return ret;
@@ -582,13 +582,13 @@ public class TableCardsContainer : MonoBehaviour
   public List<Card> ActivatedCards()
   {
     List<Card> ret = new List<Card>();
-    Card bc;
+    Card card;
     for (int c = 0; c < _cards.Length; c++)
     {
-      bc = _cards[c];
-      if (bc.face_visible && !bc.killed && bc.activated)
+      card = _cards[c];
+      if (card.face_visible && !card.killed && card.activated)
       {
-        ret.Add(bc);
+        ret.Add(card);
       }
     }
 
@@ -617,13 +617,13 @@ public class TableCardsContainer : MonoBehaviour
     }
     //--------------------
 
-    int orl = line_id;
+    int line_index = line_id;
     if (line_id == -1)
     {
-      orl = Mathf.FloorToInt(UnityEngine.Random.Range(0, real_lines.Count));
+      line_index = Mathf.FloorToInt(UnityEngine.Random.Range(0, real_lines.Count));
     }
-    Vector2 v1 = real_lines[orl];
-    for (c = Mathf.FloorToInt(v1.x); c < Mathf.FloorToInt(v1.y + 1F); c++)
+    Vector2 line_border = real_lines[line_index];
+    for (c = Mathf.FloorToInt(line_border.x); c < Mathf.FloorToInt(line_border.y + 1F); c++)
     {
       ret.Add(_cards[c]);
     }
@@ -634,15 +634,14 @@ public class TableCardsContainer : MonoBehaviour
   public bool CheckTimeLine()
   {
     int i;
-    Card c2;
+    Card card;
     bool ret = true;
     for (i = 0; i < _cards.Length; i++)
     {
-      c2 = _cards[i];
-      if (!c2.killed && c2.activated)
+      card = _cards[i];
+      if (!card.killed && card.activated)
       {
-        GameObject go2 = c2.gameObject;
-        if (go2.transform.localPosition.y + AppConfig.Instance.card_height * AppConfig.Instance.dialogsMulty * 0.5f > time_line.transform.localPosition.y)
+        if (card.transform.localPosition.y + AppConfig.Instance.card_height * AppConfig.Instance.dialogsMulty * 0.5f > time_line.transform.localPosition.y)
         {
           ret = false;
         }

@@ -14,11 +14,11 @@ public class TableCardsContainerBlitz : MonoBehaviour
   public List<Card>   key_cards;
 
   GameObject          _card_cont_pf;
-  GameObject          _c1;
+  GameObject          _card_go;
   int                 _cards_quantity;
   Card[]              _cards;
 
-  List<int>           _vertival_explsives_lines;
+  List<int>           _vertical_explosives_lines;
   List<int>           _cards_in_line;
   float               _top_y_card;
   List<Vector2>       _lines_borders;
@@ -43,7 +43,7 @@ public class TableCardsContainerBlitz : MonoBehaviour
     _time_line = time_line_go.GetComponent<TimeLine>();
 
     _card_cont_pf = card_cont_pf;
-    _vertival_explsives_lines = new List<int>();
+    _vertical_explosives_lines = new List<int>();
     _cards_in_line = new List<int>();
     _lines_borders = new List<Vector2>();
     _cards = new Card[cards_values.Length];
@@ -54,20 +54,20 @@ public class TableCardsContainerBlitz : MonoBehaviour
     // определяем сколько рядов карт выложить на стол
     // определяем сколько карт в каждом ряду ограничивая максимум
     int c, lb;
-    Vector2 v1;
+    Vector2 line_border;
     List<int> lines_quantities, lines_quantities_with_variance;
     int r, r1;
     int lk;
-    int cc = 0;
-    int cac = -1;
-    int dp = 0;
-    Card from = new Card();
-    Vector3 v3;
+    int card_index = 0;
+    int prev_card_index = -1;
+    int depth_step = 0;
+    Card card = new Card();
+    Vector3 card_position;
     float lines_factor = AppConfig.Instance.BLITZ_LINES_FACTOR;
     float total_number_of_cards = cards_values.Length;
     float number_of_lines = LevelModel.Instance.level.lines;
     float cards_in_line = total_number_of_cards / number_of_lines;
-    if ((float)Mathf.Round(cards_in_line + cards_in_line * lines_factor) > AppConfig.Instance.MAX_CARDS_PER_ROW)
+    if (Mathf.Round(cards_in_line + cards_in_line * lines_factor) > AppConfig.Instance.MAX_CARDS_PER_ROW)
     {
       lines_factor = (AppConfig.Instance.MAX_CARDS_PER_ROW - cards_in_line)/cards_in_line;
     }
@@ -77,7 +77,7 @@ public class TableCardsContainerBlitz : MonoBehaviour
     lk = LevelModel.Instance.level.lines;
     for (c = 0; c < LevelModel.Instance.level.lines-1; c++)
     {
-      _vertival_explsives_lines.Add(c);
+      _vertical_explosives_lines.Add(c);
       //Random cards count in line
       r = Mathf.RoundToInt(cards_in_line + UnityEngine.Random.Range(0f, lines_factor * cards_in_line));
       lines_quantities_with_variance.Add(r);
@@ -85,11 +85,11 @@ public class TableCardsContainerBlitz : MonoBehaviour
       {
         r1 = r;
       }
-      cc += r;
+      card_index += r;
       lines_factor = -1f * lines_factor;
     }
-    _vertival_explsives_lines.Add(lk - 1);
-    r = cards_values.Length - cc;
+    _vertical_explosives_lines.Add(lk - 1);
+    r = cards_values.Length - card_index;
     lines_quantities_with_variance.Add(r);
     if (r > r1)
     {
@@ -99,7 +99,7 @@ public class TableCardsContainerBlitz : MonoBehaviour
     _time_line.BuildMe(r1, TOP_Y);
 
     // добавляем карты в сцену, одновременно вычисляя первую upper карту
-    cc = 0;
+    card_index = 0;
     c = 0;
     for (; c < LevelModel.Instance.level.lines - 1; c++)
     {
@@ -109,117 +109,117 @@ public class TableCardsContainerBlitz : MonoBehaviour
       lines_quantities_with_variance.RemoveAt(r);
 
       r = _cards_in_line[c];
-      v1 = new Vector2(cc, cc);
+      line_border = new Vector2(card_index, card_index);
       for (lb = 0; lb < r; lb++)
       {
-        _c1 = NGUITools.AddChild(gameObject, _card_cont_pf);
-        _c1.transform.localPosition = new Vector3(300f, -900f, 0);
-        from = _c1.GetComponent<Card>();
-        from.killed = false;
+        _card_go = NGUITools.AddChild(gameObject, _card_cont_pf);
+        _card_go.transform.localPosition = new Vector3(300f, -900f, 0);
+        card = _card_go.GetComponent<Card>();
+        card.killed = false;
 
-        from.iks = _card_x_shift * c + _left_margin;
-        from.igrek = TOP_Y - AppConfig.Instance.ROW_DISTANCE * (r - lb);
+        card.iks = _card_x_shift * c + _left_margin;
+        card.igrek = TOP_Y - AppConfig.Instance.ROW_DISTANCE * (r - lb);
 
-        from.rot = 0;
-        from.AddCardFace(cards_values[cc]);
+        card.rot = 0;
+        card.AddCardFace(cards_values[card_index]);
 
         // top card check
         if (lb == r - 1)
         {
-          from.ShowFace(true, false);
-          from.Activate();
-          activated_card = from;
+          card.ShowFace(true, false);
+          card.Activate();
+          activated_card = card;
         }
         else
         {
-          from.ShowFace(false, false);
-          from.Deactivate();
+          card.ShowFace(false, false);
+          card.Deactivate();
         }
 
         if (lb > 0)
         {
           List<int> child_list = new List<int>();
-          child_list.Add(cac);
-          from.childs_ids = child_list;
+          child_list.Add(prev_card_index);
+          card.childs_ids = child_list;
         }
         else
         {
-          from.childs_ids = new List<int>();
+          card.childs_ids = new List<int>();
         }
 
         // define upper card
-        v3 = _c1.transform.localPosition;
-        if (v3.y < _top_y_card)
+        card_position = _card_go.transform.localPosition;
+        if (card_position.y < _top_y_card)
         {
-          _top_y_card = v3.y;
+          _top_y_card = card_position.y;
         }
 
-        from.SetDepth(cc * dp + min_depth);
-        dp = from.delta_depth;
+        card.SetDepth(card_index * depth_step + min_depth);
+        depth_step = card.delta_depth;
 
-        _cards[cc] = from;
-        cac = cc;
-        cc++;
+        _cards[card_index] = card;
+        prev_card_index = card_index;
+        card_index++;
       }
-      v1.y = cc - 1;
-      _lines_borders.Add(v1);
+      line_border.y = card_index - 1;
+      _lines_borders.Add(line_border);
     }
 
     _cards_in_line.Add(lines_quantities_with_variance[0]);
     lines_quantities_with_variance.RemoveAt(0);
     r1 = _cards_in_line[_cards_in_line.Count - 1];
-    v1 = new Vector2(cc, cc);
+    line_border = new Vector2(card_index, card_index);
     for (c = 0; c < r1; c++)
     {
-      _c1 = NGUITools.AddChild(gameObject, _card_cont_pf);
-      _c1.transform.localPosition = new Vector3(300f, -900f, 0);
-      from = _c1.GetComponent<Card>();
-      from.AddCardFace(cards_values[cc]);
-      from.killed = false;
-      from.iks = _card_x_shift * (LevelModel.Instance.level.lines - 1) + _left_margin;
-      from.igrek = TOP_Y - AppConfig.Instance.ROW_DISTANCE * (r1 - c);
-      from.rot = 0;
+      _card_go = NGUITools.AddChild(gameObject, _card_cont_pf);
+      _card_go.transform.localPosition = new Vector3(300f, -900f, 0);
+      card = _card_go.GetComponent<Card>();
+      card.AddCardFace(cards_values[card_index]);
+      card.killed = false;
+      card.iks = _card_x_shift * (LevelModel.Instance.level.lines - 1) + _left_margin;
+      card.igrek = TOP_Y - AppConfig.Instance.ROW_DISTANCE * (r1 - c);
+      card.rot = 0;
 
       if (c == r1 - 1)
       {
-        from.ShowFace(true, false);
-        from.Activate();
-        activated_card = from;
+        card.ShowFace(true, false);
+        card.Activate();
+        activated_card = card;
       }
       else
       {
-        from.ShowFace(false, false);
-        from.Deactivate();
+        card.ShowFace(false, false);
+        card.Deactivate();
       }
 
       if (c > 0)
       {
         List<int> child_list = new List<int>();
-        child_list.Add(cac);
-        from.childs_ids = child_list;
+        child_list.Add(prev_card_index);
+        card.childs_ids = child_list;
       }
       else
       {
-        from.childs_ids = new List<int>();
+        card.childs_ids = new List<int>();
       }
 
       // define upper card
-      v3 = _c1.transform.localPosition;
-      if (v3.y < _top_y_card)
+      card_position = _card_go.transform.localPosition;
+      if (card_position.y < _top_y_card)
       {
-        _top_y_card = v3.y;
+        _top_y_card = card_position.y;
       }
 
-      from.SetDepth(cc * dp + min_depth);
+      card.SetDepth(card_index * depth_step + min_depth);
 
-      _cards[cc] = from;
-      cac = cc;
-      cc++;
+      _cards[card_index] = card;
+      prev_card_index = card_index;
+      card_index++;
     }
-    v1.y = cc - 1;
-    _lines_borders.Add(v1);
+    line_border.y = card_index - 1;
+    _lines_borders.Add(line_border);
 
-    max_depth = from.max_depth;
+    max_depth = card.max_depth;
 
     //-----------------------
     // RANDOM KEY CARDS
@@ -231,7 +231,7 @@ public class TableCardsContainerBlitz : MonoBehaviour
       lines_quantities.Add(lb);
     }
 
-    cc = 0;
+    card_index = 0;
     c = Mathf.FloorToInt(UnityEngine.Random.Range(0, lines_quantities.Count));
     lk = c;
     c = lines_quantities[c];
@@ -239,15 +239,15 @@ public class TableCardsContainerBlitz : MonoBehaviour
 
     for (lk = 0; lk < c; lk++)
     {
-      cc += _cards_in_line[lk];
+      card_index += _cards_in_line[lk];
     }
 
-    cc += (_cards_in_line[c] - LevelModel.Instance.level.key_card_1);
+    card_index += (_cards_in_line[c] - LevelModel.Instance.level.key_card_1);
 
-    _cards[cc].KeyMode(true);
-    key_cards.Add(_cards[cc]);
+    _cards[card_index].KeyMode(true);
+    key_cards.Add(_cards[card_index]);
 
-    cc = 0;
+    card_index = 0;
     c = Mathf.FloorToInt(UnityEngine.Random.Range(0, lines_quantities.Count));
     lk = c;
     c = lines_quantities[c];
@@ -255,13 +255,13 @@ public class TableCardsContainerBlitz : MonoBehaviour
 
     for (lk = 0; lk < c; lk++)
     {
-      cc += _cards_in_line[lk];
+      card_index += _cards_in_line[lk];
     }
 
-    cc += (_cards_in_line[c] - LevelModel.Instance.level.key_card_2);
+    card_index += (_cards_in_line[c] - LevelModel.Instance.level.key_card_2);
 
-    _cards[cc].KeyMode(true);
-    key_cards.Add(_cards[cc]);
+    _cards[card_index].KeyMode(true);
+    key_cards.Add(_cards[card_index]);
 
     //-----------------------
     return _cards;
@@ -273,11 +273,11 @@ public class TableCardsContainerBlitz : MonoBehaviour
   public bool CheckGameOver()
   {
     bool ret = true;
-    Card bc;
+    Card card;
     for (int c = 0; c < _cards.Length; c++)
     {
-      bc = _cards[c];
-      if (!bc.killed)
+      card = _cards[c];
+      if (!card.killed)
       {
         ret = false;
       }
@@ -293,11 +293,11 @@ public class TableCardsContainerBlitz : MonoBehaviour
   public int RemainingCards()
   {
     int ret = 0;
-    Card bc;
+    Card card;
     for (int c = 0; c < _cards.Length; c++)
     {
-      bc = _cards[c];
-      if (!bc.killed)
+      card = _cards[c];
+      if (!card.killed)
       {
         ret++;
       }
@@ -313,13 +313,13 @@ public class TableCardsContainerBlitz : MonoBehaviour
   public List<Card> VisibleCards()
   {
     List<Card> ret = new List<Card>();
-    Card bc;
+    Card card;
     for (int c = 0; c < _cards.Length; c++)
     {
-      bc = _cards[c];
-      if (bc.face_visible && !bc.killed)
+      card = _cards[c];
+      if (card.face_visible && !card.killed)
       {
-        ret.Add(bc);
+        ret.Add(card);
       }
     }
     return ret;
@@ -366,13 +366,13 @@ public class TableCardsContainerBlitz : MonoBehaviour
     }
     //--------------------
 
-    int orl = line_id;
+    int line_index = line_id;
     if (line_id == -1)
     {
-      orl = Mathf.FloorToInt(UnityEngine.Random.Range(0, real_lines.Count));
+      line_index = Mathf.FloorToInt(UnityEngine.Random.Range(0, real_lines.Count));
     }
-    Vector2 v1 = real_lines[orl];
-    for (c = Mathf.FloorToInt(v1.x); c < Mathf.FloorToInt(v1.y + 1F); c++)
+    Vector2 line_border = real_lines[line_index];
+    for (c = Mathf.FloorToInt(line_border.x); c < Mathf.FloorToInt(line_border.y + 1F); c++)
     {
       ret.Add(_cards[c]);
     }
@@ -390,15 +390,14 @@ public class TableCardsContainerBlitz : MonoBehaviour
   public bool CheckTimeLine()
   {
     int i;
-    Card c2;
+    Card card;
     bool ret = true;
     for (i = 0; i < _cards.Length; i++)
     {
-      c2 = _cards[i];
-      if (!c2.killed && c2.activated)
+      card = _cards[i];
+      if (!card.killed && card.activated)
       {
-        GameObject go2 = c2.gameObject;
-        if (go2.transform.localPosition.y + AppConfig.Instance.card_height / 2f > time_line_go.transform.localPosition.y)
+        if (card.transform.localPosition.y + AppConfig.Instance.card_height / 2f > time_line_go.transform.localPosition.y)
         {
           ret = false;
         }

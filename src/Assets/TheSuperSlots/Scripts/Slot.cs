@@ -68,7 +68,7 @@ public class Slot : MonoBehaviour {
 		TweenScale a_scale = TweenScale.Begin(this._saved_card.gameObject, 0.5f, b_scale);
 		TweenPosition a_pos = TweenPosition.Begin(this._saved_card.gameObject, 0.5f, b_pos);
 		
-		_saved_card.MouseOver += UseSavedCard;
+		_saved_card.MouseClick += UseSavedCard;
 		BoxCollider bc = _saved_card.gameObject.GetComponent<BoxCollider>();
 		bc.enabled = true;
 		
@@ -80,7 +80,7 @@ public class Slot : MonoBehaviour {
 	}
 	
 	void UseSavedCard(Card c) {
-		c.MouseOver -= UseSavedCard;
+		c.MouseClick -= UseSavedCard;
 		
 		BoxCollider bc = c.gameObject.GetComponent<BoxCollider>();
 		bc.enabled = false;

@@ -18,14 +18,14 @@ public class ApplicationInitCommand : MonoBehaviour
 		
 		public void StartCommand ()
 		{
-				AppConfig.Instance.loginManager.loaderCapsule.currentScore = 10;
+				AppConfig.Instance.loginManager.loaderCapsule.progress = 10;
 				InitApiCall();
 		}
 
 		public void StartCommandMerge ()
 		{
 				
-				AppConfig.Instance.loginManager.loaderCapsule.currentScore = 10;
+				AppConfig.Instance.loginManager.loaderCapsule.progress = 10;
 				InitApiCallMerge();
 		}
 		
@@ -34,7 +34,7 @@ public class ApplicationInitCommand : MonoBehaviour
 		
 		private void StartGame(){
 				
-				AppConfig.Instance.loginManager.loaderCapsule.currentScore = 100;
+				AppConfig.Instance.loginManager.loaderCapsule.progress = 100;
 				
 				if (PlayerModel.Instance.player.hi_scores.Count < 1) 
 				{
@@ -67,7 +67,7 @@ public class ApplicationInitCommand : MonoBehaviour
 						return;
 				}
 				
-				if(AppConfig.Instance.loginManager.loaderCapsule.currentScore == 100)
+				if(AppConfig.Instance.loginManager.loaderCapsule.progress == 100)
 				{
 						if(!PlayerPrefs.HasKey("map_backgrounds_ready_06_2018") || PlayerPrefs.GetInt("map_backgrounds_ready_06_2018") == 0)
 						{
@@ -76,14 +76,14 @@ public class ApplicationInitCommand : MonoBehaviour
 						}
 				}
 				
-				AppConfig.Instance.loginManager.loaderCapsule.currentScore += 25;
-				if(AppConfig.Instance.loginManager.loaderCapsule.currentScore > 100){
-						AppConfig.Instance.loginManager.loaderCapsule.currentScore = 100;
+				AppConfig.Instance.loginManager.loaderCapsule.progress += 25;
+				if(AppConfig.Instance.loginManager.loaderCapsule.progress > 100){
+						AppConfig.Instance.loginManager.loaderCapsule.progress = 100;
 				}
 						
 				if(PlayerPrefs.HasKey("map_backgrounds_ready_06_2018") && PlayerPrefs.GetInt("map_backgrounds_ready_06_2018") == 1)
 				{
-						AppConfig.Instance.loginManager.loaderCapsule.currentScore = 100;
+						AppConfig.Instance.loginManager.loaderCapsule.progress = 100;
 						StartCoroutine(LoadMapInDelay());
 				}
 		}
@@ -254,7 +254,7 @@ public class ApplicationInitCommand : MonoBehaviour
 				
 			Debug.Log ("[OnInitApiCallSuccess]");
 			PlayerPrefs.SetInt("newUserInited", 1);
-			AppConfig.Instance.loginManager.loaderCapsule.currentScore = 30;
+			AppConfig.Instance.loginManager.loaderCapsule.progress = 30;
 			
 			if (data != null) {
 				
@@ -330,7 +330,7 @@ public class ApplicationInitCommand : MonoBehaviour
 		
 		private void InitData() {
 				
-				AppConfig.Instance.loginManager.loaderCapsule.currentScore = 50;
+				AppConfig.Instance.loginManager.loaderCapsule.progress = 50;
 				Amf3Object data = new Amf3Object ();
 				
 				if (AppModel.Instance.user_type == "guest") {
@@ -373,7 +373,7 @@ public class ApplicationInitCommand : MonoBehaviour
 		
 		private void OnRemoteResponse (object data)
 		{
-			AppConfig.Instance.loginManager.loaderCapsule.currentScore = 80;
+			AppConfig.Instance.loginManager.loaderCapsule.progress = 80;
 			StartCoroutine(OnRemoteResponseIE(data));
 		}
 		

@@ -65,7 +65,7 @@ public class TableWithCards : MonoBehaviour {
 		for(int i = 0; i < _cards_quantity; ++i){
 			Card temp_card = _tcc_cs.GetCard(i) as Card;
 			temp_card.table = this;
-			temp_card.MouseOver += SelectedCard;
+			temp_card.MouseClick += SelectedCard;
 		}
 		HUDGame hg = hud_game.GetComponent<HUDGame>() as HUDGame;
 		max_depth = _tcc_cs.max_depth;
@@ -90,7 +90,7 @@ public class TableWithCards : MonoBehaviour {
 		for(int i = 0; i < _cards_quantity; ++i){
 			Card temp_card = _tcc_cs.GetCard(i) as Card;
 			temp_card.table = this;
-			temp_card.MouseOver += SelectedCard;
+			temp_card.MouseClick += SelectedCard;
 		}
 		_hud_game = hud_game.GetComponent<HUDGame>() as HUDGame;
 		_hud_game.SetCures(_tcc_cs.cobweb_cards.Count, _tcc_cs.ice_cards.Count, _tcc_cs.infected_cards.Count, _tcc_cs.sand_cards.Count, _tcc_cs.wax_cards.Count, _tcc_cs.wood_cards.Count);

@@ -44,11 +44,11 @@ public class TaskPanel : MonoBehaviour
 		_infos = new GameObject[]{info_1_go, info_2_go, info_3_go, info_4_go};
 		_icons = new GameObject[]{t_goal_go, t_deck_go, t_time_go, t_table_go, t_streak_go, t_no_joker_go};
 		
-		Vector3 bg_pos = task_bg_go.transform.localScale;
-		bg_pos.y = _bg_heights[LevelModel.Instance.level.tasks.Count - 1];
-		task_bg_go.transform.localScale = bg_pos;
+		Vector3 bg_scale = task_bg_go.transform.localScale;
+		bg_scale.y = _bg_heights[LevelModel.Instance.level.tasks.Count - 1];
+		task_bg_go.transform.localScale = bg_scale;
 		
-		float loc_height = (bg_pos.y - _bg_heights[0])*0.5f;
+		float loc_height = (bg_scale.y - _bg_heights[0])*0.5f;
 		
 		Vector3 man_head_position = man_head_go.transform.localPosition;
 		man_head_position.y += loc_height - 30f;
@@ -59,9 +59,9 @@ public class TaskPanel : MonoBehaviour
 		man_body_position.y += loc_height - 30f;
 		man_body_go.transform.localPosition = man_body_position;
 
-		Vector3 bg_1_position = play_btn_go.transform.localPosition;
-		bg_1_position.y = -bg_pos.y * 0.5f + 20f*AppConfig.Instance.dialogsMulty;
-		play_btn_go.transform.localPosition = bg_1_position;
+		Vector3 play_btn_position = play_btn_go.transform.localPosition;
+		play_btn_position.y = -bg_scale.y * 0.5f + 20f*AppConfig.Instance.dialogsMulty;
+		play_btn_go.transform.localPosition = play_btn_position;
 
 		ClickSender play = play_btn_go.GetComponent<ClickSender>();
 		play.SetLabel(TextUtil.Instance.GetText("btn_play"), "");
@@ -93,8 +93,8 @@ public class TaskPanel : MonoBehaviour
 			position.y = (LevelModel.Instance.level.tasks.Count*0.5f)*one_height - i*one_height - one_height*0.5f;
 			
 			icon.transform.localPosition = position;
-			TaskIcon ti1 = icon.GetComponent<TaskIcon>();
-			ti1.LabelValue(rep[0]);
+			TaskIcon task_icon = icon.GetComponent<TaskIcon>();
+			task_icon.LabelValue(rep[0]);
 		}
 		
 		StartCoroutine(InitPanelPosition());

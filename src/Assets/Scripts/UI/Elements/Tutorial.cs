@@ -57,26 +57,26 @@ public class Tutorial : MonoBehaviour
 		
 		cardContainer.transform.localScale *= 2;
 
-		GameObject card1 = NGUITools.AddChild(this.cardContainer, this.cardPrefab);
+		GameObject card_go = NGUITools.AddChild(this.cardContainer, this.cardPrefab);
 		
-		card1.transform.localPosition = new Vector3(0, 0 ,0);
-		card1.transform.localRotation = Quaternion.Euler(0, 0, 0);
+		card_go.transform.localPosition = new Vector3(0, 0 ,0);
+		card_go.transform.localRotation = Quaternion.Euler(0, 0, 0);
 		
-		Card temp_card = card1.GetComponent<Card>();
-		temp_card.killed = false;
-		temp_card.iks = 0;
-		temp_card.igrek = 0;
-		temp_card.card_front_pf.depth = -10;
-		temp_card.AddCardFace("color_karo");
-		temp_card.ShowFace(false, true);
-		temp_card.Activate();
+		Card card = card_go.GetComponent<Card>();
+		card.killed = false;
+		card.iks = 0;
+		card.igrek = 0;
+		card.card_front_pf.depth = -10;
+		card.AddCardFace("color_karo");
+		card.ShowFace(false, true);
+		card.Activate();
 
 
-		InfectCard(temp_card);
+		InfectCard(card);
 		
-		if(!temp_card.gameObject.activeInHierarchy)
+		if(!card.gameObject.activeInHierarchy)
 		{
-			NGUITools.SetActive(temp_card.gameObject, true);
+			NGUITools.SetActive(card.gameObject, true);
 		}
 
         if (_tut_id > 1)
@@ -90,17 +90,17 @@ public class Tutorial : MonoBehaviour
 
                     while (woodCardPieces > 0)
                     {
-                        CureCard(temp_card);
+                        CureCard(card);
                         yield return new WaitForSeconds(1f);
                         woodCardPieces--;
 
                     }
                     yield return new WaitForSeconds(4f);
                     woodCardPieces = 4;
-                    temp_card.AddWood(1);
-                    temp_card.AddWood(2);
-                    temp_card.AddWood(3);
-                    temp_card.AddWood(4);
+                    card.AddWood(1);
+                    card.AddWood(2);
+                    card.AddWood(3);
+                    card.AddWood(4);
 
                 }
             }
@@ -109,11 +109,11 @@ public class Tutorial : MonoBehaviour
             {
                 yield return new WaitForSeconds(2f);
                 
-                CureCard(temp_card);
+                CureCard(card);
 
                 yield return new WaitForSeconds(5f);
 
-                InfectCard(temp_card);
+                InfectCard(card);
             }
         }
 

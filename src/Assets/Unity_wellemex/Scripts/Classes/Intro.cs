@@ -1077,7 +1077,7 @@ public class Intro : MonoBehaviour
 
                 Chest chestControl = mapObject.GetComponent<Chest>();
 
-                chestControl.Descripion(AppConfig.Instance.TREASURES[num - 1].stars);
+                chestControl.Description(AppConfig.Instance.TREASURES[num - 1].stars);
 
                 chestControl.Unlock();
 

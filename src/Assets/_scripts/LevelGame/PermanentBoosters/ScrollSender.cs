@@ -10,7 +10,7 @@ public class ScrollSender : MonoBehaviour
 
 	void OnPress(bool isDown)
 	{
-		click_sender_event.bool_var = isDown;
+		click_sender_event.is_down = isDown;
 		if (Press != null) Press(click_sender_event);
 	}
 }

@@ -61,7 +61,7 @@ public class DeckBlitz:MonoBehaviour
 		for(int i=0;i<_cards_quantity;i++)
 		{
 			card = _cards[i];
-			card.MouseOver += NextCard;
+			card.MouseClick += NextCard;
 		}
 
 		TurnHighlight(false);
@@ -230,7 +230,7 @@ public class DeckBlitz:MonoBehaviour
 		for(int i=0;i<cards.Length;i++)
 		{
 			card = _cards[i];
-			card.MouseOver += NextCard;
+			card.MouseClick += NextCard;
 		}
 		
 		if(_selected_card_id<0)

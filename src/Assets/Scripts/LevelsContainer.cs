@@ -13,16 +13,16 @@ public class LevelsContainer : MonoBehaviour {
 		levels = new Dictionary<string, GameObject>();
 		
 		string levName=string.Empty;
-		object[] levS = UnityEngine.Object.FindSceneObjectsOfType (typeof(GameObject));
+		object[] scene_objects = UnityEngine.Object.FindSceneObjectsOfType (typeof(GameObject));
 		
-		foreach(object obj in levS)
+		foreach(object obj in scene_objects)
 		{
-			GameObject lv = (GameObject)obj;
-			levName = lv.name;
+			GameObject level_go = (GameObject)obj;
+			levName = level_go.name;
 			
 			if(levName.StartsWith("Level Placeholder"))
 			{
-				levels.Add(levName,lv);
+				levels.Add(levName,level_go);
 			}
 			
 		}			
