@@ -83,9 +83,9 @@ public static class SceneBuilder
 	{
 		GameObject tip_go = Prefab(prefabs, "tip_price");
 		TipPrice tip = tip_go.AddComponent<TipPrice>();
-		tip.label_1_go = Label(tip_go, "Title", "").gameObject;
-		tip.label_2_go = Label(tip_go, "Price", "").gameObject;
-		tip.label_3_go = Label(tip_go, "Description", "").gameObject;
+		tip.title_go = Label(tip_go, "Title", "").gameObject;
+		tip.price_go = Label(tip_go, "Price", "").gameObject;
+		tip.description_go = Label(tip_go, "Description", "").gameObject;
 		tip.bg_go = Sprite(tip_go, "Background", "tip_bg").gameObject;
 		tip.cash_icon_go = Sprite(tip_go, "CashIcon", "cash_icon").gameObject;
 		tip.coin_icon_go = Sprite(tip_go, "CoinIcon", "coin_icon").gameObject;

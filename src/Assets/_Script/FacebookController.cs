@@ -195,15 +195,15 @@ public class FacebookController:MonoBehaviour{
 	}
 
 
-	private void AddToFriendsIfNotExists(UserVO fr)
+	private void AddToFriendsIfNotExists(UserVO friend)
 	{
 		// Check cross friends if user exits in it. if not, add him in it.
-		if(!PlayerModel.Instance.friends.ContainsKey(fr.user_id)){
-			PlayerModel.Instance.friends.Add(fr.user_id, fr);
+		if(!PlayerModel.Instance.friends.ContainsKey(friend.user_id)){
+			PlayerModel.Instance.friends.Add(friend.user_id, friend);
 		}
 		else
 		{
-			PlayerModel.Instance.friends[fr.user_id].photo_Path = fr.photo_Path;
+			PlayerModel.Instance.friends[friend.user_id].photo_Path = friend.photo_Path;
 		}
 	}
 
@@ -238,7 +238,7 @@ public class FacebookController:MonoBehaviour{
 		}
 	}
 	
-	public void LoginWithPublisPermissions(){
+	public void LoginWithPublishPermissions(){
 		if(!isPublishAllowed()){
 			askPublishPermissions = true;
 
@@ -489,7 +489,7 @@ public class FacebookController:MonoBehaviour{
 				pendingPosts.Clear();
 			}
 		}else{
-			LoginWithPublisPermissions();
+			LoginWithPublishPermissions();
 		}
 	}
 
@@ -617,7 +617,7 @@ public class FacebookController:MonoBehaviour{
 
 
 
-	#region REFACTOR
+	#region Gifts
 
 	public void UpdateGifts(Dictionary<string, object> answer){
 		PlayerModel.Instance.gifts_pending = new List<GiftVO>();
@@ -638,9 +638,9 @@ public class FacebookController:MonoBehaviour{
 			}
 			
 			Dictionary<string, object> receiver = requestDictionary["to"] as Dictionary<string, object>;
-			string receiveId    = receiver["id"].ToString();
+			string receiverId    = receiver["id"].ToString();
 			
-			if(receiveId != Instance.UserId){
+			if(receiverId != Instance.UserId){
 				continue;
 			}
 			
@@ -652,7 +652,7 @@ public class FacebookController:MonoBehaviour{
 			string giftdata = requestDictionary["data"].ToString();
 			
 			// parse GIFT DATA JSON
-			var n = JSON.Parse(giftdata);
+			var giftJson = JSON.Parse(giftdata);
 
 			GiftVO gift = new GiftVO();
 
@@ -672,7 +672,7 @@ public class FacebookController:MonoBehaviour{
 
 			gift.sender = sender;
 			
-			gift.label =(string)n["data"]["gift"];
+			gift.label =giftJson["data"]["gift"];
 
 			if(string.IsNullOrEmpty(gift.label)){
 				Debug.Log("[FacebookController] [UpdateGifts] JSON data Error. giftdata[data][gift] is NULL or empty");
@@ -682,7 +682,7 @@ public class FacebookController:MonoBehaviour{
 			gift.label = gift.label.ToLower();
 
 			gift.request_id =  requestDictionary["id"] as string;
-			gift.quantity = int.Parse((string)n["data"]["qty"]);
+			gift.quantity = int.Parse((string)giftJson["data"]["qty"]);
 
 			if (gift.label == AppConfig.Instance.GIFT_DWARF)
 			{

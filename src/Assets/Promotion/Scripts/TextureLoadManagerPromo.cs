@@ -10,9 +10,9 @@ public class TextureLoadManagerPromo : MonoBehaviour
     public static TextureLoadManagerPromo FindTextureLoadManager()
     {
         if (_instance == null) {
-            GameObject obj = new GameObject("_TextureLoadManager");
-            DontDestroyOnLoad(obj);
-            _instance = obj.AddComponent<TextureLoadManagerPromo>();
+            GameObject go = new GameObject("_TextureLoadManager");
+            DontDestroyOnLoad(go);
+            _instance = go.AddComponent<TextureLoadManagerPromo>();
             _instance.Init();
         }
 
@@ -21,8 +21,7 @@ public class TextureLoadManagerPromo : MonoBehaviour
 
     private void Init()
     {
-        Queue queue = new Queue();
-        _waitingTextureQueue = Queue.Synchronized(queue);
+        _waitingTextureQueue = Queue.Synchronized(new Queue());
     }
 
     public TextureUnwrapper CreateTextureUnwrapper(WWW loadingTexture)

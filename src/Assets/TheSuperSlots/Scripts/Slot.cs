@@ -10,19 +10,19 @@ public class Slot : MonoBehaviour {
 	public GameObject      slot_lock;
 
 	private GameObject     _card_cont_pf;
-	private	GameObject     _c1;
+	private	GameObject     _card_go;
 	private List<Card>     _cards;
 	private bool           _save_card_mode;
 	private Card 		   _saved_card;
 	
 	public delegate void SendEvent(GameEventArgs gea);
-	private event SendEvent im;
+	private event SendEvent saveCardMove;
 	public event SendEvent SaveCardMove {
 		add {
-			im = (SendEvent)System.Delegate.Combine(im, value);
+			saveCardMove = (SendEvent)System.Delegate.Combine(saveCardMove, value);
 		}
 		remove {
-			im = (SendEvent)System.Delegate.Remove(im, value);
+			saveCardMove = (SendEvent)System.Delegate.Remove(saveCardMove, value);
 		}
 	}
 	
@@ -35,8 +35,8 @@ public class Slot : MonoBehaviour {
 		_save_card_mode = false;
 	}
 	
-	public void SaveCardMode(bool b) {
-		if ((b)&&(!_save_card_mode)) {
+	public void SaveCardMode(bool on) {
+		if ((on)&&(!_save_card_mode)) {
 			_save_card_mode = true;
 			NGUITools.SetActive(this.save_card_btn, true);
 			
@@ -48,8 +48,7 @@ public class Slot : MonoBehaviour {
 	}
 	
 	public void ChangeOpenCard(string face) {
-		Card c = _cards[_cards.Count - 1];
-		c.ApplyFace(face);
+		_cards[_cards.Count - 1].ApplyFace(face);
 	}
 	
 	void SaveCard(ClickSenderEvent cse) {
@@ -61,21 +60,21 @@ public class Slot : MonoBehaviour {
 		_saved_card = _cards[_cards.Count - 1];
 		_cards.RemoveAt(_cards.Count - 1);
 		
-		Vector3 b_scale = _saved_card.transform.localScale/2f;
-		Vector3 b_pos = _saved_card.transform.localPosition;
-		b_pos.x=-Screen.width*0.5f*AppConfig.Instance.pixelSize - 50*AppConfig.Instance.dialogsMulty;
-		b_pos.y=b_pos.y+Screen.height/6*AppConfig.Instance.pixelSize;
-		TweenScale a_scale = TweenScale.Begin(this._saved_card.gameObject, 0.5f, b_scale);
-		TweenPosition a_pos = TweenPosition.Begin(this._saved_card.gameObject, 0.5f, b_pos);
+		Vector3 saved_scale = _saved_card.transform.localScale/2f;
+		Vector3 saved_pos = _saved_card.transform.localPosition;
+		saved_pos.x=-Screen.width*0.5f*AppConfig.Instance.pixelSize - 50*AppConfig.Instance.dialogsMulty;
+		saved_pos.y=saved_pos.y+Screen.height/6*AppConfig.Instance.pixelSize;
+		TweenScale.Begin(this._saved_card.gameObject, 0.5f, saved_scale);
+		TweenPosition.Begin(this._saved_card.gameObject, 0.5f, saved_pos);
 		
 		_saved_card.MouseClick += UseSavedCard;
 		BoxCollider bc = _saved_card.gameObject.GetComponent<BoxCollider>();
 		bc.enabled = true;
 		
-		if (im != null) {
+		if (saveCardMove != null) {
 			GameEventArgs gea = new GameEventArgs();
 			gea.type = "save";
-			im(gea);
+			saveCardMove(gea);
 		}
 	}
 	
@@ -87,16 +86,16 @@ public class Slot : MonoBehaviour {
 		
 		c.SetDepth(min_depth + _cards.Count*5);
 		
-		Vector3 b_scale = c.transform.localScale*2.0f;
-		TweenScale b_scale2 = TweenScale.Begin(this._saved_card.gameObject, 0.5f, b_scale);
-		TweenPosition b_pos = TweenPosition.Begin(c.gameObject, 0.5f, new Vector3(0,0, 0));
+		Vector3 slot_scale = c.transform.localScale*2.0f;
+		TweenScale.Begin(this._saved_card.gameObject, 0.5f, slot_scale);
+		TweenPosition.Begin(c.gameObject, 0.5f, new Vector3(0,0, 0));
 		
 		_cards.Add(c);
 		
-		if (im != null) {
+		if (saveCardMove != null) {
 			GameEventArgs gea = new GameEventArgs();
 			gea.type = "use";
-			im(gea);
+			saveCardMove(gea);
 		}
 	}
 	
@@ -104,18 +103,18 @@ public class Slot : MonoBehaviour {
 		if (this.slot_lock != null) {
 			NGUITools.SetActive(this.slot_lock, false);
 		}
-		_c1 = NGUITools.AddChild(this.gameObject, _card_cont_pf);
-		Card c1 = _c1.GetComponent<Card>();
-		c1.AddCardFace(face);
-		c1.ShowFace(true, false);
-		c1.ApplyColor(color);
+		_card_go = NGUITools.AddChild(this.gameObject, _card_cont_pf);
+		Card card = _card_go.GetComponent<Card>();
+		card.AddCardFace(face);
+		card.ShowFace(true, false);
+		card.ApplyColor(color);
 		
-		c1.SetDepth(min_depth + _cards.Count*5);
+		card.SetDepth(min_depth + _cards.Count*5);
 		
-		BoxCollider bc = c1.GetComponent<BoxCollider>();
+		BoxCollider bc = card.GetComponent<BoxCollider>();
 		bc.enabled = false;
 		
-		_cards.Add(c1);
+		_cards.Add(card);
 	}
 
 	public void AddCardAndMove(string face, int color, Vector3 start_position, int card_depth = 0)
@@ -125,28 +124,28 @@ public class Slot : MonoBehaviour {
 			NGUITools.SetActive(this.slot_lock, false);
 		}
 
-		_c1 = NGUITools.AddChild(this.gameObject, _card_cont_pf);
-		Card c1 = _c1.GetComponent<Card>();
-		c1.AddCardFace(face);
-		c1.ShowFace(true, false);
-		c1.ApplyColor(color);
+		_card_go = NGUITools.AddChild(this.gameObject, _card_cont_pf);
+		Card card = _card_go.GetComponent<Card>();
+		card.AddCardFace(face);
+		card.ShowFace(true, false);
+		card.ApplyColor(color);
 		if (card_depth == 0)
 		{
-			c1.SetDepth(min_depth + _cards.Count * 5);
-			c1.min_depth = min_depth + _cards.Count * 5;
+			card.SetDepth(min_depth + _cards.Count * 5);
+			card.min_depth = min_depth + _cards.Count * 5;
 		}
 		else
 		{
-			c1.SetDepth(card_depth);
-			c1.min_depth = min_depth + _cards.Count * 5;
+			card.SetDepth(card_depth);
+			card.min_depth = min_depth + _cards.Count * 5;
 		}
 		
-		BoxCollider bc = c1.GetComponent<BoxCollider>();
+		BoxCollider bc = card.GetComponent<BoxCollider>();
 		bc.enabled = false;
 		
-		_cards.Add(c1);
+		_cards.Add(card);
 
-		TweenPosition tween = c1.gameObject.GetComponent<TweenPosition>();
+		TweenPosition tween = card.gameObject.GetComponent<TweenPosition>();
 		if (tween != null) {
 			tween.duration = 0.3f;
 			tween.from = start_position;
@@ -180,26 +179,25 @@ public class Slot : MonoBehaviour {
 	}
 	
 	public Card OpenCard() {
-		Card c = _cards[_cards.Count - 1];
-		return c;
+		return _cards[_cards.Count - 1];
 	}
 	
 	public void DoublePlayCard() {
-		GameObject c = _cards[_cards.Count - 1].gameObject;
+		GameObject card_go = _cards[_cards.Count - 1].gameObject;
 		_cards.RemoveAt(_cards.Count - 1);
-		TweenPosition a = TweenPosition.Begin(c, 0.3f, new Vector3(50*AppConfig.Instance.dialogsMulty, 10*AppConfig.Instance.dialogsMulty, 0));
-		a.onFinished += DoublePlayTweenCompletedMY;
-		TweenRotation b = TweenRotation.Begin(c, 0.3f, Quaternion.Euler(new Vector3(0, 0, -150)));
+		TweenPosition tween = TweenPosition.Begin(card_go, 0.3f, new Vector3(50*AppConfig.Instance.dialogsMulty, 10*AppConfig.Instance.dialogsMulty, 0));
+		tween.onFinished += DoublePlayFirstTweenCompleted;
+		TweenRotation.Begin(card_go, 0.3f, Quaternion.Euler(new Vector3(0, 0, -150)));
 	}
 	private void DoublePlayTweenCompleted(UITweener ui_tween) {
 		Destroy(ui_tween.gameObject);
 	}
-	private void DoublePlayTweenCompletedMY(UITweener ui_tween) {
-		TweenPosition a = TweenPosition.Begin(ui_tween.gameObject, 0.5f, new Vector3(100, -300, 0));
-		a.onFinished += DoublePlayTweenCompletedMY2;
-		TweenRotation b = TweenRotation.Begin(ui_tween.gameObject, 0.5f, Quaternion.Euler(new Vector3(0, 0, -150)));
+	private void DoublePlayFirstTweenCompleted(UITweener ui_tween) {
+		TweenPosition tween = TweenPosition.Begin(ui_tween.gameObject, 0.5f, new Vector3(100, -300, 0));
+		tween.onFinished += DoublePlaySecondTweenCompleted;
+		TweenRotation.Begin(ui_tween.gameObject, 0.5f, Quaternion.Euler(new Vector3(0, 0, -150)));
 	}
-	private void DoublePlayTweenCompletedMY2(UITweener ui_tween) {
+	private void DoublePlaySecondTweenCompleted(UITweener ui_tween) {
 		Destroy(ui_tween.gameObject);
 	}
 	

@@ -14,7 +14,7 @@ public class ApplicationInitCommand : MonoBehaviour
 		public WaitingManager wManager;
 		public AudioSource music;
 		RemoteManagerSimple _remote_manager_simple;
-		RemoteManager remote_menager;
+		RemoteManager _remote_manager;
 		
 		public void StartCommand ()
 		{
@@ -41,16 +41,15 @@ public class ApplicationInitCommand : MonoBehaviour
 						if(ChronoModel.Instance.unlimited_lifes_time < ChronoModel.Instance.current_time) {
 								Amf3Array body = new Amf3Array ();
 								AMFRequest request = new AMFRequest (AppConfig.Instance.LIVE_SERVICE, AppConfig.Instance.REMOVE_LIFE_METHOD, body);
-								request.successHandler += OnRemoveLiveSuccess;
+								request.successHandler += OnRemoveLifeSuccess;
 								request.failHandler += OnRemoveLifeFail;
-								remote_menager.Call (request);
+								_remote_manager.Call (request);
 						}else{
-								OnRemoveLiveSuccess (null);
+								OnRemoveLifeSuccess (null);
 						}
 				}else{
 						
-						bool levelsLoadingDone = false;
-						if(PlayerModel.Instance.player.max_level > 20 && !levelsLoadingDone)
+						if(PlayerModel.Instance.player.max_level > 20)
 						{
 							AppModel.Instance.backgroundUpdate += CheckBackgroundDownload;
 							AppModel.Instance.GetBackgroundIfNeeded();
@@ -112,7 +111,7 @@ public class ApplicationInitCommand : MonoBehaviour
 				
 		}
 		
-		private void OnRemoveLiveSuccess (object data)
+		private void OnRemoveLifeSuccess (object data)
 		{
 				SetLives (data);
 				PlayFirstLevel ();
@@ -302,9 +301,9 @@ public class ApplicationInitCommand : MonoBehaviour
 						if(vo.id == 16) {
 								vo.id = 10;
 						}
-						vo.title = (string)payment_packages[i]["title"];
+						vo.title = payment_packages[i]["title"];
 						vo.currency = Int32.Parse((string)payment_packages[i]["currency"]);
-						vo.description = (string)payment_packages[i]["description"];
+						vo.description = payment_packages[i]["description"];
 
 						AppModel.Instance.packages.Add(vo);
 						
@@ -348,27 +347,27 @@ public class ApplicationInitCommand : MonoBehaviour
 				
 				AMFRequest.addGlobalHeader("data", false, data);
 	
-				if (remote_menager == null) {
-						remote_menager = gameObject.GetComponent<RemoteManager> ();
-						remote_menager.AddHeader ("Content-Type", "application/x-amf");
-						remote_menager.AddHeader ("Accept-Encoding", "gzip,deflate,sdch");
-							remote_menager.url = AppConfig.Instance.GATEWAY_URL;
+				if (_remote_manager == null) {
+						_remote_manager = gameObject.GetComponent<RemoteManager> ();
+						_remote_manager.AddHeader ("Content-Type", "application/x-amf");
+						_remote_manager.AddHeader ("Accept-Encoding", "gzip,deflate,sdch");
+							_remote_manager.url = AppConfig.Instance.GATEWAY_URL;
 				}
 				
 				Amf3Array body = new Amf3Array ();
 				body.DenseArray.Add (new Amf3Array().DenseArray);
 				body.DenseArray.Add(TextUtil.Instance.current_language);
 				
-				int tempCurrentArea = 0;
+				int maxArea = 0;
 				if(PlayerPrefs.HasKey("maxArea")){
-						tempCurrentArea = PlayerPrefs.GetInt("maxArea");
+						maxArea = PlayerPrefs.GetInt("maxArea");
 				}
-				body.DenseArray.Add(tempCurrentArea);
+				body.DenseArray.Add(maxArea);
 				body.DenseArray.Add(Application.version);
 				AMFRequest request = new AMFRequest (AppConfig.Instance.INIT_SERVICE, AppConfig.Instance.GAME_METHOD, body);
 				request.successHandler += OnRemoteResponse;
 				request.failHandler += OnRemoteFail;
-				remote_menager.Call (request);
+				_remote_manager.Call (request);
 		}
 		
 		private void OnRemoteResponse (object data)
@@ -443,14 +442,14 @@ public class ApplicationInitCommand : MonoBehaviour
 				
 				AppConfig.Instance.giftsCooldowns = new Dictionary<string, int>();
 				AppConfig.Instance.giftsMaxQnt = new Dictionary<string, int>();
-				AppConfig.Instance.giftsCooldowns.Add("life", (int)config.AssociativeArray["gift_life_cooldown"]);
-				AppConfig.Instance.giftsCooldowns.Add("elf", (int)config.AssociativeArray["gift_elf_cooldown"]);
-				AppConfig.Instance.giftsCooldowns.Add("dwarf", (int)config.AssociativeArray["gift_dwarf_cooldown"]);
-				AppConfig.Instance.giftsCooldowns.Add("wizard", (int)config.AssociativeArray["gift_wizard_cooldown"]);
-				AppConfig.Instance.giftsMaxQnt.Add("life", (int)config.AssociativeArray["gift_life_qty"]);
-				AppConfig.Instance.giftsMaxQnt.Add("elf", (int)config.AssociativeArray["gift_elf_qty"]);
-				AppConfig.Instance.giftsMaxQnt.Add("dwarf", (int)config.AssociativeArray["gift_dwarf_qty"]);
-				AppConfig.Instance.giftsMaxQnt.Add("wizard", (int)config.AssociativeArray["gift_wizard_qty"]);
+				AppConfig.Instance.giftsCooldowns.Add(AppConfig.Instance.GIFT_LIFE, (int)config.AssociativeArray["gift_life_cooldown"]);
+				AppConfig.Instance.giftsCooldowns.Add(AppConfig.Instance.GIFT_ELF, (int)config.AssociativeArray["gift_elf_cooldown"]);
+				AppConfig.Instance.giftsCooldowns.Add(AppConfig.Instance.GIFT_DWARF, (int)config.AssociativeArray["gift_dwarf_cooldown"]);
+				AppConfig.Instance.giftsCooldowns.Add(AppConfig.Instance.GIFT_WIZARD, (int)config.AssociativeArray["gift_wizard_cooldown"]);
+				AppConfig.Instance.giftsMaxQnt.Add(AppConfig.Instance.GIFT_LIFE, (int)config.AssociativeArray["gift_life_qty"]);
+				AppConfig.Instance.giftsMaxQnt.Add(AppConfig.Instance.GIFT_ELF, (int)config.AssociativeArray["gift_elf_qty"]);
+				AppConfig.Instance.giftsMaxQnt.Add(AppConfig.Instance.GIFT_DWARF, (int)config.AssociativeArray["gift_dwarf_qty"]);
+				AppConfig.Instance.giftsMaxQnt.Add(AppConfig.Instance.GIFT_WIZARD, (int)config.AssociativeArray["gift_wizard_qty"]);
 				AppConfig.Instance.notification_title = config.AssociativeArray["notification_title"].ToString();
 				AppConfig.Instance.notification_description = config.AssociativeArray["notification_description"].ToString();
 				
@@ -473,13 +472,13 @@ public class ApplicationInitCommand : MonoBehaviour
 				temp_s = string.Empty;
 				for(i = 0;i < all_chests.Length;i++){
 						temp_s = all_chests[i];
-						string[] temp_chest = temp_s.Split(new char[] {'_'});
-						TreasureVO temp_treasure = new TreasureVO();
-						temp_treasure.cash = int.Parse(temp_chest[2]);
-						temp_treasure.coins = int.Parse(temp_chest[1]);
-						temp_treasure.id = i;
-						temp_treasure.stars = int.Parse(temp_chest[0]);
-						AppConfig.Instance.TREASURES.Add(temp_treasure);
+						string[] chest_parts = temp_s.Split(new char[] {'_'});
+						TreasureVO treasure = new TreasureVO();
+						treasure.cash = int.Parse(chest_parts[2]);
+						treasure.coins = int.Parse(chest_parts[1]);
+						treasure.id = i;
+						treasure.stars = int.Parse(chest_parts[0]);
+						AppConfig.Instance.TREASURES.Add(treasure);
 				}
 				
 				string invite_display = (string)config.AssociativeArray["invite_display"];
@@ -487,9 +486,9 @@ public class ApplicationInitCommand : MonoBehaviour
 				
 				AppConfig.Instance.INVITE_DISPLAY = new Dictionary<int, bool>();
 				for(i=0;i<all_invites.Length;i++){
-						int temp_invite = int.Parse(all_invites[i]);
+						int invite_level = int.Parse(all_invites[i]);
 						
-						AppConfig.Instance.INVITE_DISPLAY.Add(temp_invite, true);
+						AppConfig.Instance.INVITE_DISPLAY.Add(invite_level, true);
 				}
 				
 				string tutorials = (string)config.AssociativeArray["tutorials"];
@@ -511,13 +510,13 @@ public class ApplicationInitCommand : MonoBehaviour
 				AppConfig.Instance.FRIEND_HELPER = new Dictionary<int, FriendHelperVO>();
 				for(i = 0;i < all_f_helpers.Length;i++) {
 						temp_s = all_f_helpers[i];
-						string[] temp_f_help = temp_s.Split(new char[] {'_'});
-						int temp_f_id = int.Parse( temp_f_help[0] );
-						FriendHelperVO temp_h_f = new FriendHelperVO();
-						temp_h_f.chance = int.Parse( temp_f_help[1] );
-						temp_h_f.card_threshold = int.Parse( temp_f_help[2] );
-						temp_h_f.cards_add = int.Parse( temp_f_help[3] );
-						AppConfig.Instance.FRIEND_HELPER.Add (temp_f_id , temp_h_f);
+						string[] helper_parts = temp_s.Split(new char[] {'_'});
+						int helper_level = int.Parse( helper_parts[0] );
+						FriendHelperVO helper = new FriendHelperVO();
+						helper.chance = int.Parse( helper_parts[1] );
+						helper.card_threshold = int.Parse( helper_parts[2] );
+						helper.cards_add = int.Parse( helper_parts[3] );
+						AppConfig.Instance.FRIEND_HELPER.Add (helper_level , helper);
 				}
 				
 				
@@ -564,8 +563,7 @@ public class ApplicationInitCommand : MonoBehaviour
 				if(lives != null){
 						
 						
-						object timeTemp = Resolver.Resolve(response, "timestamp");
-						double time = double.Parse (timeTemp.ToString());
+						double time = double.Parse (Resolver.Resolve(response, "timestamp").ToString());
 						ChronoModel.Instance.current_time = time;
 				
 				
@@ -736,7 +734,7 @@ public class ApplicationInitCommand : MonoBehaviour
 				for(i = 0; i < AppModel.Instance.levels_library.Count ; i++){
 					
 						level_vo = AppModel.Instance.levels_library[i];
-						area_vo = AppModel.Instance.areas_library[(int)level_vo.area - 1];
+						area_vo = AppModel.Instance.areas_library[level_vo.area - 1];
 						area_vo.levels_library.Add (level_vo);
 				}
 				
@@ -779,11 +777,11 @@ public class ApplicationInitCommand : MonoBehaviour
 				data["app_ver"] = Application.version;
 				AMFRequest.addGlobalHeader("data", false, data);
 
-				if (remote_menager == null) {
-						remote_menager = gameObject.GetComponent<RemoteManager> ();
-						remote_menager.AddHeader ("Content-Type", "application/x-amf");
-						remote_menager.AddHeader ("Accept-Encoding", "gzip,deflate,sdch");
-						remote_menager.url = AppConfig.Instance.GATEWAY_URL;
+				if (_remote_manager == null) {
+						_remote_manager = gameObject.GetComponent<RemoteManager> ();
+						_remote_manager.AddHeader ("Content-Type", "application/x-amf");
+						_remote_manager.AddHeader ("Accept-Encoding", "gzip,deflate,sdch");
+						_remote_manager.url = AppConfig.Instance.GATEWAY_URL;
 				}
 				
 				Amf3Array body = new Amf3Array ();
@@ -794,7 +792,7 @@ public class ApplicationInitCommand : MonoBehaviour
 				AMFRequest request = new AMFRequest (AppConfig.Instance.INIT_SERVICE, AppConfig.Instance.GAME_METHOD, body);
 				request.successHandler += OnRemoteLevelsResponse;
 				request.failHandler += OnRemoteFail;
-				remote_menager.Call (request);
+				_remote_manager.Call (request);
 		}
 		
 		private void OnRemoteLevelsResponse (object data)

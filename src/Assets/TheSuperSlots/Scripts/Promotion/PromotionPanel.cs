@@ -80,9 +80,9 @@ public class PromotionPanel : MonoBehaviour {
 		}
 
 		if (PromotionController.Instance.GamesList.Count == 0) {
-			PromotionController.Instance.onLoadGamesList += OnDataSyncronized;
+			PromotionController.Instance.onLoadGamesList += OnDataSynchronized;
 		} else {
-			OnDataSyncronized();
+			OnDataSynchronized();
 		}
 
 
@@ -144,7 +144,7 @@ public class PromotionPanel : MonoBehaviour {
 	}
 
 	private void OnDisable() {
-		PromotionController.Instance.onLoadGamesList -= OnDataSyncronized;
+		PromotionController.Instance.onLoadGamesList -= OnDataSynchronized;
 	}
 
 	private void OnDestroy() {
@@ -171,7 +171,7 @@ public class PromotionPanel : MonoBehaviour {
 		}
 	}
 
-	private void OnDataSyncronized() {
+	private void OnDataSynchronized() {
 		CreateList();
 
 		Invoke("SetInitialPosition", 0.2f);
@@ -203,11 +203,11 @@ public class PromotionPanel : MonoBehaviour {
 			return;
 		}
 
-		GameObject obj = NGUITools.AddChild(grid.gameObject, itemView.gameObject);
-		if (obj != null) {
-			NGUITools.SetActive(obj, true);
+		GameObject item_go = NGUITools.AddChild(grid.gameObject, itemView.gameObject);
+		if (item_go != null) {
+			NGUITools.SetActive(item_go, true);
 
-			GamePromotionView item = obj.GetComponent<GamePromotionView>();
+			GamePromotionView item = item_go.GetComponent<GamePromotionView>();
 			if (item != null) {
 				item.Data = data;
 				item.onClick += OnClickItem;
@@ -215,7 +215,7 @@ public class PromotionPanel : MonoBehaviour {
 				_items.Add(item);
 			}
 
-			UIDragPanelContents contents = obj.GetComponent<UIDragPanelContents>();
+			UIDragPanelContents contents = item_go.GetComponent<UIDragPanelContents>();
 			if (contents != null) {
 				contents.draggablePanel = panel;
 			}

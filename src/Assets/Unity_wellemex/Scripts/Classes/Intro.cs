@@ -180,7 +180,7 @@ public class Intro : MonoBehaviour
 
         if (map_tex_width < AppConfig.Instance.screenWidth)
         {
-            float ratio_f = AppConfig.Instance.screenWidth / (float)map_tex_width;
+            float ratio_f = AppConfig.Instance.screenWidth / map_tex_width;
             ratio_f *= 1.2f;
             map_tex_width *= ratio_f;
             map_tex_height *= ratio_f;
@@ -200,11 +200,11 @@ public class Intro : MonoBehaviour
         Vector3 placeHolderPosition = _current_level_placeholder.tr.localPosition;
 
         int selectedBackgroundNum = -1;
-        for (int a = 0; a < _parts_quantity; a++)
+        for (int slice = 0; slice < _parts_quantity; slice++)
         {
-            if (placeHolderPosition.y - fullMapCorrector * placeHoldersMulty >= map_tex_height * a - (map_tex_height * 0.5f) + mapPositionCorrector && placeHolderPosition.y - fullMapCorrector * placeHoldersMulty < map_tex_height * a + (map_tex_height * 0.5f) + mapPositionCorrector)
+            if (placeHolderPosition.y - fullMapCorrector * placeHoldersMulty >= map_tex_height * slice - (map_tex_height * 0.5f) + mapPositionCorrector && placeHolderPosition.y - fullMapCorrector * placeHoldersMulty < map_tex_height * slice + (map_tex_height * 0.5f) + mapPositionCorrector)
             {
-                selectedBackgroundNum = a;
+                selectedBackgroundNum = slice;
                 break;
             }
         }
@@ -243,17 +243,17 @@ public class Intro : MonoBehaviour
 
         int currentBackgroundNum = selectedBackgroundNum;
 
-        for (int a = 1; a <= _parts_quantity; a++)
+        for (int slice = 1; slice <= _parts_quantity; slice++)
         {
-            if (a != currentBackgroundNum)
+            if (slice != currentBackgroundNum)
             {
-                if (GetMapBackgroudFake(a))
+                if (MapBackgroundExists(slice))
                 {
-                    AddMapBackgroundFake(a);
+                    AddMapBackgroundFake(slice);
                 }
                 else
                 {
-                    AddMapBackgroundFake(a, true);
+                    AddMapBackgroundFake(slice, true);
                 }
             }
         }
@@ -277,33 +277,32 @@ public class Intro : MonoBehaviour
 
             if (_map_backgrounds != null)
             {
-                for (int a = 1; a <= _parts_quantity; a++)
+                for (int slice = 1; slice <= _parts_quantity; slice++)
                 {
-                    if (Mathf.Abs(currentSlice - a) > 2)
+                    if (Mathf.Abs(currentSlice - slice) > 2)
                     {
-                        if (_map_backgrounds.ContainsKey(a))
+                        if (_map_backgrounds.ContainsKey(slice))
                         {
-                            if (a > 2 && _map_backgrounds[a] != null)
+                            if (slice > 2 && _map_backgrounds[slice] != null)
                             {
                                 /* To save memory */
-                                UITexture tx = _map_backgrounds[a];
-                                Destroy(tx.material.mainTexture);
+                                Destroy(_map_backgrounds[slice].material.mainTexture);
                             }
 
-                            if (_map_backgrounds[a] != null)
+                            if (_map_backgrounds[slice] != null)
                             {
-                                Destroy(_map_backgrounds[a].gameObject);
+                                Destroy(_map_backgrounds[slice].gameObject);
                             }
-                            _map_backgrounds.Remove(a);
+                            _map_backgrounds.Remove(slice);
                             textureCreated = true;
                         }
                     }
                     else
                     {
-                        if (!_map_backgrounds.ContainsKey(a))
+                        if (!_map_backgrounds.ContainsKey(slice))
                         {
-                            _map_backgrounds.Add(a, null);
-                            AddMapBackground(a, false);
+                            _map_backgrounds.Add(slice, null);
+                            AddMapBackground(slice, false);
                         }
                     }
                 }
@@ -362,7 +361,7 @@ public class Intro : MonoBehaviour
         Resources.UnloadUnusedAssets();
     }
     
-    bool GetMapBackgroudFake(int pic_id)
+    bool MapBackgroundExists(int pic_id)
     {
         if (pic_id == 1 || pic_id == 2)
         {
@@ -371,41 +370,41 @@ public class Intro : MonoBehaviour
 
         string suffix = retinaProAtlasController.realDeviceName;
         string persistent = Application.persistentDataPath;
-        string link_to_carrier = System.IO.Path.Combine(persistent, "MapBackgrounds_03_2015");
-        link_to_carrier = System.IO.Path.Combine(link_to_carrier, suffix);
+        string map_path = System.IO.Path.Combine(persistent, "MapBackgrounds_03_2015");
+        map_path = System.IO.Path.Combine(map_path, suffix);
 
         if (pic_id < 10)
         {
-            link_to_carrier = System.IO.Path.Combine(link_to_carrier, "map0" + pic_id + ".jpg");
+            map_path = System.IO.Path.Combine(map_path, "map0" + pic_id + ".jpg");
         }
         else
         {
-            link_to_carrier = System.IO.Path.Combine(link_to_carrier, "map" + pic_id + ".jpg");
+            map_path = System.IO.Path.Combine(map_path, "map" + pic_id + ".jpg");
         }
 
         if (pic_id == 7)
         {
-            link_to_carrier = link_to_carrier.Replace("map07.jpg", "map07_.jpg");
+            map_path = map_path.Replace("map07.jpg", "map07_.jpg");
         }
         else if (pic_id == 11)
         {
-            link_to_carrier = link_to_carrier.Replace("map11.jpg", "map11_.jpg");
+            map_path = map_path.Replace("map11.jpg", "map11_.jpg");
         }
         else if (pic_id == 16)
         {
-            link_to_carrier = link_to_carrier.Replace("map16.jpg", "map16_.jpg");
+            map_path = map_path.Replace("map16.jpg", "map16_.jpg");
         }
         else if (pic_id == 20)
         {
-            link_to_carrier = link_to_carrier.Replace("map20.jpg", "map20_.jpg");
+            map_path = map_path.Replace("map20.jpg", "map20_.jpg");
         }
         else if (pic_id == 24)
         {
-            link_to_carrier = link_to_carrier.Replace("map24.jpg", "map24_.jpg");
+            map_path = map_path.Replace("map24.jpg", "map24_.jpg");
         }
 
 
-        if (System.IO.File.Exists(link_to_carrier))
+        if (System.IO.File.Exists(map_path))
         {
             return true;
         }
@@ -417,57 +416,57 @@ public class Intro : MonoBehaviour
     {
         string suffix = retinaProAtlasController.realDeviceName;
         string persistent = Application.persistentDataPath;
-        string link_to_carrier = System.IO.Path.Combine(persistent, "MapBackgrounds_03_2015");
-        link_to_carrier = System.IO.Path.Combine(link_to_carrier, suffix);
+        string map_path = System.IO.Path.Combine(persistent, "MapBackgrounds_03_2015");
+        map_path = System.IO.Path.Combine(map_path, suffix);
 
         if (pic_id < 10)
         {
-            link_to_carrier = System.IO.Path.Combine(link_to_carrier, "map0" + pic_id + ".jpg");
+            map_path = System.IO.Path.Combine(map_path, "map0" + pic_id + ".jpg");
         }
         else
         {
-            link_to_carrier = System.IO.Path.Combine(link_to_carrier, "map" + pic_id + ".jpg");
+            map_path = System.IO.Path.Combine(map_path, "map" + pic_id + ".jpg");
         }
 
         if (pic_id == 7)
         {
-            link_to_carrier = link_to_carrier.Replace("map07.jpg", "map07_.jpg");
+            map_path = map_path.Replace("map07.jpg", "map07_.jpg");
         }
         else if (pic_id == 11)
         {
-            link_to_carrier = link_to_carrier.Replace("map11.jpg", "map11_.jpg");
+            map_path = map_path.Replace("map11.jpg", "map11_.jpg");
         }
         else if (pic_id == 16)
         {
-            link_to_carrier = link_to_carrier.Replace("map16.jpg", "map16_.jpg");
+            map_path = map_path.Replace("map16.jpg", "map16_.jpg");
         }
         else if (pic_id == 20)
         {
-            link_to_carrier = link_to_carrier.Replace("map20.jpg", "map20_.jpg");
+            map_path = map_path.Replace("map20.jpg", "map20_.jpg");
         }
         else if (pic_id == 24)
         {
-            link_to_carrier = link_to_carrier.Replace("map24.jpg", "map24_.jpg");
+            map_path = map_path.Replace("map24.jpg", "map24_.jpg");
         }
 
         Texture2D result = null;
-        if (!System.IO.File.Exists(link_to_carrier))
+        if (!System.IO.File.Exists(map_path))
         {
-            Debug.LogWarning("[Intro] [GetMapBackground] Error. Cannot load map background from persistent data by link [" + link_to_carrier + "]");
+            Debug.LogWarning("[Intro] [GetMapBackground] Error. Cannot load map background from persistent data by link [" + map_path + "]");
         }
         else
         {
-            byte[] HeaderData = System.IO.File.ReadAllBytes(link_to_carrier);
-            if (HeaderData.Length > 0)
+            byte[] fileData = System.IO.File.ReadAllBytes(map_path);
+            if (fileData.Length > 0)
             {
                 result = new Texture2D(256, 256, TextureFormat.DXT1, false);
                 result.filterMode = FilterMode.Bilinear;
-                result.LoadImage(HeaderData);
+                result.LoadImage(fileData);
                 result.Apply();
             }
             else
             {
-                Debug.LogWarning("[Intro] [GetMapBackground] Error. Cannot read file [pathTofile] " + link_to_carrier);
+                Debug.LogWarning("[Intro] [GetMapBackground] Error. Cannot read file [pathTofile] " + map_path);
             }
         }
 
@@ -490,7 +489,7 @@ public class Intro : MonoBehaviour
 
         if (currentTexWidth < AppConfig.Instance.screenWidth)
         {
-            float ratio_f = AppConfig.Instance.screenWidth / (float)currentTexWidth;
+            float ratio_f = AppConfig.Instance.screenWidth / currentTexWidth;
             ratio_f *= 1.2f;
             currentTexWidth *= ratio_f;
             currentTexHeight *= ratio_f;
@@ -552,7 +551,7 @@ public class Intro : MonoBehaviour
 
             if (currentTexWidth < AppConfig.Instance.screenWidth)
             {
-                float ratio_f = AppConfig.Instance.screenWidth / (float)currentTexWidth;
+                float ratio_f = AppConfig.Instance.screenWidth / currentTexWidth;
                 ratio_f *= 1.2f;
                 currentTexWidth *= ratio_f;
                 currentTexHeight *= ratio_f;
@@ -602,20 +601,19 @@ public class Intro : MonoBehaviour
 
             initialPosition.z = num;
 
-            UITexture ba = NGUITools.AddWidget<UITexture>(texture_container);
-            ba.material = new Material(Shader.Find("Unlit/Transparent Colored"));
-            ba.material.mainTexture = tex;
-            ba.transform.localScale = localScale;
-            ba.transform.localPosition = initialPosition;
+            UITexture background = NGUITools.AddWidget<UITexture>(texture_container);
+            background.material = new Material(Shader.Find("Unlit/Transparent Colored"));
+            background.material.mainTexture = tex;
+            background.transform.localScale = localScale;
+            background.transform.localPosition = initialPosition;
 
             if (_map_backgrounds.ContainsKey(num))
             {
                 _map_backgrounds.Remove(num);
             }
 
-            _map_backgrounds.Add(num, ba);
+            _map_backgrounds.Add(num, background);
 
-            float a = transform.localPosition.y;
             
             if (addGlobalSize)
             {
@@ -641,8 +639,8 @@ public class Intro : MonoBehaviour
 		
 	private void EnableNextLevel ()
 	{	
-		TextAsset asset1								= Resources.Load("levels") as TextAsset;		
-		JSONObject levels 								= new JSONObject(asset1.text);
+		TextAsset levelsAsset								= Resources.Load("levels") as TextAsset;		
+		JSONObject levels 								= new JSONObject(levelsAsset.text);
 		foreach(JSONObject level in levels["levels"].list)
 		{				
 			int num = (int)level["num"].n;
@@ -664,7 +662,7 @@ public class Intro : MonoBehaviour
 			{
                 GameObject mapObject = NGUITools.AddChild(levelsContainer.gameObject, levelPlaceHolder_pf);                                
                 
-                Vector3 point = new Vector3((float)level["x"].n, (float)level["y"].n, 0) * mapMulty;
+                Vector3 point = new Vector3(level["x"].n, level["y"].n, 0) * mapMulty;
 				point.z = - 1;				
 				mapObject.transform.localPosition = point;
 				
@@ -723,8 +721,8 @@ public class Intro : MonoBehaviour
             }
         }
 
-        TextAsset asset1 = Resources.Load("levels") as TextAsset;
-        JSONObject levels = new JSONObject(asset1.text);
+        TextAsset levelsAsset = Resources.Load("levels") as TextAsset;
+        JSONObject levels = new JSONObject(levelsAsset.text);
 
         int startAreaNum = 0;
         int endAreaNum = 0;
@@ -757,8 +755,8 @@ public class Intro : MonoBehaviour
 
     private IEnumerator CreateLevelPlaceholdersByPack()
     {
-        TextAsset asset1 = Resources.Load("levels") as TextAsset;
-        JSONObject levels = new JSONObject(asset1.text);
+        TextAsset levelsAsset = Resources.Load("levels") as TextAsset;
+        JSONObject levels = new JSONObject(levelsAsset.text);
 
         currentLevelNum = PlayerModel.Instance.player.current_level;
         if (AppConfig.Instance.mapFirstLoad)
@@ -831,8 +829,8 @@ public class Intro : MonoBehaviour
                     _levelsFriends[i] = levelPlaceholderControl;
                 }
 
-                JSONObject level = (JSONObject)levels["levels"].list[i - 1];
-                Vector3 point = new Vector3((float)level["x"].n, (float)level["y"].n, 0) * mapMulty;
+                JSONObject level = levels["levels"].list[i - 1];
+                Vector3 point = new Vector3(level["x"].n, level["y"].n, 0) * mapMulty;
                 point.z = -1;
 
                 mapObject.transform.parent = levelsContainer;
@@ -877,7 +875,7 @@ public class Intro : MonoBehaviour
         GameObject mapObject = NGUITools.AddChild(levelsContainer.gameObject, placeholdersPack_pf);
         mapObject.transform.localPosition = new Vector3(Screen.width * 2, 0, 0);
 
-        PlaceholdersPackManager ppm = mapObject.GetComponent<PlaceholdersPackManager>();
+        PlaceholdersPackManager pack = mapObject.GetComponent<PlaceholdersPackManager>();
 
         int placeholderIter = 0;
 
@@ -885,10 +883,10 @@ public class Intro : MonoBehaviour
 		{								
 			int num = i;
 			
-			LevelPlaceholder levelPlaceholderControl		= ppm.levels[placeholderIter];
+			LevelPlaceholder levelPlaceholderControl		= pack.levels[placeholderIter];
 
-			JSONObject level								= (JSONObject)levels["levels"].list[ i - 1 ];
-			Vector3 point									= new Vector3((float)level["x"].n, (float)level["y"].n, 0) * mapMulty;
+			JSONObject level								= levels["levels"].list[ i - 1 ];
+			Vector3 point									= new Vector3(level["x"].n, level["y"].n, 0) * mapMulty;
 	
 			point.z											= - 1;
 			
@@ -941,12 +939,12 @@ public class Intro : MonoBehaviour
 					Debug.Log("LEVEL_BATCHING_MAX = " + AppConfig.Instance.LEVEL_BATCHING_MAX);
 					if (AppConfig.Instance.LEVEL_BATCHING_MAX > 0 && AppConfig.Instance.LEVEL_BATCHING_MAX == PlayerModel.Instance.player.max_level)
 					{
-						JSONObject _level2								= (JSONObject)levels["levels"].list[num-1];
-						Vector3 _point2									= new Vector3((float)_level2["x"].n, (float)_level2["y"].n,0) * mapMulty;
-						_point2.z										= - 1;
+						JSONObject signLevel								= levels["levels"].list[num-1];
+						Vector3 signPoint									= new Vector3(signLevel["x"].n, signLevel["y"].n,0) * mapMulty;
+						signPoint.z										= - 1;
 						
 						NGUITools.SetActive(moreLevelsSign,true);
-						moreLevelsSign.transform.localPosition = _point2 + new Vector3(0,150,0) * mapMulty;
+						moreLevelsSign.transform.localPosition = signPoint + new Vector3(0,150,0) * mapMulty;
 					}
 				}
 				else
@@ -1015,8 +1013,8 @@ public class Intro : MonoBehaviour
 		
 		_gates					= new Dictionary<string, Gate>();
 		
-		TextAsset asset2		= Resources.Load("gates") as TextAsset;		
-		JSONObject gates 		= new JSONObject(asset2.text);
+		TextAsset gatesAsset		= Resources.Load("gates") as TextAsset;		
+		JSONObject gates 		= new JSONObject(gatesAsset.text);
 		foreach(JSONObject gate in gates["gates"].list)
 		{
 			int index			= (int)gate["num"].n;
@@ -1061,8 +1059,8 @@ public class Intro : MonoBehaviour
 	
 	private void CreateChests()
 	{
-		TextAsset asset									= Resources.Load("chests") as TextAsset;		
-		JSONObject chests								= new JSONObject(asset.text);
+		TextAsset chestsAsset									= Resources.Load("chests") as TextAsset;		
+		JSONObject chests								= new JSONObject(chestsAsset.text);
 		
 		foreach(JSONObject chest in chests["chests"].list)
 		{
@@ -1071,7 +1069,7 @@ public class Intro : MonoBehaviour
             {
                 GameObject mapObject = NGUITools.AddChild(levelsContainer.gameObject, chest_pf);
 
-                Vector3 point = new Vector3((float)chest["x"].n, (float)chest["y"].n, 0) * mapMulty;
+                Vector3 point = new Vector3(chest["x"].n, chest["y"].n, 0) * mapMulty;
                 point.z = -1;
                 mapObject.transform.localPosition = point;
 
@@ -1088,10 +1086,10 @@ public class Intro : MonoBehaviour
 
                 if (LevelModel.Instance.is_treasure_won)
                 {
-                    TreasureVO tr = AppConfig.Instance.TREASURES[num - 1];
-                    if (tr.stars - 3 <= PlayerModel.Instance.player.overall_stars && tr.stars + 3 >= PlayerModel.Instance.player.overall_stars)
+                    TreasureVO treasure = AppConfig.Instance.TREASURES[num - 1];
+                    if (treasure.stars - 3 <= PlayerModel.Instance.player.overall_stars && treasure.stars + 3 >= PlayerModel.Instance.player.overall_stars)
                     {
-                        StartCoroutine(ThrowTreasue(chestControl, tr));
+                        StartCoroutine(ThrowTreasure(chestControl, treasure));
 
                         LevelModel.Instance.is_treasure_won = false;
                         break;
@@ -1106,14 +1104,14 @@ public class Intro : MonoBehaviour
 		yield return new WaitForSeconds(1);
 		
 		GameObject baloon				= NGUITools.AddChild(levelsContainer.gameObject, baloon_pf);
-		BaloonManager bm				= baloon.GetComponent<BaloonManager>();
+		BaloonManager baloonManager				= baloon.GetComponent<BaloonManager>();
 		
-		bm.StartBaloon( _levels[maxLevelNum].tr, _levels[maxLevelNum - 1].tr );
+		baloonManager.StartBaloon( _levels[maxLevelNum].tr, _levels[maxLevelNum - 1].tr );
 		
 		LevelModel.Instance.has_advanced_level = false;
 	}
 	
-	IEnumerator ThrowTreasue ( Chest chest, TreasureVO treasure )
+	IEnumerator ThrowTreasure ( Chest chest, TreasureVO treasure )
 	{		
 		yield return new WaitForSeconds(1f);
 		if (_pop_ups_controller_cs.Audio_Source) 
@@ -1156,13 +1154,13 @@ public class Intro : MonoBehaviour
 		
 		mapObject.transform.localPosition			= point;
 		
-		int shift_y									= 1;
+		int shift_x									= 1;
 		if(point.x > 0)
 		{
-			shift_y									= -1;
+			shift_x									= -1;
 		}
 		
-		Vector3 point_f								= new Vector3(Random.Range(point.x + (40 * shift_y), point.x + (60 * shift_y)), Random.Range(point.y + 20, point.y + 40), 0);
+		Vector3 point_f								= new Vector3(Random.Range(point.x + (40 * shift_x), point.x + (60 * shift_x)), Random.Range(point.y + 20, point.y + 40), 0);
 		
 		TweenPosition tw							= mapObject.GetComponent<TweenPosition>();
 		
@@ -1191,13 +1189,13 @@ public class Intro : MonoBehaviour
 		
 		Vector3 point								= tw.gameObject.transform.localPosition;
 		
-		int shift_y									= 1;
+		int shift_x									= 1;
 		if(point.x > 0)
 		{
-			shift_y									= -1;
+			shift_x									= -1;
 		}
 
-		Vector3 point_f								= new Vector3(Random.Range(point.x + (40 * shift_y), point.x + (60 * shift_y)), Random.Range(point.y - 20, point.y - 40), 0);
+		Vector3 point_f								= new Vector3(Random.Range(point.x + (40 * shift_x), point.x + (60 * shift_x)), Random.Range(point.y - 20, point.y - 40), 0);
 		
 		if (tw != null)
 		{
@@ -1250,7 +1248,6 @@ public class Intro : MonoBehaviour
 		
 		if (coin != null)
 		{	
-			HUD hcs									= hud.GetComponent<HUD>();
 			TweenPosition tw						= coin.GetComponent<TweenPosition>();		
 
 			Vector3 point_i							= tw.gameObject.transform.localPosition;
@@ -1268,22 +1265,22 @@ public class Intro : MonoBehaviour
 				tw.from								= point_i;
 				tw.to								= point_f;		  
 				
-				tw.onFinished 						+= OnCollecCoinstFinish;
+				tw.onFinished 						+= OnCollectCoinsFinish;
 				tw.Reset();
 	        	tw.enabled							= true;
 			}
 			else
 			{
-				OnCollecCoinstFinish(null);
+				OnCollectCoinsFinish(null);
 			}
 		}
 	}
 	
-	private void OnCollecCoinstFinish( UITweener tween )
+	private void OnCollectCoinsFinish( UITweener tween )
 	{
 		if (tween != null)
 		{
-			tween.onFinished						-= OnCollecCoinstFinish;
+			tween.onFinished						-= OnCollectCoinsFinish;
 
 			PlayerModel.Instance.player.coins		+= 15;
 			PlayerModel.Instance.Updated();	
@@ -1305,13 +1302,13 @@ public class Intro : MonoBehaviour
 		
 		mapObject.transform.localPosition			= point;
 		
-		int shift_y									= 1;
+		int shift_x									= 1;
 		if(point.x > 0)
 		{
-			shift_y									= -1;
+			shift_x									= -1;
 		}
 		
-		Vector3 point_f								= new Vector3(Random.Range(point.x + (40 * shift_y), point.x + (60 * shift_y)), Random.Range(point.y - 10, point.y + 10), 0);
+		Vector3 point_f								= new Vector3(Random.Range(point.x + (40 * shift_x), point.x + (60 * shift_x)), Random.Range(point.y - 10, point.y + 10), 0);
 		
 		TweenPosition tw							= mapObject.GetComponent<TweenPosition>();
 		if (tw != null)
@@ -1339,13 +1336,13 @@ public class Intro : MonoBehaviour
 		
 		Vector3 point								= tw.gameObject.transform.localPosition;
 		
-		int shift_y									= 1;
+		int shift_x									= 1;
 		if(point.x > 0)
 		{
-			shift_y									= -1;
+			shift_x									= -1;
 		}		
 		
-		Vector3 point_f								= new Vector3(Random.Range(point.x + (40 * shift_y), point.x + (60 * shift_y)), Random.Range(point.y - 10, point.y - 20), 0);
+		Vector3 point_f								= new Vector3(Random.Range(point.x + (40 * shift_x), point.x + (60 * shift_x)), Random.Range(point.y - 10, point.y - 20), 0);
 		
 		if (tw != null)
 		{
@@ -1398,7 +1395,6 @@ public class Intro : MonoBehaviour
 		
 		if (cash != null)
 		{	
-			HUD hcs									= hud.GetComponent<HUD>();
 			TweenPosition tw						= cash.GetComponent<TweenPosition>();
 
 			Vector3 point_i							= tw.gameObject.transform.localPosition;
@@ -1478,10 +1474,10 @@ public class Intro : MonoBehaviour
 	{
 		if (data != null)
 		{
-			object data1							= ((AMFResponse)data).body.Content;
-			double lives							= Math.Floor((double)Amf.Resolver.Resolve(data1, "lives"));
+			object response							= ((AMFResponse)data).body.Content;
+			double lives							= Math.Floor((double)Amf.Resolver.Resolve(response, "lives"));
 			PlayerModel.Instance.player.lives		= (int)lives;
-			PlayerModel.Instance.player.life_slots	= (int)Resolver.Resolve(data1, "lifeSlots");
+			PlayerModel.Instance.player.life_slots	= (int)Resolver.Resolve(response, "lifeSlots");
 			
 			double life_refill_time_from_server = 0;
 			
@@ -1489,7 +1485,7 @@ public class Intro : MonoBehaviour
 			
 			if(PlayerModel.Instance.player.lives < PlayerModel.Instance.player.life_slots)
 			{
-				life_refill_time_from_server		= ((double)Resolver.Resolve(data1, "lives") - (int)lives) * AppConfig.Instance.LIFE_REFILL_TIME;
+				life_refill_time_from_server		= ((double)Resolver.Resolve(response, "lives") - (int)lives) * AppConfig.Instance.LIFE_REFILL_TIME;
 				life_refill_time_from_server = AppConfig.Instance.LIFE_REFILL_TIME - life_refill_time_from_server;
 				life_refill_time_from_server		= Math.Round(life_refill_time_from_server);
 				life_refill_time_from_server		= ChronoModel.Instance.current_time + life_refill_time_from_server;
@@ -1501,10 +1497,10 @@ public class Intro : MonoBehaviour
 				ChronoModel.Instance.life_refill_time = 0;
 			}
 			
-			int lilvesInSeconds								= 0;
-			string lifeSecondsStr = Resolver.Resolve(data1, "freeLives").ToString();
-			int.TryParse(lifeSecondsStr, out lilvesInSeconds);
-			ChronoModel.Instance.SetUnlimitedLivesTime(lilvesInSeconds);
+			int freeLives								= 0;
+			string freeLives_s = Resolver.Resolve(response, "freeLives").ToString();
+			int.TryParse(freeLives_s, out freeLives);
+			ChronoModel.Instance.SetUnlimitedLivesTime(freeLives);
 			ChronoModel.Instance.InitTimer();
 			
 		}
@@ -1535,15 +1531,15 @@ public class Intro : MonoBehaviour
 		{
 			_pop_ups_controller_cs.ShowPanel("simple_message");
 			
-			TextAsset asset1							= Resources.Load("levels") as TextAsset;		
-			JSONObject levels 							= new JSONObject(asset1.text);
+			TextAsset levelsAsset							= Resources.Load("levels") as TextAsset;		
+			JSONObject levels 							= new JSONObject(levelsAsset.text);
 			
-			JSONObject _level2								= (JSONObject)levels["levels"].list[PlayerModel.Instance.player.max_level - 1];
-			Vector3 _point2									= new Vector3((float)_level2["x"].n, (float)_level2["y"].n,0) * mapMulty;
-			_point2.z										= - 1;
+			JSONObject signLevel								= levels["levels"].list[PlayerModel.Instance.player.max_level - 1];
+			Vector3 signPoint									= new Vector3(signLevel["x"].n, signLevel["y"].n,0) * mapMulty;
+			signPoint.z										= - 1;
 			
 			NGUITools.SetActive(moreLevelsSign,true);
-			moreLevelsSign.transform.localPosition = _point2 + new Vector3(0,150,0) * mapMulty;
+			moreLevelsSign.transform.localPosition = signPoint + new Vector3(0,150,0) * mapMulty;
 			return;
 		}
 		
@@ -1565,7 +1561,7 @@ public class Intro : MonoBehaviour
 		}		
 		
 		request.successHandler								+= OnClaimAreaSuccess;
-		request.failHandler									+= OnClaimAreFail;
+		request.failHandler									+= OnClaimAreaFail;
 		_remote_manager.Call(request);
 	}
 	
@@ -1578,9 +1574,9 @@ public class Intro : MonoBehaviour
 
 		if (data != null)
 		{
-			object data1							= ((AMFResponse)data).body.Content;
+			object response							= ((AMFResponse)data).body.Content;
 			
-			Amf3Array next_levels					= (Amf3Array)Resolver.Resolve(data1, "nextAreaLevels");
+			Amf3Array next_levels					= (Amf3Array)Resolver.Resolve(response, "nextAreaLevels");
 			int count								= next_levels.DenseArray.Count;
 
             LevelVO new_level = null, last_lvl = null;
@@ -1600,19 +1596,19 @@ public class Intro : MonoBehaviour
                 if (last_lvl == null || new_level.number > last_lvl.number )
                 {
 					AppModel.Instance.levels_library.Add(new_level);
-					AreaVO curr_arr						= AppModel.Instance.areas_library[new_level.area - 1];
+					AreaVO area						= AppModel.Instance.areas_library[new_level.area - 1];
 					
-					if (curr_arr != null)
+					if (area != null)
 					{
-						curr_arr.levels_library.Add(new_level);
+						area.levels_library.Add(new_level);
 					}
 				}
 			}
 		}
 		
-		LevelVO temp_vo		= AppModel.Instance.levels_library[PlayerModel.Instance.player.max_level - 1];
+		LevelVO last_level		= AppModel.Instance.levels_library[PlayerModel.Instance.player.max_level - 1];
 		
-		AreaVO curr_area	= AppModel.Instance.areas_library[temp_vo.area];
+		AreaVO curr_area	= AppModel.Instance.areas_library[last_level.area];
 		curr_area.owned		= true;
 		
 		PlayerModel.Instance.player.max_level++;		
@@ -1625,7 +1621,7 @@ public class Intro : MonoBehaviour
 		Panels();
 	}
 	
-	private void OnClaimAreFail(object data)
+	private void OnClaimAreaFail(object data)
 	{
 		AppConfig.Instance.popupsController.ShowPanel("connection_problem");
 	}

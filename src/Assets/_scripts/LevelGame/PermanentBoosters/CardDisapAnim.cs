@@ -10,7 +10,7 @@ public class CardDisapAnim : MonoBehaviour
 	
 	private bool started = false;
 	
-	private bool alphaAdded = false;
+	private bool fading = false;
 	
 	private UIPanel cardPanel;
 	
@@ -40,15 +40,15 @@ public class CardDisapAnim : MonoBehaviour
 			}
 		}
 		
-		if(!alphaAdded)
+		if(!fading)
 		{
 			if(animAnim.mIndex == 3 && card != null && card.gameObject != null)
 			{
-				alphaAdded = true;
+				fading = true;
 			}
 		}
 		
-		if(alphaAdded)
+		if(fading)
 		{
 			if(animAnim.framesPerSecond == 8)
 			{

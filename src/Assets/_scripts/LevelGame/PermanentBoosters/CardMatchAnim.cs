@@ -10,7 +10,7 @@ public class CardMatchAnim : MonoBehaviour
 	
 	private bool started = false;
 	
-	private bool alphaAdded = false;
+	private bool fading = false;
 	
 	private UIPanel cardPanel;
 	

@@ -76,8 +76,8 @@ public class LevelPlaceholder : MonoBehaviour
 		yield return new WaitForEndOfFrame();
 
 		//change collider size
-		BoxCollider bx = gameObject.GetComponent<BoxCollider>();
-		bx.size *= AppConfig.Instance.dialogsMulty;	
+		BoxCollider boxCollider = gameObject.GetComponent<BoxCollider>();
+		boxCollider.size *= AppConfig.Instance.dialogsMulty;	
 
 		reInited = true;
 		ShowStars(this.stars);
@@ -191,33 +191,33 @@ public class LevelPlaceholder : MonoBehaviour
 
 		if(user != null) {
 
-			GameObject av_go = NGUITools.AddChild(gameObject, avatarPlaceholder);
-			LevelPlaceholderAvatar av = av_go.GetComponent<LevelPlaceholderAvatar>();
-			av.levelPlaceholder = this;
+			GameObject avatar_go = NGUITools.AddChild(gameObject, avatarPlaceholder);
+			LevelPlaceholderAvatar avatar = avatar_go.GetComponent<LevelPlaceholderAvatar>();
+			avatar.levelPlaceholder = this;
 
-			av.Init(photo_path, user);
+			avatar.Init(photo_path, user);
 		}
 		else {
 			Debug.Log("[ShowPhoto] user is null");
 		}
 	}
 	
-	public void ShowStars(int a)
+	public void ShowStars(int count)
 	{
-		this.stars = a;
+		this.stars = count;
 
 		if(!reInited) 
 		{
 			return;
 		}
 
-		if(a == 1) {
+		if(count == 1) {
 			starSprite.spriteName = "star_1";
 		}
-		else if(a == 2) {
+		else if(count == 2) {
 			starSprite.spriteName = "star_2";
 		}
-		else if(a == 3) { 
+		else if(count == 3) { 
 			starSprite.spriteName = "star_3";
 		}
 		else {

@@ -148,25 +148,25 @@ public class OnDemandBooster : MonoBehaviour
 			return;
 		}
 		
-		string ss = string.Empty;
+		string character = string.Empty;
 		
 		
-		if (_item_name == "change_open_card")
-			ss = "wizard";
-		if (_item_name == "show_x_cards")
-			ss = "goblin";
-		if (_item_name == "strike_cards")
-			ss = "dwarf";
-		if (_item_name == "remove_selected_card")
-			ss = "elf";
+		if (_item_name == AppConfig.BOOST_WIZARD)
+			character = "wizard";
+		if (_item_name == AppConfig.BOOST_GOBLIN)
+			character = "goblin";
+		if (_item_name == AppConfig.BOOST_DWARF)
+			character = "dwarf";
+		if (_item_name == AppConfig.BOOST_ELF)
+			character = "elf";
 		
 		if (_item_name == "vertical_explosives")
-			ss = "viking";
+			character = "viking";
 		if (_item_name == "horizontal_explosives")
-			ss = "dragon";
+			character = "dragon";
 			
 		
-		icon.spriteName = "booster_icon_" + ss;
+		icon.spriteName = "booster_icon_" + character;
 		
 		if(_item_name == "booster_locked")
 		{

@@ -22,7 +22,7 @@ public class PermanentBooster : MonoBehaviour
 		NGUITools.SetActive(dollar, false);
 		NGUITools.SetActive(booster.gameObject,true);
 		
-		TweenColor tc = TweenColor.Begin(booster.gameObject, 0.01f, new Color(0.4f,0.4f,0.4f));
+		TweenColor.Begin(booster.gameObject, 0.01f, new Color(0.4f,0.4f,0.4f));
 		
 		ClickSender cs = gameObject.GetComponent<ClickSender>();
 		cs.is_locked = false;
@@ -39,7 +39,7 @@ public class PermanentBooster : MonoBehaviour
 		NGUITools.SetActive(dollar, true);
 		NGUITools.SetActive(booster.gameObject, true);
 		
-		TweenColor tc = TweenColor.Begin(booster.gameObject, 0.01f, Color.gray);
+		TweenColor.Begin(booster.gameObject, 0.01f, Color.gray);
 		
 		ClickSender cs = gameObject.GetComponent<ClickSender>();
 		cs.is_locked = false;
@@ -55,7 +55,7 @@ public class PermanentBooster : MonoBehaviour
 		NGUITools.SetActive(dollar, false);
 		NGUITools.SetActive(booster.gameObject, true);
 		
-		TweenColor tc = TweenColor.Begin(booster.gameObject, 0.01f, Color.white);
+		TweenColor.Begin(booster.gameObject, 0.01f, Color.white);
 		
 		ClickSender cs = gameObject.GetComponent<ClickSender>();
 		cs.is_locked = false;

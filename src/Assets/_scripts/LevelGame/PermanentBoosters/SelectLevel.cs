@@ -16,7 +16,6 @@ public class SelectLevel : MonoBehaviour
 
 	void Awake()
 	{
-		UILabel label = label_go.GetComponent<UILabel>();
 	}
 	
 	// Use this for initialization

@@ -4,9 +4,9 @@ public class ToggleVisual : MonoBehaviour
 {
 	public UISprite background;
 	
-	public void TurnOn(bool b)
+	public void TurnOn(bool on)
 	{
-		if (b) {
+		if (on) {
 			background.spriteName = "top_button_bg";
 		}
 		else {

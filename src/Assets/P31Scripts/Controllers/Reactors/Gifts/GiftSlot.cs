@@ -110,10 +110,10 @@ public class GiftSlot : MonoBehaviour {
 		
 	}
 	
-	public void Lock(bool b) {
-		click_sender.is_locked = b;
+	public void Lock(bool locked) {
+		click_sender.is_locked = locked;
 		
-			if(b){
+			if(locked){
 				TweenColor.Begin(click_sender.colliding_sprite,0.01f,Color.gray);
 				TweenColor.Begin(click_sender.label_go,0.01f,Color.gray);
 			} else {

@@ -25,10 +25,10 @@ public class StoryImg : MonoBehaviour {
 		
 		_img_number = img_number;
 		
-		string DEVICE_NAME = retinaProAtlasController.realDeviceName;
+		string device_name = retinaProAtlasController.realDeviceName;
 		
 		string story_url = AppConfig.Instance.GATEWAY_URL.Replace("/gateway.php", AppConfig.Instance.RESOURCES_PART_URL) 
-			+ "/" + "Story" + "/" + WWW.EscapeURL(DEVICE_NAME) + "/";
+			+ "/" + "Story" + "/" + WWW.EscapeURL(device_name) + "/";
 		
 		_file_name = "story_" + _img_number;
 		
@@ -94,7 +94,6 @@ public class StoryImg : MonoBehaviour {
 					if(textureUnwrapper.Texture.width > 10 && textureUnwrapper.Texture.height > 10) {
 						ui_texture.material.mainTexture = textureUnwrapper.Texture;
 
-						float textureScale = Mathf.Min(ui_texture.material.mainTexture.width,ui_texture.material.mainTexture.height);
 						
 						SaveOnDevice();
 

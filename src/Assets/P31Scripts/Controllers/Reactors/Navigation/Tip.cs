@@ -7,17 +7,17 @@ public class Tip : MonoBehaviour {
 	public GameObject label_go;
 	public GameObject bg_go;
 	
-	private string _label_1;
+	private string _text;
 	
 	void Start () {
-		DressMe(_label_1, gameObject.transform.localPosition);
+		DressMe(_text, gameObject.transform.localPosition);
 	}
 	
-	public void DressMe(string label_1, Vector3 position) {
-		_label_1 = label_1;
+	public void DressMe(string text, Vector3 position) {
+		_text = text;
 		
 		UILabel label = label_go.GetComponent<UILabel>();
-		label.text = _label_1;
+		label.text = _text;
 		
 		Vector3 bg_scale = bg_go.transform.localScale;
 		

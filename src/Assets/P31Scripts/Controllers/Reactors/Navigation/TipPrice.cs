@@ -4,38 +4,38 @@ using Holoville.HOTween.Plugins;
 
 public class TipPrice : MonoBehaviour {
 	
-	public GameObject label_1_go;
-	public GameObject label_2_go;
-	public GameObject label_3_go;
+	public GameObject title_go;
+	public GameObject price_go;
+	public GameObject description_go;
 	public GameObject bg_go;
 	public GameObject cash_icon_go;
 	public GameObject coin_icon_go;
 	
-	private string _label_1;
-	private string _label_2;
-	private string _label_3;
+	private string _title;
+	private string _price;
+	private string _description;
 	
 	void Start () {
-		DressMe(_label_1, _label_2, _label_3, gameObject.transform.localPosition);
+		DressMe(_title, _price, _description, gameObject.transform.localPosition);
 	}
 	
-	public void DressMe(string label_1, string label_2, string label_3, Vector3 position) {
+	public void DressMe(string title, string price, string description, Vector3 position) {
 		
-		_label_1 = label_1;
-		_label_2 = label_2;
-		_label_3 = label_3;
+		_title = title;
+		_price = price;
+		_description = description;
 		
-		UILabel label = label_1_go.GetComponent<UILabel>();
-		label.text = _label_1;
+		UILabel label = title_go.GetComponent<UILabel>();
+		label.text = _title;
 		
-		label = label_2_go.GetComponent<UILabel>();
-		label.text = _label_2;
+		label = price_go.GetComponent<UILabel>();
+		label.text = _price;
 		
-		label = label_3_go.GetComponent<UILabel>();
-		label.text = _label_3;
+		label = description_go.GetComponent<UILabel>();
+		label.text = _description;
 		
 		Vector3 bg_scale = bg_go.transform.localScale;
-		bg_scale.y = label.relativeSize.y*label_3_go.transform.localScale.y + 34;
+		bg_scale.y = label.relativeSize.y*description_go.transform.localScale.y + 34;
 		
 		bg_go.transform.localScale = bg_scale;
 		
