@@ -19,7 +19,7 @@ public class Carousel : MonoBehaviour
 
 	private int _division;
 
-	private bool removeDrug;
+	private bool removeDrag;
 
 	public float max_scale = 1.2f;
 
@@ -27,25 +27,25 @@ public class Carousel : MonoBehaviour
 	{
 		_drag_me = false;
 		_division = 100;
-		BoxCollider component = base.gameObject.GetComponent<BoxCollider>();
-		component.size = new Vector3(Screen.width, Screen.height, 1f);
+		BoxCollider boxCollider = base.gameObject.GetComponent<BoxCollider>();
+		boxCollider.size = new Vector3(Screen.width, Screen.height, 1f);
 	}
 
 	public void Init()
 	{
 		for (int i = 0; i < carousel_elements.Count; i++)
 		{
-			ClickSender component = carousel_elements[i].GetComponent<ClickSender>();
-			component.Press += OnCardPress;
+			ClickSender clickSender = carousel_elements[i].GetComponent<ClickSender>();
+			clickSender.Press += OnCardPress;
 		}
 	}
 
 	public void AddScroll(int direction)
 	{
 		_drag_me = true;
-		removeDrug = true;
+		removeDrag = true;
 		_pressed_time = 0.5f;
-		_prev_x = UICamera.lastTouchPosition.x + (float)(160 * direction) * AppConfig.Instance.dialogsMulty;
+		_prev_x = UICamera.lastTouchPosition.x + (160 * direction) * AppConfig.Instance.dialogsMulty;
 	}
 
 	private void Update()
@@ -54,50 +54,50 @@ public class Carousel : MonoBehaviour
 		{
 			_pressed_time += Time.deltaTime;
 			float x = UICamera.lastTouchPosition.x;
-			int num = Mathf.FloorToInt(x - _prev_x);
-			if (carousel_elements[0].transform.localPosition.x < 0f && num > 0)
+			int deltaX = Mathf.FloorToInt(x - _prev_x);
+			if (carousel_elements[0].transform.localPosition.x < 0f && deltaX > 0)
 			{
-				if (carousel_elements[0].transform.localPosition.x + (float)num > 0f)
+				if (carousel_elements[0].transform.localPosition.x + deltaX > 0f)
 				{
-					num = (int)Mathf.Abs(carousel_elements[0].transform.localPosition.x);
+					deltaX = (int)Mathf.Abs(carousel_elements[0].transform.localPosition.x);
 				}
 				for (int i = 0; i < carousel_elements.Count; i++)
 				{
-					GameObject gameObject = carousel_elements[i];
-					Vector3 localPosition = gameObject.transform.localPosition;
-					localPosition.x += num;
-					gameObject.transform.localPosition = localPosition;
-					float num2 = 6f * (AppConfig.Instance.card_width * max_scale + 5f);
-					Vector3 localScale = gameObject.transform.localScale;
-					localScale.x = max_scale - Mathf.Abs(localPosition.x / num2);
+					GameObject element = carousel_elements[i];
+					Vector3 localPosition = element.transform.localPosition;
+					localPosition.x += deltaX;
+					element.transform.localPosition = localPosition;
+					float scaleDistance = 6f * (AppConfig.Instance.card_width * max_scale + 5f);
+					Vector3 localScale = element.transform.localScale;
+					localScale.x = max_scale - Mathf.Abs(localPosition.x / scaleDistance);
 					localScale.y = localScale.x;
-					gameObject.transform.localScale = localScale;
+					element.transform.localScale = localScale;
 				}
 				_prev_x = x;
 			}
-			else if (carousel_elements[carousel_elements.Count - 1].transform.localPosition.x > 0f && num < 0)
+			else if (carousel_elements[carousel_elements.Count - 1].transform.localPosition.x > 0f && deltaX < 0)
 			{
-				if (carousel_elements[carousel_elements.Count - 1].transform.localPosition.x + (float)num < 0f)
+				if (carousel_elements[carousel_elements.Count - 1].transform.localPosition.x + deltaX < 0f)
 				{
-					num = (int)carousel_elements[carousel_elements.Count - 1].transform.localPosition.x * -1;
+					deltaX = (int)carousel_elements[carousel_elements.Count - 1].transform.localPosition.x * -1;
 				}
 				for (int j = 0; j < carousel_elements.Count; j++)
 				{
-					GameObject gameObject2 = carousel_elements[j];
-					Vector3 localPosition2 = gameObject2.transform.localPosition;
-					localPosition2.x += num;
-					gameObject2.transform.localPosition = localPosition2;
-					float num3 = 6f * (AppConfig.Instance.card_width * max_scale + 5f);
-					Vector3 localScale2 = gameObject2.transform.localScale;
-					localScale2.x = max_scale - Mathf.Abs(localPosition2.x / num3);
+					GameObject element = carousel_elements[j];
+					Vector3 localPosition2 = element.transform.localPosition;
+					localPosition2.x += deltaX;
+					element.transform.localPosition = localPosition2;
+					float scaleDistance = 6f * (AppConfig.Instance.card_width * max_scale + 5f);
+					Vector3 localScale2 = element.transform.localScale;
+					localScale2.x = max_scale - Mathf.Abs(localPosition2.x / scaleDistance);
 					localScale2.y = localScale2.x;
-					gameObject2.transform.localScale = localScale2;
+					element.transform.localScale = localScale2;
 				}
 				_prev_x = x;
 			}
-			if (removeDrug)
+			if (removeDrag)
 			{
-				removeDrug = false;
+				removeDrag = false;
 				_drag_me = false;
 			}
 		}
@@ -135,29 +135,29 @@ public class Carousel : MonoBehaviour
 
 	private void CreateTween()
 	{
-		int num = Mathf.FloorToInt(_fin_x - _prev_x);
-		int num2 = 4;
-		GameObject gameObject = carousel_elements[0];
-		Vector3 localPosition = gameObject.transform.localPosition;
-		localPosition.x += (float)(num * num2) / _pressed_time;
-		if (num > 0 && localPosition.x >= 0f)
+		int deltaX = Mathf.FloorToInt(_fin_x - _prev_x);
+		int speedFactor = 4;
+		GameObject element = carousel_elements[0];
+		Vector3 localPosition = element.transform.localPosition;
+		localPosition.x += (deltaX * speedFactor) / _pressed_time;
+		if (deltaX > 0 && localPosition.x >= 0f)
 		{
-			num = Mathf.FloorToInt(0f - localPosition.x);
+			deltaX = Mathf.FloorToInt(0f - localPosition.x);
 		}
-		gameObject = carousel_elements[carousel_elements.Count - 1];
-		localPosition = gameObject.transform.localPosition;
-		localPosition.x += (float)(num * num2) / _pressed_time;
-		if (num < 0 && localPosition.x <= 0f)
+		element = carousel_elements[carousel_elements.Count - 1];
+		localPosition = element.transform.localPosition;
+		localPosition.x += (deltaX * speedFactor) / _pressed_time;
+		if (deltaX < 0 && localPosition.x <= 0f)
 		{
-			num = Mathf.FloorToInt(0f - localPosition.x);
+			deltaX = Mathf.FloorToInt(0f - localPosition.x);
 		}
 		for (int i = 0; i < carousel_elements.Count; i++)
 		{
-			gameObject = carousel_elements[i];
-			localPosition = gameObject.transform.localPosition;
-			localPosition.x += (float)(num * num2) / _pressed_time;
-			TweenPosition tweenPosition = TweenPosition.Begin(gameObject, 0.5f, localPosition);
-			gameObject.transform.localPosition = localPosition;
+			element = carousel_elements[i];
+			localPosition = element.transform.localPosition;
+			localPosition.x += (deltaX * speedFactor) / _pressed_time;
+			TweenPosition.Begin(element, 0.5f, localPosition);
+			element.transform.localPosition = localPosition;
 		}
 		_pressed_time = 0f;
 	}

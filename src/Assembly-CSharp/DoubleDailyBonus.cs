@@ -28,10 +28,10 @@ public class DoubleDailyBonus : MonoBehaviour
 		NGUITools.SetActive(label_txt_1_go, false);
 		NGUITools.SetActive(label_txt_2_go, true);
 		NGUITools.SetActive(label_txt_3_go, true);
-		UILabel component = label_txt_2_go.GetComponent<UILabel>();
-		component.text = TextUtil.Instance.GetText("text_permanentBonus");
-		component = label_txt_3_go.GetComponent<UILabel>();
-		component.text = string.Empty + AppConfig.Instance.POWERUP_BONUS;
+		UILabel label = label_txt_2_go.GetComponent<UILabel>();
+		label.text = TextUtil.Instance.GetText("text_permanentBonus");
+		label = label_txt_3_go.GetComponent<UILabel>();
+		label.text = string.Empty + AppConfig.Instance.POWERUP_BONUS;
 	}
 
 	public void NotOwned()
@@ -44,9 +44,9 @@ public class DoubleDailyBonus : MonoBehaviour
 		NGUITools.SetActive(label_txt_1_go, true);
 		NGUITools.SetActive(label_txt_2_go, false);
 		NGUITools.SetActive(label_txt_3_go, false);
-		UILabel component = label_txt_1_go.GetComponent<UILabel>();
-		component.text = TextUtil.Instance.GetText("text_doubleBonus");
-		ClickSender component2 = buy_btn_go.GetComponent<ClickSender>();
-		component2.SetLabel(TextUtil.Instance.GetText("btn_buyNow"), string.Empty);
+		UILabel label = label_txt_1_go.GetComponent<UILabel>();
+		label.text = TextUtil.Instance.GetText("text_doubleBonus");
+		ClickSender buyButton = buy_btn_go.GetComponent<ClickSender>();
+		buyButton.SetLabel(TextUtil.Instance.GetText("btn_buyNow"), string.Empty);
 	}
 }

@@ -25,8 +25,8 @@ public class FriendInviteSlot : MonoBehaviour
 
 	private void OnEnable()
 	{
-		ClickSender component = base.gameObject.GetComponent<ClickSender>();
-		component.MouseClick += SelectMe;
+		ClickSender clickSender = base.gameObject.GetComponent<ClickSender>();
+		clickSender.MouseClick += SelectMe;
 	}
 
 	private void SelectMe(ClickSenderEvent cse)
@@ -35,16 +35,16 @@ public class FriendInviteSlot : MonoBehaviour
 		NGUITools.SetActive(check_mark_go, _is_selected);
 	}
 
-	public void SelectMe(bool b)
+	public void SelectMe(bool selected)
 	{
-		_is_selected = b;
-		NGUITools.SetActive(check_mark_go, b);
+		_is_selected = selected;
+		NGUITools.SetActive(check_mark_go, selected);
 	}
 
 	public void ShowUser(string user_name, string photo_url, string friend_id)
 	{
-		UILabel component = name_txt_go.GetComponent<UILabel>();
-		component.text = user_name;
+		UILabel nameLabel = name_txt_go.GetComponent<UILabel>();
+		nameLabel.text = user_name;
 		user_id = friend_id;
 		_imageURL = photo_url;
 		if (ui_texture == null)
@@ -78,14 +78,14 @@ public class FriendInviteSlot : MonoBehaviour
 					ui_texture.material.mainTexture = loadingImage.texture;
 					int width = ui_texture.material.mainTexture.width;
 					int height = ui_texture.material.mainTexture.height;
-					float num = Mathf.Min(width, height);
-					if (height == num)
+					float side = Mathf.Min(width, height);
+					if (height == side)
 					{
-						ui_texture.material.mainTextureScale = new Vector2(num / (float)width, 1f);
+						ui_texture.material.mainTextureScale = new Vector2(side / width, 1f);
 					}
 					else
 					{
-						ui_texture.material.mainTextureScale = new Vector2(1f, num / (float)height);
+						ui_texture.material.mainTextureScale = new Vector2(1f, side / height);
 					}
 				}
 				loadingImage.Dispose();
@@ -97,7 +97,7 @@ public class FriendInviteSlot : MonoBehaviour
 
 	private void OnDisable()
 	{
-		ClickSender component = base.gameObject.GetComponent<ClickSender>();
-		component.MouseClick -= SelectMe;
+		ClickSender clickSender = base.gameObject.GetComponent<ClickSender>();
+		clickSender.MouseClick -= SelectMe;
 	}
 }

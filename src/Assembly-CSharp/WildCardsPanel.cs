@@ -36,15 +36,15 @@ public class WildCardsPanel : MonoBehaviour
 
 	private void Start()
 	{
-		ClickSender component = close_btn_go.GetComponent<ClickSender>();
-		component.DoubleHitArea();
-		component.MouseClick += CloseMe;
-		component = left_btn_go.GetComponent<ClickSender>();
-		component.DoubleHitArea();
-		component.MouseClick += SlideLeft;
-		component = right_btn_go.GetComponent<ClickSender>();
-		component.DoubleHitArea();
-		component.MouseClick += SlideRight;
+		ClickSender button = close_btn_go.GetComponent<ClickSender>();
+		button.DoubleHitArea();
+		button.MouseClick += CloseMe;
+		button = left_btn_go.GetComponent<ClickSender>();
+		button.DoubleHitArea();
+		button.MouseClick += SlideLeft;
+		button = right_btn_go.GetComponent<ClickSender>();
+		button.DoubleHitArea();
+		button.MouseClick += SlideRight;
 		_wild_cards = new Dictionary<string, GameObject>();
 		_items = new Dictionary<Card, string>();
 		_carousel = wild_cards_container.GetComponent<Carousel>();
@@ -69,32 +69,32 @@ public class WildCardsPanel : MonoBehaviour
 		for (int i = 0; i < AppConfig.WILD_CARDS.Count; i++)
 		{
 			ItemVO itemVO = AppModel.Instance.items_library[AppConfig.WILD_CARDS[i]];
-			GameObject gameObject = NGUITools.AddChild(wild_cards_container.gameObject, card_cont_pf);
-			float num = (-6 + i) * (AppConfig.Instance.card_width * max_scale + 5f);
-			float num2 = 6f * (AppConfig.Instance.card_width * max_scale + 5f);
-			Vector3 localScale = gameObject.transform.localScale;
-			localScale.x = max_scale - Mathf.Abs(num / num2);
+			GameObject cardCont = NGUITools.AddChild(wild_cards_container.gameObject, card_cont_pf);
+			float x = (-6 + i) * (AppConfig.Instance.card_width * max_scale + 5f);
+			float scaleDistance = 6f * (AppConfig.Instance.card_width * max_scale + 5f);
+			Vector3 localScale = cardCont.transform.localScale;
+			localScale.x = max_scale - Mathf.Abs(x / scaleDistance);
 			localScale.y = localScale.x;
-			gameObject.transform.localPosition = new Vector3(num, (0f - AppConfig.Instance.card_height) / 2f, -30f);
-			gameObject.transform.localScale = localScale;
-			_wild_cards.Add(itemVO.name, gameObject);
-			Card component2 = gameObject.GetComponent<Card>();
-			component2.killed = false;
-			component2.AddCardFace(AppConfig.Instance.CardValue(i));
-			component2.WildMode(true);
-			component2.ApplyColor(3);
-			component2.ShowFace(true, false);
+			cardCont.transform.localPosition = new Vector3(x, (0f - AppConfig.Instance.card_height) / 2f, -30f);
+			cardCont.transform.localScale = localScale;
+			_wild_cards.Add(itemVO.name, cardCont);
+			Card card = cardCont.GetComponent<Card>();
+			card.killed = false;
+			card.AddCardFace(AppConfig.Instance.CardValue(i));
+			card.WildMode(true);
+			card.ApplyColor(3);
+			card.ShowFace(true, false);
 			if (itemVO.quantity > 0)
 			{
-				component2.BlackMe(false);
+				card.BlackMe(false);
 			}
 			else
 			{
-				component2.BlackMe(true);
+				card.BlackMe(true);
 			}
-			_items.Add(component2, AppConfig.WILD_CARDS[i]);
-			_carousel.carousel_elements.Add(gameObject);
-			component2.SetDepth(5);
+			_items.Add(card, AppConfig.WILD_CARDS[i]);
+			_carousel.carousel_elements.Add(cardCont);
+			card.SetDepth(5);
 		}
 		_carousel.Init();
 		StartCoroutine(InitPositions());
@@ -141,10 +141,10 @@ public class WildCardsPanel : MonoBehaviour
 				if (item.quantity > 0)
 				{
 					card.BlackMe(false);
-					ClickSender component = card.gameObject.GetComponent<ClickSender>();
-					component.click_sender_event.card = card;
-					component.MouseClick -= CardClicked;
-					component.MouseClick += CardClicked;
+					ClickSender clickSender = card.gameObject.GetComponent<ClickSender>();
+					clickSender.click_sender_event.card = card;
+					clickSender.MouseClick -= CardClicked;
+					clickSender.MouseClick += CardClicked;
 				}
 				else
 				{
@@ -157,35 +157,35 @@ public class WildCardsPanel : MonoBehaviour
 	private void CardClicked(ClickSenderEvent cse)
 	{
 		Card card = cse.card;
-		ClickSender component = card.GetComponent<ClickSender>();
-		component.MouseClick -= CardClicked;
+		ClickSender clickSender = card.GetComponent<ClickSender>();
+		clickSender.MouseClick -= CardClicked;
 		game._pop_ups_controller_cs.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("match-card"));
 		ItemVO itemVO = AppModel.Instance.items_library[_items[card]];
-		Game component2 = game_go.GetComponent<Game>();
-		component2.WildCardUsed(card);
-		component2._level_time_cs.Resume();
+		Game levelGame = game_go.GetComponent<Game>();
+		levelGame.WildCardUsed(card);
+		levelGame._level_time_cs.Resume();
 		itemVO.quantity = 0;
-		HUDGame component3 = hud_game_go.GetComponent<HUDGame>();
-		component3.wild_cards_cubby.UpdatePositions();
-		component3.wild_cards_cubby.RemoveCardFromServer(itemVO);
+		HUDGame hudGame = hud_game_go.GetComponent<HUDGame>();
+		hudGame.wild_cards_cubby.UpdatePositions();
+		hudGame.wild_cards_cubby.RemoveCardFromServer(itemVO);
 		NGUITools.SetActive(base.gameObject, false);
 	}
 
 	private void CardClickedOLD(Card c)
 	{
 		ItemVO itemVO = AppModel.Instance.items_library[_items[c]];
-		Game component = game_go.GetComponent<Game>();
-		component.WildCardUsed(c);
+		Game levelGame = game_go.GetComponent<Game>();
+		levelGame.WildCardUsed(c);
 		itemVO.quantity = 0;
 		NGUITools.SetActive(base.gameObject, false);
-		HUDGame component2 = hud_game_go.GetComponent<HUDGame>();
-		component2.wild_cards_cubby.UpdatePositions();
+		HUDGame hudGame = hud_game_go.GetComponent<HUDGame>();
+		hudGame.wild_cards_cubby.UpdatePositions();
 	}
 
 	private void CloseMe(ClickSenderEvent cse)
 	{
-		Game component = game_go.GetComponent<Game>();
-		component._level_time_cs.Resume();
+		Game levelGame = game_go.GetComponent<Game>();
+		levelGame._level_time_cs.Resume();
 		NGUITools.SetActive(base.gameObject, false);
 	}
 

@@ -174,8 +174,8 @@ public static class LevelScene
 		// the buttons and the decor that the level moves or hides
 		ClickSender undo = SceneBuilder.Button(game_go, "Undo");
 		UndoBtn undo_btn = undo.gameObject.AddComponent<UndoBtn>();
-		undo_btn.btn_go = SceneBuilder.Sprite(undo.gameObject, "Button", "undo_btn");
-		undo_btn.buy_icon_go = SceneBuilder.Sprite(undo.gameObject, "BuyIcon", "cash_icon");
+		undo_btn.btn_sprite = SceneBuilder.Sprite(undo.gameObject, "Button", "undo_btn");
+		undo_btn.buy_icon = SceneBuilder.Sprite(undo.gameObject, "BuyIcon", "cash_icon");
 		game.undo_btn_go = undo.gameObject;
 		game.end_level_btn_go = SceneBuilder.Button(game_go, "EndLevel").gameObject;
 		game.buy_cards_btn_go = SceneBuilder.Button(game_go, "BuyCards").gameObject;
@@ -458,7 +458,7 @@ public static class LevelScene
 	{
 		Result result = SceneBuilder.AddInactive(pop_ups, name).AddComponent<Result>();
 		result.pop_ups_controller_go = pop_ups;
-		result.label_go = SceneBuilder.Label(result.gameObject, "Title", "");
+		result.title_label = SceneBuilder.Label(result.gameObject, "Title", "");
 		result.star_1_go = SceneBuilder.Sprite(result.gameObject, "Star1", "star").gameObject;
 		result.star_2_go = SceneBuilder.Sprite(result.gameObject, "Star2", "star").gameObject;
 		result.star_3_go = SceneBuilder.Sprite(result.gameObject, "Star3", "star").gameObject;

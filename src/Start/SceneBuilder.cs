@@ -126,8 +126,8 @@ public static class SceneBuilder
 			slot.number_txt_go = Label(slot_go, "Number", "").gameObject;
 			slot.up_txt_go = Label(slot_go, "Name", "").gameObject;
 			slot.down_txt_go = Label(slot_go, "Score", "").gameObject;
-			slot.heart_go = Sprite(slot_go, "Heart", "heart");
-			slot.plus_go = Sprite(slot_go, "Plus", "plus");
+			slot.heart = Sprite(slot_go, "Heart", "heart");
+			slot.plus = Sprite(slot_go, "Plus", "plus");
 			slots[i] = slot_go;
 		}
 		list.slot_1 = slots[0];

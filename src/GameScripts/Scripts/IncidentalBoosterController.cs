@@ -14,7 +14,7 @@ public class IncidentalBoosterController : MonoBehaviour
   public GameObject ib_positive_show_go;
   private float _timer;
   private int _type_of_booster;
-  private int _occurance;
+  private int _occurrence;
   private bool _ib_activated;
   private int _counter;
   private Card _i_b_card;
@@ -26,7 +26,7 @@ public class IncidentalBoosterController : MonoBehaviour
   public UIPanel ib_positive_add_p;
   public UIPanel ib_positive_show_p;
 
-  public event IncidentalBoosterController.SendGameEvent IBAction;
+  public event SendGameEvent IBAction;
 
   private void Awake()
   {
@@ -45,14 +45,14 @@ public class IncidentalBoosterController : MonoBehaviour
       return;
     this._timer -= Time.deltaTime;
     this._ring_sprite.fillAmount = this._timer / LevelModel.Instance.level.i_b_time;
-    if ((double) this._timer >= 0.0)
+    if (this._timer >= 0.0)
       return;
     this.BonusFinished();
   }
 
   public void Init()
   {
-    if ((UnityEngine.Object) this.ib_negative_hide_p == (UnityEngine.Object) null)
+    if (this.ib_negative_hide_p == null)
     {
       this.ib_negative_hide_p = this.ib_negative_hide_go.GetComponent<UIPanel>();
       this.ib_negative_remove_p = this.ib_negative_remove_go.GetComponent<UIPanel>();
@@ -66,12 +66,12 @@ public class IncidentalBoosterController : MonoBehaviour
     this._timer = LevelModel.Instance.level.i_b_time;
     this._ib_activated = false;
     this._counter = 0;
-    this._active_ib_icon = (IBIcon) null;
-    this._ring_sprite = (UISprite) null;
-    if ((UnityEngine.Object) this._i_b_card != (UnityEngine.Object) null)
+    this._active_ib_icon = null;
+    this._ring_sprite = null;
+    if (this._i_b_card != null)
     {
       this._i_b_card._ib_mode = false;
-      this._i_b_card = (Card) null;
+      this._i_b_card = null;
     }
     this.CalculateOccurrence();
   }
@@ -82,7 +82,7 @@ public class IncidentalBoosterController : MonoBehaviour
       ++this._counter;
     if (this._counter == LevelModel.Instance.level.i_b_moves)
     {
-      if (this._occurance != 0)
+      if (this._occurrence != 0)
       {
         List<Card> activatedCards = this.table_cards_container_go.GetComponent<TableCardsContainer>().ActivatedCards();
         List<Card> candidates = new List<Card>();
@@ -93,23 +93,23 @@ public class IncidentalBoosterController : MonoBehaviour
         }
         if (candidates.Count > 0)
         {
-          int index = Mathf.FloorToInt((float) UnityEngine.Random.Range(0, candidates.Count));
+          int index = Mathf.FloorToInt(UnityEngine.Random.Range(0, candidates.Count));
           this._i_b_card = candidates[index];
           this._i_b_card._ib_mode = true;
-          if (this._occurance == 1)
+          if (this._occurrence == 1)
           {
             this._active_ib_icon = this._type_of_booster != 1 ? this.ib_positive_show_go.GetComponent<IBIcon>() : this.ib_positive_add_go.GetComponent<IBIcon>();
-            if ((UnityEngine.Object) this.pop_ups_controller_cs.Audio_Source != (UnityEngine.Object) null)
+            if (this.pop_ups_controller_cs.Audio_Source != null)
               this.pop_ups_controller_cs.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("event_appear_posotive_01"));
           }
           else
           {
             this._active_ib_icon = this._type_of_booster != 1 ? this.ib_negative_hide_go.GetComponent<IBIcon>() : this.ib_negative_remove_go.GetComponent<IBIcon>();
-            if ((UnityEngine.Object) this.pop_ups_controller_cs.Audio_Source != (UnityEngine.Object) null)
+            if (this.pop_ups_controller_cs.Audio_Source != null)
               this.pop_ups_controller_cs.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("event_appear_negative_01"));
           }
-          UIPanel component = this._active_ib_icon.gameObject.GetComponent<UIPanel>();
-          component.enabled = true;
+          UIPanel iconPanel = this._active_ib_icon.gameObject.GetComponent<UIPanel>();
+          iconPanel.enabled = true;
           Vector3 localPosition = this._i_b_card.transform.localPosition;
           localPosition.z = -1f;
           this._active_ib_icon.transform.localPosition = localPosition;
@@ -128,23 +128,23 @@ public class IncidentalBoosterController : MonoBehaviour
 
   private void CalculateOccurrence()
   {
-    int firstRoll = Mathf.FloorToInt((float) UnityEngine.Random.Range(0, LevelModel.Instance.level.i_b_percent[0]));
-    int secondRoll = Mathf.FloorToInt((float) UnityEngine.Random.Range(0, LevelModel.Instance.level.i_b_percent[1]));
-    int thirdRoll = Mathf.FloorToInt((float) UnityEngine.Random.Range(0, LevelModel.Instance.level.i_b_percent[2]));
-    this._occurance = 0;
+    int firstRoll = Mathf.FloorToInt(UnityEngine.Random.Range(0, LevelModel.Instance.level.i_b_percent[0]));
+    int secondRoll = Mathf.FloorToInt(UnityEngine.Random.Range(0, LevelModel.Instance.level.i_b_percent[1]));
+    int thirdRoll = Mathf.FloorToInt(UnityEngine.Random.Range(0, LevelModel.Instance.level.i_b_percent[2]));
+    this._occurrence = 0;
     if (firstRoll > secondRoll)
     {
       if (firstRoll > thirdRoll)
-        this._occurance = 1;
+        this._occurrence = 1;
     }
     else if (secondRoll > thirdRoll)
-      this._occurance = 2;
+      this._occurrence = 2;
     this._type_of_booster = Mathf.FloorToInt(UnityEngine.Random.Range(1f, 2.99f));
   }
 
   public void ExecuteBonus()
   {
-    if (this._occurance == 1 && this.IBAction != null)
+    if (this._occurrence == 1 && this.IBAction != null)
     {
       GameEventArgs gea = new GameEventArgs();
       gea.type = this._type_of_booster != 1 ? AppConfig.BOOST_GOBLIN : AppConfig.BOOST_EXTRA_CARDS;
@@ -155,7 +155,7 @@ public class IncidentalBoosterController : MonoBehaviour
 
   private void BonusFinished()
   {
-    if (this._occurance == 2 && this.IBAction != null)
+    if (this._occurrence == 2 && this.IBAction != null)
     {
       GameEventArgs gea = new GameEventArgs();
       gea.type = this._type_of_booster != 1 ? AppConfig.BOOST_ANTI_GOBLIN : AppConfig.BOOST_TAKE_AWAY_CARDS;

@@ -23,7 +23,7 @@ public class JokerContainer : MonoBehaviour
   private Card _joker_card;
   private RemoteManager _remote_manager;
 
-  public event JokerContainer.SendClick JokerSelected;
+  public event SendClick JokerSelected;
 
   public void InitMe()
   {
@@ -33,16 +33,16 @@ public class JokerContainer : MonoBehaviour
     NGUITools.SetActive(this._bg_joker_card, false);
     this._joker_card = this._bg_joker_card.GetComponent<Card>();
     this._joker_card.killed = false;
-    this._joker_card.AddCardFace("JO");
+    this._joker_card.AddCardFace(CardOperations.JOKER);
     this._joker_card.ApplyColor(3);
     this._joker_card.ShowFace(true, false);
     this._joker_card.GrayMe(false);
     this._joker_card.SetDepth(this.min_depth);
     ++this.min_depth;
-    ClickSender component = this.joker_btn_go.GetComponent<ClickSender>();
-    component.MouseClick += new ClickSender.SendClick(this.JokerClicked);
-    component.MouseHold += new ClickSender.SendHold(this.JokerHold);
-    component.colliding_sprite.GetComponent<UISprite>().MakePixelPerfect();
+    ClickSender jokerButton = this.joker_btn_go.GetComponent<ClickSender>();
+    jokerButton.MouseClick += this.JokerClicked;
+    jokerButton.MouseHold += this.JokerHold;
+    jokerButton.colliding_sprite.GetComponent<UISprite>().MakePixelPerfect();
     this.joker_btn_go.GetComponent<BoxCollider>().enabled = true;
     this._quantity_field = this.quantity_field.GetComponent<QuantityField>();
     this._quantity_field.ShowQuantity(this.available_jokers);
@@ -60,8 +60,8 @@ public class JokerContainer : MonoBehaviour
     ++this.available_jokers;
     if (this.available_jokers > 0)
     {
-      ClickSender component = this.joker_btn_go.GetComponent<ClickSender>();
-      TweenColor.Begin(component.colliding_sprite, 0.01f, Color.white);
+      ClickSender jokerButton = this.joker_btn_go.GetComponent<ClickSender>();
+      TweenColor.Begin(jokerButton.colliding_sprite, 0.01f, Color.white);
       this.buy_icon.enabled = false;
     }
     this._quantity_field.ShowQuantity(this.available_jokers);
@@ -74,8 +74,8 @@ public class JokerContainer : MonoBehaviour
     {
       if ((double) PlayerModel.Instance.player.cash < (double) AppModel.Instance.items_library[AppConfig.BOOST_DECK_JOKER].price)
       {
-        ClickSender component = this.joker_btn_go.GetComponent<ClickSender>();
-        TweenColor.Begin(component.colliding_sprite, 0.01f, Color.gray);
+        ClickSender jokerButton = this.joker_btn_go.GetComponent<ClickSender>();
+        TweenColor.Begin(jokerButton.colliding_sprite, 0.01f, Color.gray);
       }
       this.buy_icon.enabled = true;
       this.buy_icon.MakePixelPerfect();
@@ -97,7 +97,7 @@ public class JokerContainer : MonoBehaviour
       ItemVO itemVo = AppModel.Instance.items_library[AppConfig.BOOST_DECK_JOKER];
       if ((double) PlayerModel.Instance.player.cash >= (double) itemVo.price)
       {
-        if ((UnityEngine.Object) this._remote_manager == (UnityEngine.Object) null)
+        if (this._remote_manager == null)
         {
           this._remote_manager = this.gameObject.GetComponent<RemoteManager>();
           this._remote_manager.AddHeader("Content-Type", "application/x-amf");
@@ -125,20 +125,20 @@ public class JokerContainer : MonoBehaviour
   private void JokerHold(ClickSenderEvent cse)
   {
     this.RemoveAllTooltips();
-    string type = "cash";
-    string value = string.Empty;
+    string iconType = "cash";
+    string price = string.Empty;
     float outOffsetX = 0.0f;
     float outOffsetY = 60f;
     ItemVO itemVo = AppModel.Instance.items_library[AppConfig.BOOST_DECK_JOKER];
-    value = itemVo.price.ToString();
-    string text1 = TextUtil.Instance.GetText("booster_deck_joker");
-    string text2 = TextUtil.Instance.GetText("info_deck_joker");
-    GameObject child = this.tooltip_pf;
+    price = itemVo.price.ToString();
+    string title = TextUtil.Instance.GetText("booster_deck_joker");
+    string description = TextUtil.Instance.GetText("info_deck_joker");
+    GameObject tooltipPrefab = this.tooltip_pf;
     if (Screen.height < 768)
-      child = this.tooltip_phones_pf;
-    GameObject gameObject = NGUITools.AddChild(cse.clicked_game_object.transform.parent.gameObject, child);
-    gameObject.GetComponent<TooltipManager>().Init(cse.clicked_game_object.transform, text1, type, value, text2, outOffsetX, outOffsetY);
-    this.openedTooltips.Add(gameObject);
+      tooltipPrefab = this.tooltip_phones_pf;
+    GameObject tooltip = NGUITools.AddChild(cse.clicked_game_object.transform.parent.gameObject, tooltipPrefab);
+    tooltip.GetComponent<TooltipManager>().Init(cse.clicked_game_object.transform, title, iconType, price, description, outOffsetX, outOffsetY);
+    this.openedTooltips.Add(tooltip);
   }
 
   private void RemoveAllTooltips()
@@ -146,7 +146,7 @@ public class JokerContainer : MonoBehaviour
     if (this.openedTooltips != null && this.openedTooltips.Count > 0)
     {
       for (int index = 0; index < this.openedTooltips.Count; ++index)
-        UnityEngine.Object.Destroy((UnityEngine.Object) this.openedTooltips[index]);
+        UnityEngine.Object.Destroy(this.openedTooltips[index]);
     }
     this.openedTooltips = new List<GameObject>();
   }

@@ -2,13 +2,13 @@ using UnityEngine;
 
 public class LevelScore : MonoBehaviour
 {
-  public GameObject l0_txt;
-  private UILabel _l0_txt;
+  public GameObject score_txt;
+  private UILabel _score_txt;
 
   private void Start()
   {
-    this._l0_txt = this.l0_txt.GetComponent<UILabel>();
-    this._l0_txt.text = "0";
+    this._score_txt = this.score_txt.GetComponent<UILabel>();
+    this._score_txt.text = "0";
   }
 
   private void Update()
@@ -17,6 +17,6 @@ public class LevelScore : MonoBehaviour
 
   public void UpdateScore(string s)
   {
-    this._l0_txt.text = s;
+    this._score_txt.text = s;
   }
 }

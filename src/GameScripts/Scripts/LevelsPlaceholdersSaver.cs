@@ -4,91 +4,85 @@ using UnityEngine;
 
 public class LevelsPlaceholdersSaver : MonoBehaviour
 {
-  public LevelsPlaceholdersSaver()
-  {
-  }
   public void SaveLevels()
   {
-    GameObject gameObject = GameObject.Find("Levels Container");
-    if ((UnityEngine.Object) gameObject == (UnityEngine.Object) null)
+    GameObject container = GameObject.Find("Levels Container");
+    if (container == null)
     {
-      Debug.LogError((object) "Cannot find container");
+      Debug.LogError("Cannot find container");
     }
     else
     {
       JSONObject entries = new JSONObject(JSONObject.Type.ARRAY);
-      LevelPlaceholder[] componentsInChildren = gameObject.GetComponentsInChildren<LevelPlaceholder>();
+      LevelPlaceholder[] placeholders = container.GetComponentsInChildren<LevelPlaceholder>();
       int number = 1;
-      foreach (LevelPlaceholder levelPlaceholder in componentsInChildren)
+      foreach (LevelPlaceholder levelPlaceholder in placeholders)
       {
         JSONObject entry = new JSONObject(JSONObject.Type.OBJECT);
         entry.AddField("num", number);
-        entry.AddField("x", Mathf.RoundToInt(((Component) levelPlaceholder).gameObject.transform.localPosition.x));
-        entry.AddField("y", Mathf.RoundToInt(((Component) levelPlaceholder).gameObject.transform.localPosition.y));
+        entry.AddField("x", Mathf.RoundToInt(levelPlaceholder.gameObject.transform.localPosition.x));
+        entry.AddField("y", Mathf.RoundToInt(levelPlaceholder.gameObject.transform.localPosition.y));
         entries.Add(entry);
         ++number;
       }
       JSONObject root = new JSONObject(JSONObject.Type.OBJECT);
       root.AddField("levels", entries);
-      string persistentDataPath = Application.persistentDataPath;
-      string path = Path.Combine(persistentDataPath, "levels.txt");
+      string path = Path.Combine(Application.persistentDataPath, "levels.txt");
       File.WriteAllText(path, root.print());
     }
   }
   public void SaveGates()
   {
-    GameObject gameObject = GameObject.Find("Gates Container");
-    if ((UnityEngine.Object) gameObject == (UnityEngine.Object) null)
+    GameObject container = GameObject.Find("Gates Container");
+    if (container == null)
     {
-      Debug.LogError((object) "Cannot find container");
+      Debug.LogError("Cannot find container");
     }
     else
     {
       JSONObject entries = new JSONObject(JSONObject.Type.ARRAY);
-      Gate[] componentsInChildren = gameObject.GetComponentsInChildren<Gate>();
+      Gate[] gates = container.GetComponentsInChildren<Gate>();
       int number = 1;
-      foreach (Gate gate in componentsInChildren)
+      foreach (Gate gate in gates)
       {
         JSONObject entry = new JSONObject(JSONObject.Type.OBJECT);
         entry.AddField("num", number);
-        entry.AddField("x", Mathf.RoundToInt(((Component) gate).gameObject.transform.localPosition.x));
-        entry.AddField("y", Mathf.RoundToInt(((Component) gate).gameObject.transform.localPosition.y));
+        entry.AddField("x", Mathf.RoundToInt(gate.gameObject.transform.localPosition.x));
+        entry.AddField("y", Mathf.RoundToInt(gate.gameObject.transform.localPosition.y));
         entry.AddField("sprite", gate.gate.GetComponent<UISprite>().spriteName);
         entries.Add(entry);
         ++number;
       }
       JSONObject root = new JSONObject(JSONObject.Type.OBJECT);
       root.AddField("gates", entries);
-      string persistentDataPath = Application.persistentDataPath;
-      string path = Path.Combine(persistentDataPath, "gates.txt");
+      string path = Path.Combine(Application.persistentDataPath, "gates.txt");
       File.WriteAllText(path, root.print());
     }
   }
   public void SaveChests()
   {
-    GameObject gameObject = GameObject.Find("Chests Container");
-    if ((UnityEngine.Object) gameObject == (UnityEngine.Object) null)
+    GameObject container = GameObject.Find("Chests Container");
+    if (container == null)
     {
-      Debug.LogError((object) "Cannot find container");
+      Debug.LogError("Cannot find container");
     }
     else
     {
       JSONObject entries = new JSONObject(JSONObject.Type.ARRAY);
-      Chest[] componentsInChildren = gameObject.GetComponentsInChildren<Chest>();
+      Chest[] chests = container.GetComponentsInChildren<Chest>();
       int number = 1;
-      foreach (Chest chest in componentsInChildren)
+      foreach (Chest chest in chests)
       {
         JSONObject entry = new JSONObject(JSONObject.Type.OBJECT);
         entry.AddField("num", number);
-        entry.AddField("x", Mathf.RoundToInt(((Component) chest).gameObject.transform.localPosition.x));
-        entry.AddField("y", Mathf.RoundToInt(((Component) chest).gameObject.transform.localPosition.y));
+        entry.AddField("x", Mathf.RoundToInt(chest.gameObject.transform.localPosition.x));
+        entry.AddField("y", Mathf.RoundToInt(chest.gameObject.transform.localPosition.y));
         entries.Add(entry);
         ++number;
       }
       JSONObject root = new JSONObject(JSONObject.Type.OBJECT);
       root.AddField("chests", entries);
-      string persistentDataPath = Application.persistentDataPath;
-      string path = Path.Combine(persistentDataPath, "chests.txt");
+      string path = Path.Combine(Application.persistentDataPath, "chests.txt");
       File.WriteAllText(path, root.print());
     }
   }

@@ -12,7 +12,7 @@ public class SaveUserProgressCommand
   private int highscore;
   private RemoteManager _remote_manager;
 
-  public event SaveUserProgressCommand.SendEvent OnResponse;
+  public event SendEvent OnResponse;
 
   public SaveUserProgressCommand()
   {
@@ -56,11 +56,11 @@ public class SaveUserProgressCommand
       {
         for (int index = 0; index < AppConfig.Instance.TREASURES.Count; ++index)
         {
-          TreasureVO tVO = AppConfig.Instance.TREASURES[index];
-          if (tVO.id >= PlayerModel.Instance.player.treasures && (totalStars == tVO.stars || overallStars < tVO.stars && totalStars > tVO.stars))
+          TreasureVO treasure = AppConfig.Instance.TREASURES[index];
+          if (treasure.id >= PlayerModel.Instance.player.treasures && (totalStars == treasure.stars || overallStars < treasure.stars && totalStars > treasure.stars))
           {
-            PlayerModel.Instance.player.coins_difference += (float) tVO.coins;
-            PlayerModel.Instance.player.cash_difference += (float) tVO.cash;
+            PlayerModel.Instance.player.coins_difference += treasure.coins;
+            PlayerModel.Instance.player.cash_difference += treasure.cash;
             LevelModel.Instance.is_treasure_won = true;
             ++PlayerModel.Instance.player.treasures;
             ++PlayerModel.Instance.player.treasures_added;
@@ -70,23 +70,23 @@ public class SaveUserProgressCommand
       }
       PlayerModel.Instance.player.overall_score = overallScore;
     }
-    Amf.Amf3Array amf3Array = new Amf.Amf3Array();
-    amf3Array.DenseArray.Add((object) PlayerModel.Instance.player.current_level);
-    amf3Array.DenseArray.Add((object) LevelModel.Instance.score);
-    amf3Array.DenseArray.Add((object) LevelModel.Instance.stars);
-    amf3Array.DenseArray.Add((object) PlayerModel.Instance.player.coins_difference);
-    amf3Array.DenseArray.Add((object) PlayerModel.Instance.player.cash_difference);
-    amf3Array.DenseArray.Add((object) PlayerModel.Instance.player.treasures_added);
+    Amf.Amf3Array parameters = new Amf.Amf3Array();
+    parameters.DenseArray.Add(PlayerModel.Instance.player.current_level);
+    parameters.DenseArray.Add(LevelModel.Instance.score);
+    parameters.DenseArray.Add(LevelModel.Instance.stars);
+    parameters.DenseArray.Add(PlayerModel.Instance.player.coins_difference);
+    parameters.DenseArray.Add(PlayerModel.Instance.player.cash_difference);
+    parameters.DenseArray.Add(PlayerModel.Instance.player.treasures_added);
     Amf.Amf3Array wildCards = new Amf.Amf3Array();
     if (this.levelSuccess)
     {
       for (int index = 0; index < LevelModel.Instance.wc_to_save.Count; ++index)
-        wildCards.AssociativeArray.Add(LevelModel.Instance.wc_to_save[index], (object) 1);
+        wildCards.AssociativeArray.Add(LevelModel.Instance.wc_to_save[index], 1);
     }
-    amf3Array.DenseArray.Add((object) wildCards);
-    AMFRequest request = new AMFRequest(AppConfig.Instance.USER_SERVICE, AppConfig.Instance.SAVE_USER_DATA_METHOD, amf3Array);
-    request.successHandler += new OnResponseDelegate(this.OnSuccess);
-    request.failHandler += new OnResponseDelegate(this.OnFail);
+    parameters.DenseArray.Add(wildCards);
+    AMFRequest request = new AMFRequest(AppConfig.Instance.USER_SERVICE, AppConfig.Instance.SAVE_USER_DATA_METHOD, parameters);
+    request.successHandler += this.OnSuccess;
+    request.failHandler += this.OnFail;
     this._remote_manager.Call(request);
     PlayerModel.Instance.player.coins_difference = 0.0f;
     PlayerModel.Instance.player.cash_difference = 0.0f;
@@ -115,8 +115,8 @@ public class SaveUserProgressCommand
     }
     Amf.Amf3Array parameters = new Amf.Amf3Array();
     AMFRequest request = new AMFRequest(AppConfig.Instance.LIVE_SERVICE, AppConfig.Instance.GET_LIVES_METHOD, parameters);
-    request.successHandler += new OnResponseDelegate(this.OnGetLivesSuccess);
-    request.failHandler += new OnResponseDelegate(this.OnFail);
+    request.successHandler += this.OnGetLivesSuccess;
+    request.failHandler += this.OnFail;
     this._remote_manager.Call(request);
   }
 
@@ -130,8 +130,8 @@ public class SaveUserProgressCommand
       PlayerModel.Instance.player.life_slots = (int) Amf.Resolver.Resolve(source, "lifeSlots");
       if (PlayerModel.Instance.player.lives < PlayerModel.Instance.player.life_slots)
       {
-        double elapsed = ((double) Amf.Resolver.Resolve(source, "lives") - (double) (int) wholeLives) * (double) AppConfig.Instance.LIFE_REFILL_TIME;
-        double remaining = (double) AppConfig.Instance.LIFE_REFILL_TIME - elapsed;
+        double elapsed = ((double) Amf.Resolver.Resolve(source, "lives") - (double) (int) wholeLives) * AppConfig.Instance.LIFE_REFILL_TIME;
+        double remaining = AppConfig.Instance.LIFE_REFILL_TIME - elapsed;
         double roundedRemaining = Math.Round(remaining);
         double refillAt = ChronoModel.Instance.current_time + roundedRemaining;
         ChronoModel.Instance.life_refill_time = (int) refillAt;
@@ -141,7 +141,7 @@ public class SaveUserProgressCommand
     }
     if (this.OnResponse == null)
       return;
-    this.OnResponse((GameEventArgs) null);
+    this.OnResponse(null);
   }
 
   private void OnFail(object data)

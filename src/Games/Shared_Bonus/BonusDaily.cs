@@ -23,7 +23,7 @@ public class BonusDaily : MonoBehaviour {
 	private PopUpsControllerBase _pop_ups_controller;
 	private UILabel _label_txt;
 	private int _consecutive_days;
-	private GameObject[] _slotes;
+	private GameObject[] _slots;
 	private int _total_cash = 0;
 	private int _total_coins = 0;
 	
@@ -32,7 +32,7 @@ public class BonusDaily : MonoBehaviour {
 	void Start()
 	{
 		_label_txt = label_txt_go.GetComponent<UILabel>();
-		_slotes = new GameObject[] { slot_1_go, slot_2_go, slot_3_go, slot_4_go, slot_5_go };
+		_slots = new GameObject[] { slot_1_go, slot_2_go, slot_3_go, slot_4_go, slot_5_go };
 		
 		ClickSender _close_btn_click_sender = close_btn_go.GetComponent <ClickSender>();
 		_close_btn_click_sender.MouseClick += CollectAndClose;
@@ -44,12 +44,12 @@ public class BonusDaily : MonoBehaviour {
 		_label_txt.MakePixelPerfect ();
 		_collect_btn_click_sender.SetLabel(TextUtil.Instance.GetText ("btn_collectBonus"), string.Empty);
 		
-		UILabel _daily_bonus_label = daily_bonus_txt_go.GetComponent<UILabel>();
-		_daily_bonus_label.text = TextUtil.Instance.GetText ("text_dailyBonus");
-		_daily_bonus_label.MakePixelPerfect ();
+		UILabel _label = daily_bonus_txt_go.GetComponent<UILabel>();
+		_label.text = TextUtil.Instance.GetText ("text_dailyBonus");
+		_label.MakePixelPerfect ();
 		
-		_daily_bonus_label = daily_amount_txt_go.GetComponent<UILabel>();
-		_daily_bonus_label.text = AppConfig.Instance.DAILY_BONUS.ToString();
+		_label = daily_amount_txt_go.GetComponent<UILabel>();
+		_label.text = AppConfig.Instance.DAILY_BONUS.ToString();
 		
 		_consecutive_days = AppModel.Instance.consecutive_days;
 		if(_consecutive_days >= 5) {
@@ -58,24 +58,24 @@ public class BonusDaily : MonoBehaviour {
 		}
 		
 		for(int i=1;i<6;i++) {
-			DailyBonusSlot _tmp_slot = _slotes[i-1].GetComponent<DailyBonusSlot>();
-			_daily_bonus_label = _tmp_slot.label_3_txt_go.GetComponent<UILabel>();			
-			_daily_bonus_label.text = string.Empty + (AppConfig.Instance.DAY_COINS_BONUS * i);
+			DailyBonusSlot _slot = _slots[i-1].GetComponent<DailyBonusSlot>();
+			_label = _slot.label_3_txt_go.GetComponent<UILabel>();			
+			_label.text = string.Empty + (AppConfig.Instance.DAY_COINS_BONUS * i);
 			if(i > _consecutive_days) {
-				_tmp_slot.GrayMe(true);
+				_slot.GrayMe(true);
 			} else {
-				_tmp_slot.GrayMe(false);
+				_slot.GrayMe(false);
 				_total_coins +=  (AppConfig.Instance.DAY_COINS_BONUS * i);
 			}
 		}
 		
-		DoubleDailyBonus _d_d_bonus = doub_daily_go.GetComponent<DoubleDailyBonus>();
+		DoubleDailyBonus _double_bonus = doub_daily_go.GetComponent<DoubleDailyBonus>();
 		if(AppModel.Instance.items_library[AppConfig.Instance.BOOSTER_COINS].quantity > 0) {
-			_d_d_bonus.Owned();
+			_double_bonus.Owned();
 			_total_coins += AppConfig.Instance.POWERUP_BONUS;
 		} else {
-			_d_d_bonus.NotOwned();
-			ClickSender _buy_btn_cs = _d_d_bonus.buy_btn_go.GetComponent<ClickSender>();
+			_double_bonus.NotOwned();
+			ClickSender _buy_btn_cs = _double_bonus.buy_btn_go.GetComponent<ClickSender>();
 			_buy_btn_cs.click_sender_event.id = AppConfig.Instance.BOOSTER_COINS;
 			_buy_btn_cs.click_sender_event.panel_id = "permanent_booster";
 			_buy_btn_cs.MouseClick += OnBuy;
@@ -98,12 +98,12 @@ public class BonusDaily : MonoBehaviour {
 	IEnumerator ShowIE() {
 		transform.localPosition = new Vector3(Screen.width*0.5f*AppConfig.Instance.pixelSize, 0, -15);
 		yield return new WaitForEndOfFrame();
-		Hashtable settings2 = new Hashtable();
-		settings2.Add("position", new Vector3(0, 0, -15F));
-		settings2.Add("islocal", true);
-		settings2.Add("time", 0.3F);
-		settings2.Add("easetype", iTween.EaseType.linear);
-            iTween.MoveTo(gameObject, settings2);
+		Hashtable settings = new Hashtable();
+		settings.Add("position", new Vector3(0, 0, -15F));
+		settings.Add("islocal", true);
+		settings.Add("time", 0.3F);
+		settings.Add("easetype", iTween.EaseType.linear);
+            iTween.MoveTo(gameObject, settings);
 		UILabel ui_label = daily_bonus_txt_go.GetComponent<UILabel>();
 		ui_label.MakePixelPerfect ();
 	}
@@ -142,9 +142,9 @@ public class BonusDaily : MonoBehaviour {
 	}
 	
 	void Update() {
-		DoubleDailyBonus _d_d_bonus = doub_daily_go.GetComponent<DoubleDailyBonus>();
-		if(AppModel.Instance.items_library[AppConfig.Instance.BOOSTER_COINS].quantity > 0 && !_d_d_bonus.owned) {
-			_d_d_bonus.Owned();
+		DoubleDailyBonus _double_bonus = doub_daily_go.GetComponent<DoubleDailyBonus>();
+		if(AppModel.Instance.items_library[AppConfig.Instance.BOOSTER_COINS].quantity > 0 && !_double_bonus.owned) {
+			_double_bonus.Owned();
 			_total_coins += AppConfig.Instance.POWERUP_BONUS;
 			AddCashCoins(0, AppConfig.Instance.POWERUP_BONUS);
 			ClickSender _collect_btn_click_sender = collect_btn_go.GetComponent<ClickSender>();

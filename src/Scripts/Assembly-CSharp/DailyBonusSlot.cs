@@ -30,19 +30,19 @@ public class DailyBonusSlot : MonoBehaviour
 		label_1_txt_go.transform.localScale = new Vector3(40f, 40f, 1f) * AppConfig.Instance.dialogsMulty;
 	}
 
-	public void GrayMe(bool b)
+	public void GrayMe(bool gray)
 	{
-		UIPanel component = base.gameObject.GetComponent<UIPanel>();
-		if (b)
+		UIPanel panel = base.gameObject.GetComponent<UIPanel>();
+		if (gray)
 		{
-			component.alpha = 0.5f;
+			panel.alpha = 0.5f;
 			border.spriteName = "pre_level_img_bg";
 			back.spriteName = "gift_slot_bg";
 			coin.color = Color.gray;
 		}
 		else
 		{
-			component.alpha = 1f;
+			panel.alpha = 1f;
 			border.spriteName = "pre_level_img_bg_cyan";
 			back.spriteName = "gift_slot_bg_cyan";
 			coin.color = Color.white;

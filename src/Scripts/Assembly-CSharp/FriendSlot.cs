@@ -3,9 +3,9 @@ using UnityEngine;
 
 public class FriendSlot : MonoBehaviour
 {
-	public UISprite heart_go;
+	public UISprite heart;
 
-	public UISprite plus_go;
+	public UISprite plus;
 
 	public GameObject number_txt_go;
 
@@ -66,7 +66,7 @@ public class FriendSlot : MonoBehaviour
 			number_holder.transform.localScale = new Vector3(26f, 26f, 1f) * AppConfig.Instance.dialogsMulty;
 		}
 		yield return new WaitForEndOfFrame();
-		avatar.transform.localScale = new Vector3((float)avatarSize * AppConfig.Instance.dialogsMulty, (float)avatarSize * AppConfig.Instance.dialogsMulty, 1f);
+		avatar.transform.localScale = new Vector3(avatarSize * AppConfig.Instance.dialogsMulty, avatarSize * AppConfig.Instance.dialogsMulty, 1f);
 		avatar.enabled = true;
 		if (panelController != null)
 		{
@@ -77,19 +77,19 @@ public class FriendSlot : MonoBehaviour
 	public void InviteMode(UserVO friend, int number)
 	{
 		_friend = friend;
-		ClickSender component = base.gameObject.GetComponent<ClickSender>();
-		component.is_locked = false;
-		component.MouseClick -= SendLife;
-		component.MouseClick -= InviteFriend;
-		component.MouseClick += InviteFriend;
-		UILabel component2 = up_txt_go.GetComponent<UILabel>();
-		component2.text = TextUtil.Instance.GetText("text_invite");
-		component2 = number_txt_go.GetComponent<UILabel>();
-		component2.text = string.Empty + (number + 1);
-		component2 = down_txt_go.GetComponent<UILabel>();
-		component2.text = friend.FirstName();
-		heart_go.enabled = false;
-		plus_go.enabled = true;
+		ClickSender clickSender = base.gameObject.GetComponent<ClickSender>();
+		clickSender.is_locked = false;
+		clickSender.MouseClick -= SendLife;
+		clickSender.MouseClick -= InviteFriend;
+		clickSender.MouseClick += InviteFriend;
+		UILabel label = up_txt_go.GetComponent<UILabel>();
+		label.text = TextUtil.Instance.GetText("text_invite");
+		label = number_txt_go.GetComponent<UILabel>();
+		label.text = string.Empty + (number + 1);
+		label = down_txt_go.GetComponent<UILabel>();
+		label.text = friend.FirstName();
+		heart.enabled = false;
+		plus.enabled = true;
 		_imageURL = friend.photo_Path;
 		ShowPhoto(true);
 	}
@@ -97,34 +97,34 @@ public class FriendSlot : MonoBehaviour
 	public void FriendMode(UserVO friend, int number)
 	{
 		_friend = friend;
-		ClickSender component = base.gameObject.GetComponent<ClickSender>();
-		component.is_locked = false;
-		component.MouseClick -= InviteFriend;
-		component.MouseClick -= SendLife;
-		component.MouseClick += SendLife;
-		UILabel component2 = up_txt_go.GetComponent<UILabel>();
-		component2.text = friend.FirstName();
-		component2 = number_txt_go.GetComponent<UILabel>();
-		component2.text = string.Empty + (number + 1);
-		component2 = down_txt_go.GetComponent<UILabel>();
+		ClickSender clickSender = base.gameObject.GetComponent<ClickSender>();
+		clickSender.is_locked = false;
+		clickSender.MouseClick -= InviteFriend;
+		clickSender.MouseClick -= SendLife;
+		clickSender.MouseClick += SendLife;
+		UILabel label = up_txt_go.GetComponent<UILabel>();
+		label.text = friend.FirstName();
+		label = number_txt_go.GetComponent<UILabel>();
+		label.text = string.Empty + (number + 1);
+		label = down_txt_go.GetComponent<UILabel>();
 		if (friend.hi_scores.ContainsKey(LevelModel.Instance.current_level - 1))
 		{
-			component2.text = string.Empty + friend.hi_scores[LevelModel.Instance.current_level - 1];
+			label.text = string.Empty + friend.hi_scores[LevelModel.Instance.current_level - 1];
 		}
 		else
 		{
-			component2.text = "0";
+			label.text = "0";
 		}
 		if (AppConfig.Instance.GIFT_LIFE_ALLOWED)
 		{
-			heart_go.enabled = true;
+			heart.enabled = true;
 		}
 		else
 		{
-			heart_go.enabled = false;
-			component.gameObject.GetComponent<BoxCollider>().enabled = false;
+			heart.enabled = false;
+			clickSender.gameObject.GetComponent<BoxCollider>().enabled = false;
 		}
-		plus_go.enabled = false;
+		plus.enabled = false;
 		_imageURL = friend.photo_Path;
 		ShowPhoto(true);
 	}
@@ -132,57 +132,57 @@ public class FriendSlot : MonoBehaviour
 	public void PlayerMode(UserVO friend, int number)
 	{
 		_friend = friend;
-		ClickSender component = base.gameObject.GetComponent<ClickSender>();
-		component.is_locked = true;
-		UILabel component2 = up_txt_go.GetComponent<UILabel>();
+		ClickSender clickSender = base.gameObject.GetComponent<ClickSender>();
+		clickSender.is_locked = true;
+		UILabel label = up_txt_go.GetComponent<UILabel>();
 		if (friend.FirstName().Length > 0)
 		{
-			component2.text = friend.FirstName();
+			label.text = friend.FirstName();
 		}
 		else
 		{
-			component2.text = TextUtil.Instance.GetText("Prelevel.Guest");
+			label.text = TextUtil.Instance.GetText("Prelevel.Guest");
 		}
-		component2 = number_txt_go.GetComponent<UILabel>();
-		component2.text = string.Empty + (number + 1);
-		component2 = down_txt_go.GetComponent<UILabel>();
+		label = number_txt_go.GetComponent<UILabel>();
+		label.text = string.Empty + (number + 1);
+		label = down_txt_go.GetComponent<UILabel>();
 		if (friend.hi_scores.ContainsKey(LevelModel.Instance.current_level - 1))
 		{
-			component2.text = string.Empty + friend.hi_scores[LevelModel.Instance.current_level - 1];
+			label.text = string.Empty + friend.hi_scores[LevelModel.Instance.current_level - 1];
 		}
 		else
 		{
-			component2.text = "0";
+			label.text = "0";
 		}
-		heart_go.enabled = false;
-		plus_go.enabled = false;
+		heart.enabled = false;
+		plus.enabled = false;
 		_imageURL = friend.photo_Path;
 		ShowPhoto(true);
 	}
 
 	public void Deactivate(int number)
 	{
-		ClickSender component = base.gameObject.GetComponent<ClickSender>();
-		component.is_locked = true;
-		UILabel component2 = up_txt_go.GetComponent<UILabel>();
-		component2.text = string.Empty;
-		component2 = number_txt_go.GetComponent<UILabel>();
-		component2.text = string.Empty + (number + 1);
-		component2 = down_txt_go.GetComponent<UILabel>();
-		component2.text = string.Empty;
-		heart_go.enabled = false;
-		plus_go.enabled = false;
+		ClickSender clickSender = base.gameObject.GetComponent<ClickSender>();
+		clickSender.is_locked = true;
+		UILabel label = up_txt_go.GetComponent<UILabel>();
+		label.text = string.Empty;
+		label = number_txt_go.GetComponent<UILabel>();
+		label.text = string.Empty + (number + 1);
+		label = down_txt_go.GetComponent<UILabel>();
+		label.text = string.Empty;
+		heart.enabled = false;
+		plus.enabled = false;
 	}
 
-	public void ShowPhoto(bool b)
+	public void ShowPhoto(bool show)
 	{
-		StartCoroutine(ShowPhotoIE(b));
+		StartCoroutine(ShowPhotoIE(show));
 	}
 
-	private IEnumerator ShowPhotoIE(bool b)
+	private IEnumerator ShowPhotoIE(bool show)
 	{
 		yield return new WaitForEndOfFrame();
-		if (b && !string.IsNullOrEmpty(_friend.photo_Path))
+		if (show && !string.IsNullOrEmpty(_friend.photo_Path))
 		{
 			avatar.material = null;
 			avatar.mainTexture = friendTexture;
@@ -196,11 +196,11 @@ public class FriendSlot : MonoBehaviour
 		}
 	}
 
-	private void OnPlayerInitialized(UserVO fr)
+	private void OnPlayerInitialized(UserVO friend)
 	{
-		if ((bool)avatar)
+		if (avatar)
 		{
-			avatar.mainTexture = fr.GetFriendsTexture();
+			avatar.mainTexture = friend.GetFriendsTexture();
 		}
 		if (avatarCallback != null)
 		{
@@ -220,7 +220,7 @@ public class FriendSlot : MonoBehaviour
 		material.name = "ForAvatar";
 		avatar.material = material;
 		avatar.material.mainTexture = _texture;
-		avatar.transform.localScale = new Vector3((float)avatarSize * AppConfig.Instance.dialogsMulty, (float)avatarSize * AppConfig.Instance.dialogsMulty, 1f);
+		avatar.transform.localScale = new Vector3(avatarSize * AppConfig.Instance.dialogsMulty, avatarSize * AppConfig.Instance.dialogsMulty, 1f);
 	}
 
 	private IEnumerator LoadImage()
@@ -254,14 +254,14 @@ public class FriendSlot : MonoBehaviour
 	private void InviteFriend(ClickSenderEvent cse)
 	{
 		FacebookController.Instance.InviteGivenFriend(_friend.user_id);
-		heart_go.enabled = false;
-		plus_go.enabled = false;
+		heart.enabled = false;
+		plus.enabled = false;
 	}
 
 	private void SendLife(ClickSenderEvent cse)
 	{
 		FacebookController.Instance.SendGift(_friend.user_id, AppConfig.Instance.GIFT_LIFE);
-		heart_go.enabled = false;
-		plus_go.enabled = false;
+		heart.enabled = false;
+		plus.enabled = false;
 	}
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 public class Result : MonoBehaviour
 {
 	public GameObject pop_ups_controller_go;
-	public UILabel label_go;
+	public UILabel title_label;
 	public GameObject close_btn, play_btn, invite_all_btn;
 	public UILabel failure_reason, failure_help, success_coins, success_score;
 	public UIPanel successPanel, failPanel;
@@ -28,19 +28,18 @@ public class Result : MonoBehaviour
 
 		_pop_ups_controller = pop_ups_controller_go.GetComponent<PopUpsControllerGame>();
 
-		UILabel l = label_go.GetComponent<UILabel>();
-		l.text = TextUtil.Instance.GetText("text_level") + " " + LevelModel.Instance.current_level;
+		title_label.text = TextUtil.Instance.GetText("text_level") + " " + LevelModel.Instance.current_level;
 
-		ClickSender cs = close_btn.GetComponent<ClickSender>();
-		cs.MouseClick += new ClickSender.SendClick(CloseMe);
+		ClickSender close_cs = close_btn.GetComponent<ClickSender>();
+		close_cs.MouseClick += CloseMe;
 
-		ClickSender cs2 = play_btn.GetComponent<ClickSender>();
-		cs2.MouseClick += new ClickSender.SendClick(Continue);
+		ClickSender play_cs = play_btn.GetComponent<ClickSender>();
+		play_cs.MouseClick += Continue;
 
 		if(invite_all_btn != null) {
-			ClickSender cs3 = invite_all_btn.GetComponent<ClickSender>();
-			cs3.SetLabel(TextUtil.Instance.GetText("btn_inviteAll"));
-			cs3.MouseClick += InviteAll;
+			ClickSender invite_all_cs = invite_all_btn.GetComponent<ClickSender>();
+			invite_all_cs.SetLabel(TextUtil.Instance.GetText("btn_inviteAll"));
+			invite_all_cs.MouseClick += InviteAll;
 			Debug.Log("InviteAll bind");
 		}
 
@@ -65,11 +64,11 @@ public class Result : MonoBehaviour
 
 			stars = PlayerModel.Instance.player.stars[LevelModel.Instance.level.number - 1];
 
-			int num = LevelModel.Instance.level.number;
+			int level_number = LevelModel.Instance.level.number;
 			statsStars = "one_star";
 			if (stars == 2) statsStars = "two_stars";
 			if (stars == 3) statsStars = "three_stars";
-			AppModel.Instance.SendStats_post_stars_num(statsStars, num);
+			AppModel.Instance.SendStats_post_stars_num(statsStars, level_number);
 
 			if (stars > 0) {
 				NGUITools.SetActive(star_1_go, true);
@@ -105,17 +104,17 @@ public class Result : MonoBehaviour
 				photo.enabled = true;
 			}
 			string score_str = LevelModel.Instance.score.ToString();
-			for(int dif = score_str.Length - 3; dif > 0; dif -= 3) {
-				score_str = score_str.Substring(0, dif) + "," + score_str.Substring(dif);
+			for(int comma_index = score_str.Length - 3; comma_index > 0; comma_index -= 3) {
+				score_str = score_str.Substring(0, comma_index) + "," + score_str.Substring(comma_index);
 			}
 			score_value.text = score_str;
 			coins_value.text = LevelModel.Instance.gold_won.ToString();
 
-			ClickSender cs2 = play_btn.GetComponent<ClickSender>();
+			ClickSender play_cs = play_btn.GetComponent<ClickSender>();
 			if(AppModel.Instance.user_type == "fb")
-				cs2.SetLabel(TextUtil.Instance.GetText("btn_share"));
+				play_cs.SetLabel(TextUtil.Instance.GetText("btn_share"));
 			else
-				cs2.SetLabel(TextUtil.Instance.GetText("btn_continue"));
+				play_cs.SetLabel(TextUtil.Instance.GetText("btn_continue"));
 
 			AppModel.Instance.GetLevelBackgroundIfNeeded(LevelModel.Instance.level.number, 0);
 		}
@@ -139,13 +138,13 @@ public class Result : MonoBehaviour
 			coins_value.text = "0";
 
 			string score_str = LevelModel.Instance.score.ToString();
-			for(int dif = score_str.Length - 3; dif > 0; dif -= 3) {
-				score_str = score_str.Substring(0, dif) + "," + score_str.Substring(dif);
+			for(int comma_index = score_str.Length - 3; comma_index > 0; comma_index -= 3) {
+				score_str = score_str.Substring(0, comma_index) + "," + score_str.Substring(comma_index);
 			}
 			score_value.text = score_str;
-			ClickSender cs2 = play_btn.GetComponent<ClickSender>();
+			ClickSender play_cs = play_btn.GetComponent<ClickSender>();
 
-			cs2.SetLabel(TextUtil.Instance.GetText("btn_finish"));
+			play_cs.SetLabel(TextUtil.Instance.GetText("btn_finish"));
 		}
 
 		string[] lost_reasons = new string[9] {"no_goal", "no_card_deck", "no_time", "no_card_left", "no_streak", "no_joker", "no_points", "no_card_table", "no_star"};
@@ -232,19 +231,19 @@ public class Result : MonoBehaviour
 
 
 
-		float multy = 1;
-		if(LevelModel.Instance.level.tasks.Count > 2) multy = 0.9f;
-		if(LevelModel.Instance.level.tasks.Count > 3) multy = 0.75f;
-		if(multy < 1 && characterBase != null && characterTop != null) {
-			characterTop.transform.localScale *= multy;
-			characterBase.transform.localScale *= multy;
+		float character_scale = 1;
+		if(LevelModel.Instance.level.tasks.Count > 2) character_scale = 0.9f;
+		if(LevelModel.Instance.level.tasks.Count > 3) character_scale = 0.75f;
+		if(character_scale < 1 && characterBase != null && characterTop != null) {
+			characterTop.transform.localScale *= character_scale;
+			characterBase.transform.localScale *= character_scale;
 		}
 
 
 		if (LevelModel.Instance.level.tasks.Count > 3 && resultsBlock != null) {
 			resultsBlock.transform.localPosition -= new Vector3(0, 17, 0) * AppConfig.Instance.dialogsMulty;
-			ClickSender cs3 = play_btn.GetComponent<ClickSender>();
-			cs3.colliding_sprite.transform.localScale -= new Vector3(0, 20, 0) * AppConfig.Instance.dialogsMulty;
+			ClickSender play_cs = play_btn.GetComponent<ClickSender>();
+			play_cs.colliding_sprite.transform.localScale -= new Vector3(0, 20, 0) * AppConfig.Instance.dialogsMulty;
 		}
 
 		StartCoroutine(ShowAdsAfterTime(1f));
@@ -329,15 +328,15 @@ public class Result : MonoBehaviour
 		star_go.transform.localScale = star_scale;
 		Vector3 new_scale = _star_scale * 1.4f;
 		TweenScale tween = TweenScale.Begin(star_go, 0.4f, new_scale);
-		tween.onFinished += AnimateStarStep2;
+		tween.onFinished += ScaleStarBack;
 		tween.delay = delay;
 	}
 
-	void AnimateStarStep2(UITweener ui_tween)
+	void ScaleStarBack(UITweener ui_tween)
 	{
 		if (ui_tween != null)
 		{
-			ui_tween.onFinished -= AnimateStarStep2;
+			ui_tween.onFinished -= ScaleStarBack;
 			TweenScale tween = TweenScale.Begin(ui_tween.gameObject, 0.2f, _star_scale);
 			tween.delay = 0f;
 		}
@@ -377,17 +376,17 @@ public class Result : MonoBehaviour
 		if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click"));
 
 
-		bool advELesaup = LevelModel.Instance.has_advanced_level;
+		bool has_advanced_level = LevelModel.Instance.has_advanced_level;
 		int player_max_level = PlayerModel.Instance.player.max_level;
 		
 		if(PlayerModel.Instance.friends != null)
-		foreach (System.Collections.Generic.KeyValuePair<string, UserVO> fr in PlayerModel.Instance.friends) {
-			if(advELesaup && player_max_level == fr.Value.max_level + 1) {
-				ClickSenderEvent evnt = new ClickSenderEvent();
-				evnt.panel_id = "friendpassed";
-				evnt.clicked_game_object = this.gameObject;
-				passedFriend = fr.Value;
-				_pop_ups_controller.ShowPanel(evnt);
+		foreach (KeyValuePair<string, UserVO> friend in PlayerModel.Instance.friends) {
+			if(has_advanced_level && player_max_level == friend.Value.max_level + 1) {
+				ClickSenderEvent passed_event = new ClickSenderEvent();
+				passed_event.panel_id = "friendpassed";
+				passed_event.clicked_game_object = this.gameObject;
+				passedFriend = friend.Value;
+				_pop_ups_controller.ShowPanel(passed_event);
 
 				NGUITools.SetActive(gameObject, false);
 				return;
@@ -401,11 +400,11 @@ public class Result : MonoBehaviour
 	// The promo every PROMO_LEVELS_DELTA tries, else the map; "friendpassed" goes on here too.
 	public void GoOn()
 	{
-		int lv = 0;
+		int levels_tries = 0;
 		if(PlayerPrefs.HasKey("levels_tries")) {
-			lv = PlayerPrefs.GetInt("levels_tries");
+			levels_tries = PlayerPrefs.GetInt("levels_tries");
 		}
-		if(lv > 0 && lv % AppConfig.Instance.PROMO_LEVELS_DELTA == 0) {
+		if(levels_tries > 0 && levels_tries % AppConfig.Instance.PROMO_LEVELS_DELTA == 0) {
 			PlayerPrefs.SetInt("levels_tries", 0);
 			_pop_ups_controller.GoToPromo();
 		} else {

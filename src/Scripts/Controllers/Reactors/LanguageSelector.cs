@@ -27,7 +27,7 @@ public class LanguageSelector : MonoBehaviour {
 	private string[] _langs = new string[11] {"de","el","en","es","fr","it","nb","nl","pt","sv","tr" };
 	private Dictionary<string,GameObject> _current_flags;
 	
-	private float _igrek = 104f;
+	private float _y = 104f;
 	
 	// Use this for initialization
 	void Awake () {
@@ -52,11 +52,11 @@ public class LanguageSelector : MonoBehaviour {
 			NGUITools.SetActive(flag_go,false);
 		}
 		
-		GameObject go = _current_flags[TextUtil.Instance.current_language];
-		NGUITools.SetActive(go,true);
+		GameObject current_flag_go = _current_flags[TextUtil.Instance.current_language];
+		NGUITools.SetActive(current_flag_go,true);
 		
-		ClickSender cs = change_lang_go.GetComponent<ClickSender>();
-		cs.MouseClick += ChangeLanguage;
+		ClickSender change_lang_cs = change_lang_go.GetComponent<ClickSender>();
+		change_lang_cs.MouseClick += ChangeLanguage;
 		
 		LanguagesPanel languages = languages_go.GetComponent<LanguagesPanel>();
 		languages.SendClick += UpdateFlag;
@@ -68,8 +68,8 @@ public class LanguageSelector : MonoBehaviour {
 			GameObject flag_go = kvp.Value;
 			NGUITools.SetActive(flag_go,false);
 		}
-		GameObject go = _current_flags[cse.id];
-		NGUITools.SetActive(go,true);
+		GameObject current_flag_go = _current_flags[cse.id];
+		NGUITools.SetActive(current_flag_go,true);
 	}
 	
 	private void ChangeLanguage (ClickSenderEvent cse) {

@@ -24,7 +24,7 @@ public class LanguagesPanel : MonoBehaviour {
 	private string[] _langs = new string[11] {"de","el","en","es","fr","it","nb","nl","pt","sv","tr" };
 	private Dictionary<string,GameObject> _current_flags;
 	
-	private float _igrek = 104f;
+	private float _y = 104f;
 	
 	// Use this for initialization
 	void Awake () {
@@ -49,8 +49,8 @@ public class LanguagesPanel : MonoBehaviour {
 			cs.click_sender_event.id = kvp.Key;
 			cs.MouseClick += ChangeLanguage;
 			
-			BoxCollider bc = flag_go.GetComponent<BoxCollider>();
-			bc.size = new Vector3(22, 15, 0);
+			BoxCollider flag_collider = flag_go.GetComponent<BoxCollider>();
+			flag_collider.size = new Vector3(22, 15, 0);
 			
 		}
 		
@@ -61,8 +61,8 @@ public class LanguagesPanel : MonoBehaviour {
 	private void ChangeLanguage (ClickSenderEvent cse) {
 		
 		PlayerPrefs.SetString("s_t_lang" + AppConfig.Instance.app_version, cse.id);
-		LanguageSelector ls = language_selector_go.GetComponent<LanguageSelector>();
-		ls.UpdateFlag(cse);
+		LanguageSelector language_selector = language_selector_go.GetComponent<LanguageSelector>();
+		language_selector.UpdateFlag(cse);
 		
 		NGUITools.SetActive(gameObject,false);
 	}

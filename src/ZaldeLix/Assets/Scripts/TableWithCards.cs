@@ -12,10 +12,10 @@ public class TableWithCards : MonoBehaviour {
 		hud_game;
 	
 	public delegate void SendEvent(Card this_card);
-	private SendEvent io = null;
+	private SendEvent _card_selected = null;
 	public event SendEvent CardSelected {
-		add { io += value; }
-		remove { io -= value; }
+		add { _card_selected += value; }
+		remove { _card_selected -= value; }
 	}
 
 	public int min_depth = 0, max_depth;
@@ -63,14 +63,13 @@ public class TableWithCards : MonoBehaviour {
 		_tcc_cs.min_depth = this.min_depth + 1;
 		_tcc_cs.AddCardsBlitz(faces, card_cont_pf);
 		for(int i = 0; i < _cards_quantity; ++i){
-			Card temp_card = _tcc_cs.GetCard(i) as Card;
-			temp_card.table = this;
-			temp_card.MouseClick += SelectedCard;
+			Card card = _tcc_cs.GetCard(i);
+			card.table = this;
+			card.MouseClick += SelectedCard;
 		}
-		HUDGame hg = hud_game.GetComponent<HUDGame>() as HUDGame;
 		max_depth = _tcc_cs.max_depth;
-		_hud_game = hud_game.GetComponent<HUDGame>() as HUDGame;
-		_pop_ups_controller = _hud_game.pop_ups_controller.GetComponent<PopUpsControllerGame>() as PopUpsControllerGame;
+		_hud_game = hud_game.GetComponent<HUDGame>();
+		_pop_ups_controller = _hud_game.pop_ups_controller.GetComponent<PopUpsControllerGame>();
 	}
 
 	public void BuildMePuzzle(string[] faces, TaskInfo task_info, bool wild_cards_on){
@@ -88,14 +87,14 @@ public class TableWithCards : MonoBehaviour {
 
 		_tcc_cs.AddCards(LevelModel.Instance.level.cards, faces, card_cont_pf, wild_cards_on);
 		for(int i = 0; i < _cards_quantity; ++i){
-			Card temp_card = _tcc_cs.GetCard(i) as Card;
-			temp_card.table = this;
-			temp_card.MouseClick += SelectedCard;
+			Card card = _tcc_cs.GetCard(i);
+			card.table = this;
+			card.MouseClick += SelectedCard;
 		}
-		_hud_game = hud_game.GetComponent<HUDGame>() as HUDGame;
+		_hud_game = hud_game.GetComponent<HUDGame>();
 		_hud_game.SetCures(_tcc_cs.cobweb_cards.Count, _tcc_cs.ice_cards.Count, _tcc_cs.infected_cards.Count, _tcc_cs.sand_cards.Count, _tcc_cs.wax_cards.Count, _tcc_cs.wood_cards.Count);
 		
-		_pop_ups_controller = _hud_game.pop_ups_controller.GetComponent<PopUpsControllerGame>() as PopUpsControllerGame;
+		_pop_ups_controller = _hud_game.pop_ups_controller.GetComponent<PopUpsControllerGame>();
 		
 		_active_cobweb_cards_quantity = _tcc_cs.cobweb_cards.Count;
 		_active_ice_cards_quantity = _tcc_cs.ice_cards.Count;
@@ -112,7 +111,6 @@ public class TableWithCards : MonoBehaviour {
 		float invoke_delay = AppConfig.Instance.Start_single_card_animation_duration;
 		if(!_start_animation_finished){
 			float anim_time_one = (AppConfig.Instance.Start_table_animation_duration - AppConfig.Instance.Start_single_card_animation_duration) / (float)_tcc_cs.CardsQuantity();
-			int sif = _tcc_cs.CardsQuantity();
 			for(int i = 0; i < _cards_quantity; ++i){
 				if(i == _cards_quantity - 1){
 					_tcc_cs.GetCard(i).StartAnimation(anim_time_one * i, true);
@@ -229,8 +227,8 @@ public class TableWithCards : MonoBehaviour {
 	}
 
 	void SelectedCard(Card selected_card){
-		if(io != null){
-			io(selected_card);
+		if(_card_selected != null){
+			_card_selected(selected_card);
 		}
 	}
 	
@@ -241,8 +239,8 @@ public class TableWithCards : MonoBehaviour {
 
 	public void AddCoveringCard(int card_id){
 		Card c = _tcc_cs.GetCard(card_id);
-		int ctu = c.AddCoveringCard();
-		if(ctu > 0){
+		int over_cards = c.AddCoveringCard();
+		if(over_cards > 0){
 			c.ShowFace(false, false);
 		}
 	}
@@ -267,31 +265,31 @@ public class TableWithCards : MonoBehaviour {
 	}
 
 	public int CureWax(){
-		List<int> wax_array = new List<int>();
-		Card c = null, wax_card = null;;
-		int max_depth = -1, array_index = -1;
+		List<int> wax_indices = new List<int>();
+		Card c = null;
+		int top_depth = -1, array_index = -1;
 		for(int i = _tcc_cs.wax_cards.Count - 1; i >= 0 ; --i){
-			c = _tcc_cs.GetCard(_tcc_cs.wax_cards[i]) as Card;
+			c = _tcc_cs.GetCard(_tcc_cs.wax_cards[i]);
 			if(!c.killed){
-				wax_array.Add(i);//index in list
-				if(c.depth > max_depth){
-					max_depth = c.depth;
-					array_index = wax_array.Count - 1;
+				wax_indices.Add(i);//index in list
+				if(c.depth > top_depth){
+					top_depth = c.depth;
+					array_index = wax_indices.Count - 1;
 				}
 			}
 		}
 		if(array_index == -1){
 			return 0;
 		}
-		c = _tcc_cs.GetCard(_tcc_cs.wax_cards[wax_array[array_index]]) as Card;
-		_tcc_cs.wax_cards.RemoveRange(wax_array[array_index], 1);
+		c = _tcc_cs.GetCard(_tcc_cs.wax_cards[wax_indices[array_index]]);
+		_tcc_cs.wax_cards.RemoveRange(wax_indices[array_index], 1);
 		GameObject anim_cont = NGUITools.AddChild(this.gameObject, cure_wax_anim_cont_pf);
 		anim_cont.transform.localScale *= 1.5f;
-		WaxCureAnim anim_cont_cs = anim_cont.GetComponent<WaxCureAnim>() as WaxCureAnim;
+		WaxCureAnim anim_cont_cs = anim_cont.GetComponent<WaxCureAnim>();
 		anim_cont_cs.card_to_cure = c;
-		UISprite wax_sprite = (anim_cont.GetComponent<WaxCureAnim>() as WaxCureAnim).anim.GetComponent<UISprite>() as UISprite;
+		UISprite wax_sprite = anim_cont.GetComponent<WaxCureAnim>().anim.GetComponent<UISprite>();
 		wax_sprite.depth = _tcc_cs.max_depth;
-		TweenPosition tp = anim_cont.GetComponent<TweenPosition>() as TweenPosition;
+		TweenPosition tp = anim_cont.GetComponent<TweenPosition>();
 		if(tp != null){
 			tp.duration = 0.5f;
 			tp.method = UITweener.Method.EaseIn;
@@ -305,7 +303,7 @@ public class TableWithCards : MonoBehaviour {
 		}
 		if(_tcc_cs.wax_cards.Count < 1){
 			for(int i = 0; i < _tcc_cs.CardsQuantity() ; ++i){
-				c = _tcc_cs.GetCard(i) as Card;
+				c = _tcc_cs.GetCard(i);
 				c.TurnWaxCure(false);
 			}
 		}
@@ -339,7 +337,7 @@ public class TableWithCards : MonoBehaviour {
 		List<Card> infected_array = new List<Card>();
 		Card c = null;
 		for(int i = _tcc_cs.infected_cards.Count - 1; i >= 0 ; --i){
-			c = _tcc_cs.GetCard(_tcc_cs.infected_cards[i]) as Card;
+			c = _tcc_cs.GetCard(_tcc_cs.infected_cards[i]);
 			if(!c.killed){
 				infected_array.Add(c);
 			}
@@ -347,7 +345,7 @@ public class TableWithCards : MonoBehaviour {
 		_tcc_cs.infected_cards = new List<int>();
 		GameObject anim_cont = NGUITools.AddChild(this.gameObject, cure_infected_anim_cont_pf);
 		anim_cont.transform.localScale *= 2f;
-		InfectedCureAnim anim_cont_cs = anim_cont.GetComponent<InfectedCureAnim>() as InfectedCureAnim;
+		InfectedCureAnim anim_cont_cs = anim_cont.GetComponent<InfectedCureAnim>();
 		anim_cont_cs.infected_cards = infected_array;
 		
 		anim_cont_cs.sprite.transform.localPosition = new Vector3(-this.gameObject.transform.localPosition.x, -this.gameObject.transform.localPosition.y, -10f);
@@ -355,30 +353,30 @@ public class TableWithCards : MonoBehaviour {
 		Active_infected_cards_quantity = 0;
 		if(_tcc_cs.infected_cards.Count < 1){
 			for(int i = 0; i < _tcc_cs.CardsQuantity() ; ++i){
-				Card c1 = _tcc_cs.GetCard(i) as Card;
+				Card c1 = _tcc_cs.GetCard(i);
 				c1.TurnInfectedCure(false);
 			}
 		}
 	}
 	
 	public int CureInfected(Card clicked_card){
-		List<int> infected_array = new List<int>();
-		Card c = null, wc = null;
+		List<int> infected_indices = new List<int>();
+		Card c = null;
 		for(int i = _tcc_cs.infected_cards.Count - 1; i >= 0 ; --i){
-			c = _tcc_cs.GetCard(_tcc_cs.infected_cards[i]) as Card;
+			c = _tcc_cs.GetCard(_tcc_cs.infected_cards[i]);
 			if(!c.killed){
-				infected_array.Add(i);
+				infected_indices.Add(i);
 			}
 		}
-		c = _tcc_cs.GetCard(_tcc_cs.infected_cards[infected_array[0]]) as Card;
-		_tcc_cs.infected_cards.RemoveRange(infected_array[0], 1);
+		c = _tcc_cs.GetCard(_tcc_cs.infected_cards[infected_indices[0]]);
+		_tcc_cs.infected_cards.RemoveRange(infected_indices[0], 1);
 		if(clicked_card != null){
 			GameObject anim_cont = NGUITools.AddChild(this.gameObject, cure_infected_cont_pf);
-			InfectedCure ic = anim_cont.GetComponent<InfectedCure>() as InfectedCure;
-			ic.card_to_cure = c;
-			UISprite t_anim = ic.infected_cure_pf.GetComponent<UISprite>();
-			t_anim.depth = _tcc_cs.max_depth;
-			TweenPosition tp = anim_cont.GetComponent<TweenPosition>() as TweenPosition;
+			InfectedCure infected_cure = anim_cont.GetComponent<InfectedCure>();
+			infected_cure.card_to_cure = c;
+			UISprite cure_sprite = infected_cure.infected_cure_pf.GetComponent<UISprite>();
+			cure_sprite.depth = _tcc_cs.max_depth;
+			TweenPosition tp = anim_cont.GetComponent<TweenPosition>();
 			if(tp != null){
 				tp.duration = 0.5f;
 				tp.method = UITweener.Method.EaseIn;
@@ -397,7 +395,7 @@ public class TableWithCards : MonoBehaviour {
 		}
 		if(_tcc_cs.infected_cards.Count < 1){
 			for(int i = 0; i < _tcc_cs.CardsQuantity() ; ++i){
-				Card c1 = _tcc_cs.GetCard(i) as Card;
+				Card c1 = _tcc_cs.GetCard(i);
 				c1.TurnInfectedCure(false);
 			}
 		}
@@ -408,8 +406,8 @@ public class TableWithCards : MonoBehaviour {
 		if(tween != null){
 			tween.onFinished -= this.OnFinishedCureInfected;
 			GameObject anim_cont = NGUITools.AddChild(this.gameObject, cure_infected_anim_cont_pf);
-			InfectedCureAnim anim_cont_cs = anim_cont.GetComponent<InfectedCureAnim>() as InfectedCureAnim;
-			anim_cont_cs.card_to_cure = (tween.gameObject.GetComponent<InfectedCure>() as InfectedCure).card_to_cure;
+			InfectedCureAnim anim_cont_cs = anim_cont.GetComponent<InfectedCureAnim>();
+			anim_cont_cs.card_to_cure = tween.gameObject.GetComponent<InfectedCure>().card_to_cure;
 			anim_cont_cs.sprite.transform.localPosition = new Vector3(anim_cont_cs.card_to_cure.iks - 35f * AppConfig.Instance.dialogsMulty, anim_cont_cs.card_to_cure.igrek - 50f * AppConfig.Instance.dialogsMulty, -10f);
 			anim_cont_cs.sprite.depth = _tcc_cs.max_depth;
 			Destroy(tween.gameObject);
@@ -418,7 +416,7 @@ public class TableWithCards : MonoBehaviour {
 
 	public void CureInfectedCardAnim(Card c){
 		GameObject anim_cont = NGUITools.AddChild(this.gameObject, cure_infected_anim_cont_pf);
-		InfectedCureAnim anim_cont_cs = anim_cont.GetComponent<InfectedCureAnim>() as InfectedCureAnim;
+		InfectedCureAnim anim_cont_cs = anim_cont.GetComponent<InfectedCureAnim>();
 		anim_cont_cs.card_to_cure = c;
 		if(_pop_ups_controller.Audio_Source != null){
 			_pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("moss-cure"));
@@ -434,16 +432,16 @@ public class TableWithCards : MonoBehaviour {
 	public void CureSand(Card clicked_card){
 		GameObject anim_cont = NGUITools.AddChild(this.gameObject, cure_sand_cont_pf);
 		anim_cont.transform.localPosition = new Vector3(_cure_center_x, -this.gameObject.transform.localPosition.y, -10f);
-		SandCure sc = anim_cont.GetComponent<SandCure>() as SandCure;
+		SandCure sand_cure = anim_cont.GetComponent<SandCure>();
 		for(int i = 0; i < _tcc_cs.sand_cards.Count; ++i){
-			sc.sand_cards.Add(_tcc_cs.GetCard(_tcc_cs.sand_cards[i]));
+			sand_cure.sand_cards.Add(_tcc_cs.GetCard(_tcc_cs.sand_cards[i]));
 		}
-		UISprite t_anim = sc.sand_cure_pf.GetComponent<UISprite>();
-		t_anim.depth = _tcc_cs.max_depth;
+		UISprite cure_sprite = sand_cure.sand_cure_pf.GetComponent<UISprite>();
+		cure_sprite.depth = _tcc_cs.max_depth;
 
 		anim_cont.transform.localScale = new Vector3(.1f, .1f, 1f);
-		TweenScale tp1 = TweenScale.Begin(anim_cont, 1f, new Vector3(2f, 2f, 2f));
-		TweenPosition tp = anim_cont.GetComponent<TweenPosition>() as TweenPosition;
+		TweenScale.Begin(anim_cont, 1f, new Vector3(2f, 2f, 2f));
+		TweenPosition tp = anim_cont.GetComponent<TweenPosition>();
 		if(tp != null){
 			tp.duration = 1f;
 			tp.method = UITweener.Method.EaseIn;
@@ -459,7 +457,7 @@ public class TableWithCards : MonoBehaviour {
 			_pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("sand-clear"));
 		}
 		for(int i = 0; i < _tcc_cs.CardsQuantity() ; ++i){
-			Card c = _tcc_cs.GetCard(i) as Card;
+			Card c = _tcc_cs.GetCard(i);
 			c.TurnSandCure(false);
 		}
 	}
@@ -470,8 +468,8 @@ public class TableWithCards : MonoBehaviour {
 			GameObject anim_cont = NGUITools.AddChild(this.gameObject, cure_sand_anim_cont_pf);
 			anim_cont.transform.localPosition = new Vector3(_cure_center_x, -this.gameObject.transform.localPosition.y, -10f);
 			anim_cont.transform.localScale = new Vector3(2f, 2f, 2f);
-			SandCureAnim anim_cont_cs = anim_cont.GetComponent<SandCureAnim>() as SandCureAnim;
-			anim_cont_cs.sand_cards = (tween.gameObject.GetComponent<SandCure>() as SandCure).sand_cards;
+			SandCureAnim anim_cont_cs = anim_cont.GetComponent<SandCureAnim>();
+			anim_cont_cs.sand_cards = tween.gameObject.GetComponent<SandCure>().sand_cards;
 			anim_cont_cs.sprite.transform.localPosition = new Vector3(0f, 0f, 0f);
 			anim_cont_cs.sprite.depth = _tcc_cs.max_depth;
 
@@ -489,32 +487,32 @@ public class TableWithCards : MonoBehaviour {
 		if(_active_ice_cards_quantity > 0){
 			GameObject anim_cont = NGUITools.AddChild(this.gameObject, cure_ice_cont_pf);
 			anim_cont.transform.localPosition = new Vector3(_cure_center_x, -this.gameObject.transform.localPosition.y, -10f);
-			IceCure ic = anim_cont.GetComponent<IceCure>() as IceCure;
+			IceCure ice_cure = anim_cont.GetComponent<IceCure>();
 			if(clicked_card == null){
-				ic.final_cure = true;
+				ice_cure.final_cure = true;
 				_active_ice_cards_quantity = 0;
 			}else{
-				ic.final_cure = false;
+				ice_cure.final_cure = false;
 			}
 			for(int i = 0; i < _tcc_cs.ice_cards.Count; ++i){
-				ic.ice_cards.Add(_tcc_cs.GetCard(_tcc_cs.ice_cards[i]));
+				ice_cure.ice_cards.Add(_tcc_cs.GetCard(_tcc_cs.ice_cards[i]));
 			}
-			ic.ice_cure_pf.depth = _tcc_cs.max_depth;
-			TweenScale tp = anim_cont.GetComponent<TweenScale>() as TweenScale;
-			if(tp != null){
-				tp.duration = 1f;
-				tp.method = UITweener.Method.EaseIn;
-				tp.from = new Vector3(.1f, .1f, 1f);
-				tp.to = new Vector3(2f, 2f, 1f);
-				tp.onFinished += this.OnFinishedCureIce;
-				tp.Reset();
-				tp.enabled = true;
+			ice_cure.ice_cure_pf.depth = _tcc_cs.max_depth;
+			TweenScale ts = anim_cont.GetComponent<TweenScale>();
+			if(ts != null){
+				ts.duration = 1f;
+				ts.method = UITweener.Method.EaseIn;
+				ts.from = new Vector3(.1f, .1f, 1f);
+				ts.to = new Vector3(2f, 2f, 1f);
+				ts.onFinished += this.OnFinishedCureIce;
+				ts.Reset();
+				ts.enabled = true;
 			} else{
 				OnFinishedCureIce(null);
 			}
-			if(ic.final_cure){
+			if(ice_cure.final_cure){
 				for(int i = 0; i < _tcc_cs.CardsQuantity() ; ++i){
-					Card c = _tcc_cs.GetCard(i) as Card;
+					Card c = _tcc_cs.GetCard(i);
 					c.TurnIceCure(false);
 				}
 			}
@@ -528,12 +526,12 @@ public class TableWithCards : MonoBehaviour {
 			GameObject anim_cont = NGUITools.AddChild(this.gameObject, cure_ice_anim_cont_pf);
 			anim_cont.transform.localPosition = new Vector3(_cure_center_x, -this.gameObject.transform.localPosition.y, -10f);
 			anim_cont.transform.localScale = new Vector3(2f, 2f, 2f);
-			IceCureAnim anim_cont_cs = anim_cont.GetComponent<IceCureAnim>() as IceCureAnim;
-			anim_cont_cs.final_cure = (tween.gameObject.GetComponent<IceCure>() as IceCure).final_cure;
-			anim_cont_cs.ice_cards = (tween.gameObject.GetComponent<IceCure>() as IceCure).ice_cards;
-			UISprite spr_cont = anim_cont_cs.anim.GetComponent<UISprite>() as UISprite;
-			spr_cont.transform.localPosition = new Vector3(0f, 0f, 0f);
-			spr_cont.depth = _tcc_cs.max_depth;
+			IceCureAnim anim_cont_cs = anim_cont.GetComponent<IceCureAnim>();
+			anim_cont_cs.final_cure = tween.gameObject.GetComponent<IceCure>().final_cure;
+			anim_cont_cs.ice_cards = tween.gameObject.GetComponent<IceCure>().ice_cards;
+			UISprite anim_sprite = anim_cont_cs.anim.GetComponent<UISprite>();
+			anim_sprite.transform.localPosition = new Vector3(0f, 0f, 0f);
+			anim_sprite.depth = _tcc_cs.max_depth;
 
 			Destroy(tween.gameObject);
 			if(_pop_ups_controller.Audio_Source != null){
@@ -561,10 +559,10 @@ public class TableWithCards : MonoBehaviour {
 		GameObject anim_cont = NGUITools.AddChild(this.gameObject, cure_wood_pf);
 		anim_cont.transform.localPosition = new Vector3(_cure_center_x, -this.gameObject.transform.localPosition.y, -10f);
 		anim_cont.transform.localScale *= 2;
-		WoodCureAnim anim_cont_cs = anim_cont.GetComponent<WoodCureAnim>() as WoodCureAnim;
-		UISprite spr_cont = anim_cont_cs.anim.GetComponent<UISprite>() as UISprite;
-		spr_cont.transform.localPosition = new Vector3(0f, 0f, 0f);
-		spr_cont.depth = _tcc_cs.max_depth;
+		WoodCureAnim anim_cont_cs = anim_cont.GetComponent<WoodCureAnim>();
+		UISprite anim_sprite = anim_cont_cs.anim.GetComponent<UISprite>();
+		anim_sprite.transform.localPosition = new Vector3(0f, 0f, 0f);
+		anim_sprite.depth = _tcc_cs.max_depth;
 		for(int i = 0; i < _tcc_cs.wood_cards.Count; ++i){
 			Card c = _tcc_cs.GetCard(_tcc_cs.wood_cards[i]);
 			c.CureAllWood(1.8f);
@@ -584,7 +582,7 @@ public class TableWithCards : MonoBehaviour {
 	public int GetCobwebCardsCount(){
 		int cobwebs_count = 0;
 		for(int i = 0; i < _tcc_cs.CardsQuantity() ; ++i){
-			Card c = _tcc_cs.GetCard(i) as Card;
+			Card c = _tcc_cs.GetCard(i);
 			if(c.Cobweb()){
 				cobwebs_count++;
 			}
@@ -594,7 +592,7 @@ public class TableWithCards : MonoBehaviour {
 
 	public void CureAllCobweb(){
 		for(int i = 0; i < _tcc_cs.CardsQuantity() ; ++i){
-			Card c = _tcc_cs.GetCard(i) as Card;
+			Card c = _tcc_cs.GetCard(i);
 			c.CureCobweb();
 		}
 		_active_cobweb_cards_quantity = 0;
@@ -609,8 +607,8 @@ public class TableWithCards : MonoBehaviour {
 		for(int i = 0; i < cards.Count; ++i){
 			Card c = cards[i];
 			int random_index = Mathf.FloorToInt(UnityEngine.Random.Range(0, cards_props.Count));
-			MainCardProperties cp = cards_props[random_index];
-			c.SetMainProperties(cp);
+			MainCardProperties main_props = cards_props[random_index];
+			c.SetMainProperties(main_props);
 			cards_props.RemoveAt(random_index);
 		}
 	}
@@ -630,13 +628,13 @@ public class TableWithCards : MonoBehaviour {
 		}
 		for(int i = 0; i < quantity; ++i){
 			int random_index = Mathf.FloorToInt(UnityEngine.Random.Range(0, hidden_cards.Count));
-			Card c = hidden_cards[random_index] as Card;
+			Card c = hidden_cards[random_index];
 			GameObject anim_cont = NGUITools.AddChild(this.gameObject, show_cards_pf);
 			start_position.z = -10f;
 			anim_cont.transform.localPosition = start_position;
-			TweenContainer tc = anim_cont.GetComponent<TweenContainer>() as TweenContainer;
-			tc.needed_card = c;
-			tc.needed_bool = true;
+			TweenContainer tween_container = anim_cont.GetComponent<TweenContainer>();
+			tween_container.needed_card = c;
+			tween_container.show_face = true;
 			TweenPosition tp = TweenPosition.Begin(anim_cont, 0.7f, c.transform.localPosition);
 			tp.onFinished += this.MoveAnimCompleted;
 			hidden_cards.RemoveAt(random_index);
@@ -648,10 +646,10 @@ public class TableWithCards : MonoBehaviour {
 		Vector3 anim_position = ui_tween.gameObject.transform.localPosition;
 		anim_position.z = -10f;
 		anim_cont.transform.localPosition = anim_position;
-		AnimContainer ac = anim_cont.GetComponent<AnimContainer>() as AnimContainer;
-		ac.game_event_args.selected_card = ui_tween.gameObject.GetComponent<TweenContainer>().needed_card as Card;
-		ac.game_event_args.positive = ui_tween.gameObject.GetComponent<TweenContainer>().needed_bool;
-		ac.AnimCompleted += ShowCardsAnimCompleted;
+		AnimContainer anim_container = anim_cont.GetComponent<AnimContainer>();
+		anim_container.game_event_args.selected_card = ui_tween.gameObject.GetComponent<TweenContainer>().needed_card;
+		anim_container.game_event_args.positive = ui_tween.gameObject.GetComponent<TweenContainer>().show_face;
+		anim_container.AnimCompleted += ShowCardsAnimCompleted;
 		Destroy(ui_tween.gameObject);
 	}
 	
@@ -662,7 +660,7 @@ public class TableWithCards : MonoBehaviour {
 	public void HideXCards(int quantity, Vector3 start_position){
 		List<Card> visible_cards = _tcc_cs.VisibleCards();
 		for(int i = visible_cards.Count - 1; i >= 0; --i){
-			Card c = visible_cards[i] as Card;
+			Card c = visible_cards[i];
 			if(c.activated || c.Over_cards < 1){
 				visible_cards.RemoveAt(i);
 			}
@@ -670,13 +668,13 @@ public class TableWithCards : MonoBehaviour {
 		for(int i = 0; i < quantity; ++i){
 			if(visible_cards.Count > 0){
 				int random_index = Mathf.FloorToInt(UnityEngine.Random.Range(0, visible_cards.Count));
-				Card c = visible_cards[random_index] as Card;
+				Card c = visible_cards[random_index];
 				GameObject anim_cont = NGUITools.AddChild(this.gameObject, show_cards_pf);
 				start_position.z = -10f;
 				anim_cont.transform.localPosition = start_position;
-				TweenContainer tc = anim_cont.GetComponent<TweenContainer>() as TweenContainer;
-				tc.needed_card = c;
-				tc.needed_bool = false;
+				TweenContainer tween_container = anim_cont.GetComponent<TweenContainer>();
+				tween_container.needed_card = c;
+				tween_container.show_face = false;
 				TweenPosition tp = TweenPosition.Begin(anim_cont, 0.7f, c.transform.localPosition);
 				tp.onFinished += this.MoveAnimCompleted;
 				visible_cards.RemoveAt(random_index);
@@ -841,7 +839,7 @@ public class TableWithCards : MonoBehaviour {
 	//DISABLE KEYS
 	public void DisableKeyCards(){
 		for(int i = 0; i < _tcc_cs.key_cards.Count; ++i){
-			Card c = _tcc_cs.key_cards[i] as Card;
+			Card c = _tcc_cs.key_cards[i];
 			c.KeyMode(false);
 		}
 	}

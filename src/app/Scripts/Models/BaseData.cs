@@ -20,7 +20,6 @@ public class BaseData
 	protected virtual void fillData(Amf3Object data) {}
 	
 	public void setProperty(string name, object property) {
-		MemberInfo[] allMembers = GetType().GetMember(name);
 	}
 	
 	public BaseData Clone() {

@@ -53,9 +53,7 @@ public class LevelVO : BaseData {
 	}
 	
 	public void InitLevelData() {
-		string str;
-		str = properties;
-		JSONNode properties_json = JSON.Parse(str);
+		JSONNode properties_json = JSON.Parse(properties);
 		
 		mode = NodeToString(properties_json["mode"]);
 		cards_deck = int.Parse((string)properties_json["cards_deck"]);
@@ -82,13 +80,13 @@ public class LevelVO : BaseData {
 			}
 			
 			//Если нет задания 0!, добавим его!
-			bool is_zero_task_exist = true;
+			bool is_zero_task_missing = true;
 			for(int t_id=0;t_id<tasks.Count;t_id++) {
 				if(tasks[t_id] == 0) {
-					is_zero_task_exist = false;
+					is_zero_task_missing = false;
 				}
 			}
-			if(is_zero_task_exist) {
+			if(is_zero_task_missing) {
 				tasks.Insert(0, 0);
 				tasks_values.Insert(0, 0);
 			}

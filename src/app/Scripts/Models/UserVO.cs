@@ -31,7 +31,7 @@ public class UserVO : BaseData
 	}
 	
 	public delegate void EventHandlerFriend(UserVO user);
-	private EventHandlerFriend OnInit;	
+	private EventHandlerFriend onAvatarReady;	
 	
 	private bool isPictureNormal;
 
@@ -87,9 +87,9 @@ public class UserVO : BaseData
 			else 
 			{
 				isPictureNormal = true;
-				if (OnInit != null) {
+				if (onAvatarReady != null) {
 					try {
-						OnInit(this);
+						onAvatarReady(this);
 					} catch {}
 				}
 			}
@@ -105,12 +105,12 @@ public class UserVO : BaseData
 		if(avatar != null) {
 			callback(this);
 		} else {
-			OnInit += callback;
+			onAvatarReady += callback;
 		}
 	}
 	
 	public void RemoveListener(EventHandlerFriend callback) {
-		OnInit -= callback;
+		onAvatarReady -= callback;
 	}	
 	
 	private void SetPicture(Texture2D texture)
@@ -126,9 +126,9 @@ public class UserVO : BaseData
 		
 		avatar = texture;
 		isPictureNormal = true;
-		if (OnInit != null) {
+		if (onAvatarReady != null) {
 			try {
-				OnInit(this);
+				onAvatarReady(this);
 			} catch {}
 		}
 	}

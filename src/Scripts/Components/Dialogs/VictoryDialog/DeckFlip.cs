@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class DeckFlip : MonoBehaviour
 {
-	public GameObject Obj1;
+	public GameObject target;
 	private TweenPosition tp;
 
 	void Start()
@@ -23,7 +23,7 @@ public class DeckFlip : MonoBehaviour
 
 	void OnClick()
 	{
-		tp = Obj1.GetComponent<TweenPosition>();
+		tp = target.GetComponent<TweenPosition>();
 		if(tp != null)
 		{
 			tp.duration = 1.5f;

@@ -164,42 +164,42 @@ public class DeckBlitz:MonoBehaviour
 
 	public int CheckComparedCards(Card c)
 	{
-	    int compare_flag = 0;
+	    int matched_slot = 0;
 	    CardOperations cardops = new CardOperations();
 
 		if(cardops.CompareCards(c.getFace(),_slot_cs.OpenCardFace()))
 		{
-			compare_flag = 1;
+			matched_slot = 1;
 		}
 		else if(_slot_2_opened && cardops.CompareCards(c.getFace(),_slot_2_cs.OpenCardFace()))
 		{
-			compare_flag = 2;
+			matched_slot = 2;
 		}
 		
-		if(_slot_3_opened && compare_flag == 0 && cardops.CompareCards(c.getFace(),_slot_3_cs.OpenCardFace()) )
+		if(_slot_3_opened && matched_slot == 0 && cardops.CompareCards(c.getFace(),_slot_3_cs.OpenCardFace()) )
 		{
-			compare_flag = 3;
+			matched_slot = 3;
 		}
 		
-		return compare_flag;
+		return matched_slot;
 	}
 
 	public Vector3 SlotLocalPosition(int slot_number)
 	{
-		Vector3 temp_pos = new Vector3();
+		Vector3 position = new Vector3();
 		if(slot_number == 1)
 		{
-			temp_pos = slot_go.transform.localPosition;
+			position = slot_go.transform.localPosition;
 		}
 		else if(slot_number == 2 )
 		{
-			temp_pos = slot_2_go.transform.localPosition;
+			position = slot_2_go.transform.localPosition;
 		}
 		else if(slot_number == 3 )
 		{
-			temp_pos = slot_3_go.transform.localPosition;
+			position = slot_3_go.transform.localPosition;
 		}
-		return temp_pos;
+		return position;
 	}
 
 	public void AddCardToSlot(Card c)
@@ -289,7 +289,7 @@ public class DeckBlitz:MonoBehaviour
 
 	public void StartWithJoker()
 	{
-		_slot_cs.ChangeOpenCard("JO");
+		_slot_cs.ChangeOpenCard(CardOperations.JOKER);
 	}
 
 	public void SetDepth(int my_depth)

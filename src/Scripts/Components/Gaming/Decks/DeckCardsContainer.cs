@@ -7,7 +7,7 @@ public class DeckCardsContainer : MonoBehaviour
 	public int max_depth;
 	
 	private GameObject	_card_cont_pf;
-	private GameObject _c1;
+	private GameObject _card_go;
 	private int _cards_quantity;
 	private List<Card> _cards;
 	private int _selected_card_id;
@@ -19,18 +19,18 @@ public class DeckCardsContainer : MonoBehaviour
 		_cards = new List<Card>();
 		_selected_card_id = this._cards_quantity-1;
 
-		ItemVO item_cs = AppModel.Instance.items_library[AppConfig.BOOST_SEE_DECK_CARDS];
+		ItemVO see_deck_item = AppModel.Instance.items_library[AppConfig.BOOST_SEE_DECK_CARDS];
 		
 		Card card_cs = null;
 		
 		for(int i=0;i<this._cards_quantity;i++)
 		{
-			_c1 = NGUITools.AddChild(this.gameObject,_card_cont_pf);
-			_c1.transform.localPosition = new Vector3(0,0,0);
-			card_cs = _c1.GetComponent<Card>();
+			_card_go = NGUITools.AddChild(this.gameObject,_card_cont_pf);
+			_card_go.transform.localPosition = new Vector3(0,0,0);
+			card_cs = _card_go.GetComponent<Card>();
 			card_cs.killed=false;
 			card_cs.AddCardFace(cards_values[i]);
-			if(item_cs.quantity>0)
+			if(see_deck_item.quantity>0)
 			{
 				card_cs.ShowFace(true,false);
 				card_cs.UncoverPartMode(true);
@@ -71,19 +71,19 @@ public class DeckCardsContainer : MonoBehaviour
 
 		Card card_cs = null;
 
-		ItemVO item_cs = AppModel.Instance.items_library[AppConfig.BOOST_SEE_DECK_CARDS];
+		ItemVO see_deck_item = AppModel.Instance.items_library[AppConfig.BOOST_SEE_DECK_CARDS];
 
 		for(int i=0;i<this._cards_quantity;i++)
 		{
-			_c1 = NGUITools.AddChild(this.gameObject,_card_cont_pf);
+			_card_go = NGUITools.AddChild(this.gameObject,_card_cont_pf);
 			float local_x = -70*AppConfig.Instance.dialogsMulty;
-			_c1.transform.localPosition = new Vector3(local_x,0,0);
-			TweenPosition tween_pos_compt = TweenPosition.Begin(_c1,0.5f,new Vector3(0,0,0));
+			_card_go.transform.localPosition = new Vector3(local_x,0,0);
+			TweenPosition tween_pos_compt = TweenPosition.Begin(_card_go,0.5f,new Vector3(0,0,0));
 			tween_pos_compt.delay= (this._cards_quantity-i)*0.05f;
-			card_cs = _c1.GetComponent<Card>();
+			card_cs = _card_go.GetComponent<Card>();
 			card_cs.killed = false;
 			card_cs.AddCardFace(cards_values[i]);
-			if(item_cs.quantity>0)
+			if(see_deck_item.quantity>0)
 			{
 				card_cs.ShowFace(true,false);
 				card_cs.UncoverPartMode(true);

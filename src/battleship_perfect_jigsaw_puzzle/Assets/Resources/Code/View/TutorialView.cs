@@ -30,10 +30,10 @@ public class TutorialView : MonoBehaviour {
     }
 
     public void DressMe (string info, int tut_id, GameObject main_target_go, GameObject target_go = null) {
-        bool flag = true;
-        if (AppConfig.Instance.screenHeight >= 800 || AppConfig.Instance.screenHeight == 768) flag = false;
+        bool isSmallScreen = true;
+        if (AppConfig.Instance.screenHeight >= 800 || AppConfig.Instance.screenHeight == 768) isSmallScreen = false;
         float addOnY = 0;
-        if (flag) addOnY = 20;
+        if (isSmallScreen) addOnY = 20;
 
         _info = info;
         _tut_id = tut_id;
@@ -316,13 +316,13 @@ public class TutorialView : MonoBehaviour {
                     v.x = v.x + _direction * _step;
                 }
 
-                TweenPosition tc = TweenPosition.Begin (arrow_go, 1.0f, v);
-                tc.onFinished += MoveArrow;
+                TweenPosition tp = TweenPosition.Begin (arrow_go, 1.0f, v);
+                tp.onFinished += MoveArrow;
 
                 if (NGUITools.GetActive (arrow_2_go)) {
                     v = arrow_2_go.transform.localPosition;
                     v.y = v.y + _direction * _step;
-                    tc = TweenPosition.Begin (arrow_2_go, 1.0f, v);
+                    tp = TweenPosition.Begin (arrow_2_go, 1.0f, v);
                 }
                 _direction = -_direction;
               }
@@ -339,12 +339,12 @@ public class TutorialView : MonoBehaviour {
       } else {
         v.x = v.x + _direction*_step;
       }
-      TweenPosition tc = TweenPosition.Begin (go, 1.0f, v);
-      tc.onFinished += MoveArrow;
+      TweenPosition tp = TweenPosition.Begin (go, 1.0f, v);
+      tp.onFinished += MoveArrow;
       if (NGUITools.GetActive (arrow_2_go)) {
         v = arrow_2_go.transform.localPosition;
         v.y = v.y + _direction*_step;
-        tc = TweenPosition.Begin(arrow_2_go, 1.0f, v);
+        tp = TweenPosition.Begin(arrow_2_go, 1.0f, v);
       }
       _direction = -_direction;
     }

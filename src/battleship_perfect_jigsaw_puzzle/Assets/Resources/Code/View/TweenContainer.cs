@@ -5,7 +5,7 @@ public class TweenContainer : MonoBehaviour
   public GameObject needed_go;
   public Card needed_card;
   public Vector3 needed_position;
-  public bool needed_bool;
+  public bool show_face;
   // Use this for initialization
   void Start () 
   {

@@ -4,8 +4,8 @@ using UnityEngine;
 
 public class UndoBtn : MonoBehaviour {
 
-    public UISprite btn_go;
-    public UISprite buy_icon_go;
+    public UISprite btn_sprite;
+    public UISprite buy_icon;
     public ClickSender click_sender;
 
     private Vector3 base_scale;
@@ -16,7 +16,7 @@ public class UndoBtn : MonoBehaviour {
     void Awake () {        
         _buy_mode = false;
 
-        buy_icon_go.enabled = false;
+        buy_icon.enabled = false;
 
         click_sender = gameObject.GetComponent<ClickSender>();
 
@@ -27,38 +27,38 @@ public class UndoBtn : MonoBehaviour {
 
     IEnumerator Init() {
         yield return new WaitForEndOfFrame();
-        btn_go.MakePixelPerfect ();
-        base_scale = btn_go.transform.localScale;
+        btn_sprite.MakePixelPerfect ();
+        base_scale = btn_sprite.transform.localScale;
     }
 
     public void BuyMode() {  
         _buy_mode = true;
-        buy_icon_go.enabled = true;
-        buy_icon_go.MakePixelPerfect ();      
+        buy_icon.enabled = true;
+        buy_icon.MakePixelPerfect ();      
         ItemVO undo_vo = AppModel.Instance.items_library[AppConfig.BOOST_UNDO];
-        if (PlayerModel.Instance.player.cash < undo_vo.price) TweenColor.Begin (btn_go.gameObject, 0.01f, Color.gray);
+        if (PlayerModel.Instance.player.cash < undo_vo.price) TweenColor.Begin (btn_sprite.gameObject, 0.01f, Color.gray);
     }
 
     public void GrayMe(bool b, bool first = false) {
         if (b) {
-            buy_icon_go.enabled = true;
-            buy_icon_go.MakePixelPerfect ();
+            buy_icon.enabled = true;
+            buy_icon.MakePixelPerfect ();
 
             ItemVO undo_vo = AppModel.Instance.items_library[AppConfig.BOOST_UNDO];
-            if (PlayerModel.Instance.player.cash < undo_vo.price) TweenColor.Begin (btn_go.gameObject, 0.01f, Color.gray);
+            if (PlayerModel.Instance.player.cash < undo_vo.price) TweenColor.Begin (btn_sprite.gameObject, 0.01f, Color.gray);
             if (first) {
-                buy_icon_go.enabled = false;
-                TweenColor.Begin (btn_go.gameObject, 0.01f, Color.gray);
+                buy_icon.enabled = false;
+                TweenColor.Begin (btn_sprite.gameObject, 0.01f, Color.gray);
             }
         }
         else {
             if (_buy_mode) {
-                buy_icon_go.enabled = true;
-                buy_icon_go.MakePixelPerfect ();
+                buy_icon.enabled = true;
+                buy_icon.MakePixelPerfect ();
             } else {
-                buy_icon_go.enabled = false;
+                buy_icon.enabled = false;
             }
-            TweenColor.Begin (btn_go.gameObject, 0.01f, Color.white);
+            TweenColor.Begin (btn_sprite.gameObject, 0.01f, Color.white);
         }
         click_sender.is_locked = b;
     }
@@ -66,14 +66,14 @@ public class UndoBtn : MonoBehaviour {
     public void BuyMode(bool b) {
         _buy_mode = b;
         if (b) {
-            buy_icon_go.enabled = true;
-            buy_icon_go.MakePixelPerfect ();
+            buy_icon.enabled = true;
+            buy_icon.MakePixelPerfect ();
 
             ItemVO undo_vo = AppModel.Instance.items_library[AppConfig.BOOST_UNDO];
-            if (PlayerModel.Instance.player.cash < undo_vo.price) TweenColor.Begin (btn_go.gameObject, 0.01f, Color.gray);
+            if (PlayerModel.Instance.player.cash < undo_vo.price) TweenColor.Begin (btn_sprite.gameObject, 0.01f, Color.gray);
         }
         else {
-            buy_icon_go.enabled = false;
+            buy_icon.enabled = false;
         }
     }
 
@@ -82,7 +82,7 @@ public class UndoBtn : MonoBehaviour {
         v.x = base_scale.x*1.2f;
         v.y = base_scale.y*1.2f;
         v.z = base_scale.z*1.2f;
-        TweenScale ts = TweenScale.Begin (btn_go.gameObject, 0.2f, v);
+        TweenScale ts = TweenScale.Begin (btn_sprite.gameObject, 0.2f, v);
         ts.onFinished += ScaleBack;
     }
 
@@ -92,6 +92,6 @@ public class UndoBtn : MonoBehaviour {
         v.x = base_scale.x;
         v.y = base_scale.y;
         v.z = base_scale.z;
-        TweenScale ts = TweenScale.Begin (btn_go.gameObject, 0.2f, v);
+        TweenScale.Begin (btn_sprite.gameObject, 0.2f, v);
     }
 }

@@ -36,10 +36,10 @@ public class BaloonManager : MonoBehaviour {
 
         MakeCorrectView();
 
-        bubbleGenerator.deep = 10;
+        bubbleGenerator.depth = 10;
         bubbleGenerator.position = new Vector3(-23, 17, 0)*AppConfig.Instance.dialogsMulty;
         if (isFrontView) {
-            bubbleGenerator.deep = -1;
+            bubbleGenerator.depth = -1;
             bubbleGenerator.position = new Vector3(10, 14, 0) * AppConfig.Instance.dialogsMulty;
         }
         
@@ -94,40 +94,40 @@ public class BaloonManager : MonoBehaviour {
 
     void StartMoveToTop() {
         GameObject pop_ups_go = GameObject.Find("Pop ups panel");
-        PopUpsController puc = pop_ups_go.GetComponent<PopUpsController>();
-        if (puc.Audio_Source)
+        PopUpsController pop_ups_controller = pop_ups_go.GetComponent<PopUpsController>();
+        if (pop_ups_controller.Audio_Source)
         {
-            puc.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("baloon"));
+            pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("baloon"));
         }
-        Hashtable h = new Hashtable();
+        Hashtable settings = new Hashtable();
         Vector3 v = new Vector3(0, 30, 0)*AppConfig.Instance.dialogsMulty;
-        h.Add("position", v);
-        h.Add("isLocal", true);
-        h.Add("time", 1.5f);
-        h.Add("oncomplete", "MainMove");
-        h.Add("oncompletetarget", this.gameObject);
-        iTween.MoveTo(this.ship, h);
+        settings.Add("position", v);
+        settings.Add("isLocal", true);
+        settings.Add("time", 1.5f);
+        settings.Add("oncomplete", "MainMove");
+        settings.Add("oncompletetarget", this.gameObject);
+        iTween.MoveTo(this.ship, settings);
     }
 
     void MainMove() {
-        Hashtable h = new Hashtable();
+        Hashtable settings = new Hashtable();
         Vector3 pos = toPosition;
         pos.z = -5;
-        h.Add("position", pos);
-        h.Add("isLocal", true);
-        h.Add("speed", 40);
-        h.Add("oncomplete", "FinishMove");        
-        h.Add("oncompletetarget", this.gameObject);
-        iTween.MoveTo(this.gameObject, h);
+        settings.Add("position", pos);
+        settings.Add("isLocal", true);
+        settings.Add("speed", 40);
+        settings.Add("oncomplete", "FinishMove");        
+        settings.Add("oncompletetarget", this.gameObject);
+        iTween.MoveTo(this.gameObject, settings);
     }
 
     void FinishMove() {
-        Hashtable h = new Hashtable();
+        Hashtable settings = new Hashtable();
         Vector3 v = Vector3.zero - new Vector3(0, 20, 0)*AppConfig.Instance.dialogsMulty;
-        h.Add("position", v);
-        h.Add("isLocal", true);
-        h.Add("time", 0.7f);
-        iTween.MoveTo(this.ship.gameObject, h);
+        settings.Add("position", v);
+        settings.Add("isLocal", true);
+        settings.Add("time", 0.7f);
+        iTween.MoveTo(this.ship.gameObject, settings);
         StartCoroutine(Finish());
     }
 

@@ -33,14 +33,14 @@ public class BubbleManager : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 	    if (allowMove) {
-            float movetToUp = Time.deltaTime * bubbleSpeed;
+            float moveUp = Time.deltaTime * bubbleSpeed;
             float deltaMoveLeftRight = 0;
             if (Random.Range(1, 10) > 6) {
                 deltaMoveLeftRight = lastXdelta * -1;
                 lastXdelta = deltaMoveLeftRight;
             }
-            bubbleTransform.localPosition += new Vector3(deltaMoveLeftRight, movetToUp, 0);
-            totalHeight += movetToUp;
+            bubbleTransform.localPosition += new Vector3(deltaMoveLeftRight, moveUp, 0);
+            totalHeight += moveUp;
             if (totalHeight > Screen.height*0.7f) Destroy(gameObject);
         }	
 	}

@@ -6,7 +6,7 @@ public class BubbleManagerMap : MonoBehaviour {
     [HideInInspector]
     public int bubbleType;
     [HideInInspector]
-    public int bubbleDeep;
+    public int bubbleDepth;
 
     Transform bubbleTransform;
     float bubbleSpeed;
@@ -18,8 +18,8 @@ public class BubbleManagerMap : MonoBehaviour {
     void Start () {
         bubbleSprite.spriteName = "boat_bubble_" + bubbleType.ToString();
         bubbleSprite.MakePixelPerfect();
-        bubbleSprite.depth = bubbleDeep;
-        if (bubbleDeep == 10) {
+        bubbleSprite.depth = bubbleDepth;
+        if (bubbleDepth == 10) {
             transform.localPosition -= new Vector3(0, 0, 4);
         }
         bubbleSprite.enabled = true;
@@ -39,14 +39,14 @@ public class BubbleManagerMap : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 	    if (allowMove) {
-            float movetToUp = Time.deltaTime * bubbleSpeed;
+            float moveUp = Time.deltaTime * bubbleSpeed;
             float deltaMoveLeftRight = 0;
             if (Random.Range(1, 10) > 6) {
                 deltaMoveLeftRight = lastXdelta * -1;
                 lastXdelta = deltaMoveLeftRight;
             }
-            bubbleTransform.localPosition += new Vector3(deltaMoveLeftRight, movetToUp, 0);
-            totalHeight += movetToUp;
+            bubbleTransform.localPosition += new Vector3(deltaMoveLeftRight, moveUp, 0);
+            totalHeight += moveUp;
             if (totalHeight > (150 + Random.Range(10, 50))*AppConfig.Instance.dialogsMulty) Destroy(gameObject);
         }	
 	}

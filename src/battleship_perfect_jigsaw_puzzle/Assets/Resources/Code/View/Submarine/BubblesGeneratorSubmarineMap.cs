@@ -9,7 +9,7 @@ public class BubblesGeneratorSubmarineMap : MonoBehaviour {
     [HideInInspector]
     public bool allowGeneration;
     [HideInInspector]
-    public int deep;
+    public int depth;
     [HideInInspector]
     public Vector3 position;
 
@@ -25,7 +25,7 @@ public class BubblesGeneratorSubmarineMap : MonoBehaviour {
         go.transform.localPosition = position;
         BubbleManagerMap bubble = go.GetComponent<BubbleManagerMap>();
         bubble.bubbleType = Random.Range(1, 4);
-        bubble.bubbleDeep = deep;
+        bubble.bubbleDepth = depth;
         NGUITools.SetActive(go, true);
     }
 }
