@@ -113,6 +113,12 @@ public class StartSceneTests : GameTest
 		Assert.Equal("fb-100", PlayerModel.Instance.player.user_id);
 
 		// Reload from the connection problem, with the texts already loaded, logs him in once.
+		Assert.Single(Reload(), l => l.Contains("/init/uid/fb-100/"));
+	}
+
+	// Reload from the connection problem: the requests the server logged until the next scene, which is the level.
+	string[] Reload()
+	{
 		StringWriter log = new StringWriter();
 		_server.Log = log;
 		AppConfig.Instance.popupsController.ShowPanel("connection_problem");
@@ -121,7 +127,7 @@ public class StartSceneTests : GameTest
 		EngineHost.Frame();
 		EngineHost.LoadedScene = null;
 		Assert.Equal("LevelScene", NextScene());
-		Assert.Single(log.ToString().Split('\n'), l => l.Contains("/init/uid/fb-100/"));
+		return log.ToString().Split('\n');
 	}
 
 	[Fact]
@@ -138,6 +144,13 @@ public class StartSceneTests : GameTest
 		EngineHost.Wait(1f);
 		Assert.Equal("Start", EngineHost.LoadedScene);
 		Assert.Contains("GuestButton/Label \"Play As Guest\"", EngineHost.ScreenText());
+
+		// A guest who has been through the init goes on by himself, with one init.
+		_server.Start(_server.Port);
+		EngineHost.LoadedScene = null;
+		EngineHost.Click("GuestButton");
+		Assert.Equal("LevelScene", NextScene());
+		Assert.Single(Reload(), l => l.Contains("/initMobi/"));
 	}
 
 	[Fact]

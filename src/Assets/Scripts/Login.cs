@@ -94,7 +94,7 @@ public class Login : MonoBehaviour
 		click_sender.SetLabel("Play As Guest", "");		
 		click_sender.MouseClick += RegisterAsGuest;
 		
-		if(string.IsNullOrEmpty(PlayerModel.Instance.player.user_id) && TextUtil.Instance.lang.Count > 0)
+		if((string.IsNullOrEmpty(PlayerModel.Instance.player.user_id) || !Prime31.FacebookAndroid.isSessionValid()) && TextUtil.Instance.lang.Count > 0)
 		{
 			if(Prime31.FacebookAndroid.isSessionValid())
 				FbLogin(null);
